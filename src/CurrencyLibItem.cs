@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class CurrencyLibItem : BaseLibItem
+{
+    [SerializeField]
+    public string name;
+}

@@ -1,0 +1,121 @@
+using UnityEngine;
+
+public class DeviceInfo : MonoBehaviour
+{
+    #region Public enums
+    public enum NETWORK_TYPE
+    {
+        GPRS = 1,
+        EDGE = 2,
+        UMTS = 3,
+        HSDPA = 8,
+        HSUPA = 9,
+        HSPA = 10
+    };
+    #endregion
+
+    #region Main methods
+    public static void Init()
+    {
+        if (javaClass != null)
+            return;
+
+        GameObject go = new GameObject("DeviceInfo");
+        go.AddComponent<DeviceInfo>();
+
+        javaClass = new AndroidJavaClass("com.GarmeRel.deviceinfo.Main");
+    }
+    #endregion
+
+    public static string usedRamMemory
+    {
+        get
+        {
+            return javaClass.CallStatic<string>("UsedRamMemory");         
+        }
+    }
+
+    private static AndroidJavaClass javaClass;
+    public static int SDKVersion
+    {
+        get
+        {
+            return javaClass.CallStatic<int>("APIVersion");
+        }
+    }
+
+    public static string bundleVersion
+    {
+        get
+        {
+            return javaClass.CallStatic<string>("GetBundleVersion", Android.GetUnityActivity());
+        }
+        private set
+        {
+        }
+    }
+
+    public static string systemVersion
+    {
+        get
+        {
+            string systemVersion = string.Empty;
+            return systemVersion;
+        }
+    }
+
+    public static string platform
+    {
+        get
+        {
+            string platform = string.Empty;
+            platform = "and";
+            return platform;
+        }
+    }
+
+    public static string systemLanguage
+    {
+        get
+        {
+            string systemLanguage = string.Empty;
+            systemLanguage = javaClass.CallStatic<string>("GetSystemLanguage");
+            return systemLanguage;
+        }
+    }
+
+    public static int NetworkType
+    {
+        get
+        {
+            return javaClass.CallStatic<int>("NetworkType", Android.GetUnityActivity());
+        }
+    }
+
+
+    public static bool isWiFiConnected
+    {
+        get
+        {
+            return javaClass.CallStatic<bool>("isWifiConnected", Android.GetUnityActivity());
+        }
+    }
+
+
+    #region Android
+    public class Android
+    {
+        #region Public methods
+        public static AndroidJavaClass GetUnityPlayer()
+        {
+            return new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        }
+        #endregion
+
+        public static AndroidJavaObject GetUnityActivity()
+        {	
+            return GetUnityPlayer().GetStatic<AndroidJavaObject>("currentActivity");
+        }
+    }
+    #endregion
+}

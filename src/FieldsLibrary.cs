@@ -1,0 +1,19 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[Serializable]
+public class FieldsLibrary : BaseLibrary
+{
+    [SerializeField]
+    public List<FieldsLibItem> items = new List<FieldsLibItem>();
+
+    public static FieldsLibrary instance { get; private set; }
+
+    public override void Init()
+    {
+        Init<FieldsLibItem>(items);
+        instance = this;
+    }
+}

@@ -1,0 +1,395 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Facebook.Unity;
+using Newtonsoft.Json.Linq;
+using TALTETRA;
+using TALTETRA.Request;
+using Garmerel.Native.Crossplatform;
+using UnityEngine;
+
+/// <summary>
+/// Level-complete variant of the friends panel: fills the top-three list and a fading part that
+/// shows first place, a friend beaten on score, or a friend passed on the map.
+/// </summary>
+public class LevelWinSocialFriendsController : SocialFriendsBaseController
+{
+	[SerializeField]
+	private LevelWinFadingPartController fadingController;
+
+	[SerializeField]
+	private Transform bestPanel;
+
+	[SerializeField]
+	private Transform scoreOutrunPanel;
+
+	[SerializeField]
+	private Transform levelOutrunPanel;
+
+	[SerializeField]
+	private LevelWinLevelIdController _fadingPartLevelId;
+
+	private bool isFirstPlace;
+
+	private bool isOutranFriendByScore;
+
+	private bool isOutranFriendByLevel;
+
+	private LevelData levelData;
+
+	private string wallPicture;
+
+	private string outrunFriendId = string.Empty;
+
+	public override void Start()
+	{
+		// Must run before base.Start, which may request the tops and then call GetLevelNumber,
+		// which reads levelData.
+		levelData = ((LevelWinWindowController)windowController).LevelData;
+		base.Start();
+	}
+
+	protected override int GetLevelNumber()
+	{
+		return levelData.levelLib.id;
+	}
+
+	/// <summary>
+	/// The top panel is filled first; ShowResult then reads the same topsResponse for the fading
+	/// part.
+	/// </summary>
+	protected override void Show()
+	{
+		ShowTopPanel();
+		ShowResult();
+	}
+
+	private void ShowResult()
+	{
+		// The tops response is empty until OnTopGet has stored a successful reply.
+		if (string.IsNullOrEmpty(topsResponse))
+		{
+			return;
+		}
+		JArray jArray = null;
+		JToken jToken = JToken.Parse(topsResponse)["response"];
+		if (jToken != null && jToken["error"] == null)
+		{
+			jArray = (JArray)jToken["data"];
+		}
+		// With no friends in the tops, no first place, score outrun or level outrun is shown.
+		if (jArray == null || jArray.Count == 0)
+		{
+			return;
+		}
+		// A non-null token means this run's score tops every friend in the list.
+		JToken val = FriendsManager.CheckIfBestOnLevel(levelData.score, jArray);
+		isFirstPlace = val != (JToken)null;
+		_fadingPartLevelId.LoadLevelId();
+		if (isFirstPlace)
+		{
+			fadingController.ShowFirstPlace();
+			// The same medal dictionary as the top panel; places missing from it hide their slot
+			// in bestPanel.
+			Dictionary<SocialFriendsTopPlayerData.Places, SocialFriendsTopPlayerData> places = GetPlaces();
+			if (places != null)
+			{
+				if (places.ContainsKey(SocialFriendsTopPlayerData.Places.Gold))
+				{
+					LoadDataToFadingPart(bestPanel, "Gold", places[SocialFriendsTopPlayerData.Places.Gold]);
+				}
+				else
+				{
+					((Component)bestPanel.Find("Gold")).gameObject.SetActive(false);
+				}
+				if (places.ContainsKey(SocialFriendsTopPlayerData.Places.Silver))
+				{
+					LoadDataToFadingPart(bestPanel, "Silver", places[SocialFriendsTopPlayerData.Places.Silver]);
+				}
+				else
+				{
+					((Component)bestPanel.Find("Silver")).gameObject.SetActive(false);
+				}
+				if (places.ContainsKey(SocialFriendsTopPlayerData.Places.Bronze))
+				{
+					LoadDataToFadingPart(bestPanel, "Bronze", places[SocialFriendsTopPlayerData.Places.Bronze]);
+				}
+				else
+				{
+					((Component)bestPanel.Find("Bronze")).gameObject.SetActive(false);
+				}
+			}
+		}
+		else if (DeviceInfo.IsNetworkAvailable())
+		{
+			// The outrun checks run only when the player is not first; with no network neither the
+			// score nor the level check runs.
+			RequestFriends.GetOutrun(levelData.levelLib.id, levelData.score, OnScoreOutrunGet);
+		}
+	}
+
+	private SocialFriendsTopPlayerData GetDataForYourself()
+	{
+		return new SocialFriendsTopPlayerData(UserData.instance.firstName, levelData.score, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, string.Empty, false);
+	}
+
+	private SocialFriendsTopPlayerData GetDataForFriend(JToken data)
+	{
+		// A missing or non-numeric point leaves the score at 0.
+		int.TryParse((string)data["point"], out var result);
+		// Kept so ShareWithFriends and PostOvertake can address the beaten friend later.
+		outrunFriendId = (string)data["pid"];
+		BaseFriendData bySocialId = FriendsManager.GetBySocialId(outrunFriendId);
+		return new SocialFriendsTopPlayerData(bySocialId.FirstName, result, LocaleManager.instance.GetItem("label-your-friend"), bySocialId.AvatarUrl, string.Empty, false);
+	}
+
+	/// <summary>
+	/// Level outrun has no score to show, so the friend's slot always reads 0.
+	/// </summary>
+	private SocialFriendsTopPlayerData GetDataForFriend(BaseFriendData bestFriendData)
+	{
+		int score = 0;
+		return new SocialFriendsTopPlayerData(bestFriendData.FirstName, score, LocaleManager.instance.GetItem("label-your-friend"), bestFriendData.AvatarUrl, string.Empty, false);
+	}
+
+	/// <summary>
+	/// place names a child of panelTransform, such as "Gold" or "Winner", that holds Name, Score
+	/// and Avatar/Photo.
+	/// </summary>
+	private void LoadDataToFadingPart(Transform panelTransform, string place, SocialFriendsTopPlayerData playerData)
+	{
+		Transform val = panelTransform.Find(place);
+		Transform val2 = val.Find("Name");
+		// Name is optional in a slot; Score and Avatar/Photo are required.
+		if (val2 != null)
+		{
+			UILabel component = ((Component)val2).GetComponent<UILabel>();
+			component.text = playerData.name;
+			LabelTranslator component2 = ((Component)component).gameObject.GetComponent<LabelTranslator>();
+			if (component2 != null)
+			{
+				component2.FontChange();
+			}
+			component.CheckTextHasNotSupportedSymbols(playerData.youOrFriendText);
+		}
+		UILabel component3 = ((Component)val.Find("Score")).GetComponent<UILabel>();
+		component3.text = playerData.score.ToString();
+		DownloadTexTop component4 = ((Component)val.Find("Avatar").Find("Photo")).GetComponent<DownloadTexTop>();
+		component4.url = playerData.avatarURL;
+		((Component)component4).gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// Reset first so a failed or error reply leaves no stale score outrun; on such a reply the
+	/// level check is skipped too.
+	/// </summary>
+	private void OnScoreOutrunGet(ResponseStatus status, string response)
+	{
+		isOutranFriendByScore = false;
+		if (status == ResponseStatus.Success)
+		{
+			JToken val = JToken.Parse(response)["response"];
+			if (val["error"] == null)
+			{
+				isOutranFriendByScore = true;
+				JToken val2 = val["data"];
+				// An empty array means no friend was outrun by score, so the level check is tried
+				// instead.
+				if (((object)val2).ToString() == "[]")
+				{
+					isOutranFriendByScore = false;
+				}
+				if (isOutranFriendByScore)
+				{
+					fadingController.ShowFriendsScoreOutrun();
+					Debug.Log((object)("#@data: " + (object)val2));
+					LoadDataToFadingPart(scoreOutrunPanel, "Winner", GetDataForYourself());
+					LoadDataToFadingPart(scoreOutrunPanel, "Looser", GetDataForFriend(val2));
+				}
+				else
+				{
+					checkOutranByLevel();
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Sets outrunFriendId only when a friend is found, so a previous id can remain otherwise.
+	/// </summary>
+	private void checkOutranByLevel()
+	{
+		isOutranFriendByLevel = false;
+		FriendData outrunnedByLevelFriend = FriendsManager.GetOutrunnedByLevelFriend();
+		if (outrunnedByLevelFriend != null)
+		{
+			outrunFriendId = outrunnedByLevelFriend.SocialId;
+			fadingController.ShowFriendsLevelOutrun();
+			LoadDataToFadingPart(levelOutrunPanel, "Winner", GetDataForYourself());
+			LoadDataToFadingPart(levelOutrunPanel, "Looser", GetDataForFriend(outrunnedByLevelFriend));
+			isOutranFriendByLevel = true;
+		}
+	}
+
+	/// <summary>
+	/// nameObj "friend" posts as not explicitly shared; any other name posts as explicitly shared.
+	/// </summary>
+	private void WallPost(string nameObj, string query, string data)
+	{
+		Debug.Log((object)("DATA: " + data));
+		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		string value = ((nameObj == "friend") ? "false" : "true");
+		dictionary["fb:explicitly_shared"] = value;
+		dictionary[nameObj] = data;
+		JObject val = new JObject(new object[1]
+		{
+			new JProperty("value", (object)"EVERYONE")
+		});
+		dictionary["privacy"] = ((object)val).ToString();
+		Debug.Log((object)(nameObj + " " + query));
+		FB.API(query, HttpMethod.POST, (FacebookDelegate<IGraphResult>)delegate(IGraphResult result)
+		{
+			Debug.Log((object)("#@result: " + result.RawResult));
+		}, (IDictionary<string, string>)dictionary);
+	}
+
+	/// <summary>
+	/// Share branches go in priority order: first place, score outrun, level outrun, three stars,
+	/// plain completion.
+	/// </summary>
+	public void ShareWithFriends()
+	{
+		UserData.IsOnVirality(delegate
+		{
+			IntegrationLibItem integrationByLevel = IntegrationLibrary.instance.GetIntegrationByLevel(levelData.levelLib.id);
+			string text = LocaleManager.instance.GetItem("start-level-title");
+			// The level title gets the level's dot id, plus the quoted integration title when the
+			// level has one.
+			text = text.Replace("{level}", levelData.levelLib.dotID.ToString());
+			if (integrationByLevel != null)
+			{
+				text += string.Format("{0}\"{1}\"", " ", LocaleManager.instance.GetItem(integrationByLevel.title));
+			}
+			if (isFirstPlace)
+			{
+				Debug.Log((object)"TYPE_FIRST_PLACE_ON_POINTS");
+				ViralityLibItem byType = ViralityLibrary.instance.GetByType(5);
+				string item = LocaleManager.instance.GetItem(byType.WallTitleId);
+				string item2 = LocaleManager.instance.ReplaceMacrosItem(byType.wallMessage, "{level.title}", text, "{level.num}", levelData.levelLib.dotID.ToString());
+				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item}; wallMessage: {item2}; isPicNull: {byType.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item, item2, new Uri(byType.wall_picture));
+			}
+			else if (isOutranFriendByScore)
+			{
+				Debug.Log((object)"TYPE_RECORD_FRIEND_EXCEEDED");
+				ViralityLibItem byType2 = ViralityLibrary.instance.GetByType(2);
+				// The friend is looked up again by outrunFriendId, so that id must be set by the
+				// outrun check.
+				string item3 = LocaleManager.instance.ReplaceMacrosItem(byType2.wallMessage, "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString());
+				string item4 = LocaleManager.instance.GetItem(byType2.WallTitleId);
+				// Stored so PostOvertake can reuse the picture after the feed dialog returns.
+				wallPicture = byType2.wall_picture;
+				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item4}; wallMessage: {item3}; isPicNull: {byType2.wall_picture}");
+				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, item4, item3, new Uri(byType2.wall_picture), string.Empty, OnScoreOvertake);
+			}
+			else if (isOutranFriendByLevel)
+			{
+				Debug.Log((object)"TYPE_EXCESS_ON_MAP");
+				ViralityLibItem byType3 = ViralityLibrary.instance.GetByType(11);
+				string item5 = LocaleManager.instance.ReplaceMacrosItem(byType3.wallMessage, "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString());
+				string item6 = LocaleManager.instance.GetItem(byType3.WallTitleId);
+				wallPicture = byType3.wall_picture;
+				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item6}; wallMessage: {item5}; isPicNull: {byType3.wall_picture}");
+				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, item6, item5, new Uri(byType3.wall_picture), string.Empty, OnLevelOvertake);
+			}
+			else if (levelData.levelLib.GetCompleteStarsCount(levelData.score) >= 3)
+			{
+				Debug.Log((object)"TYPE_FINISH_3_STARS_LEVEL");
+				ViralityLibItem byType4 = ViralityLibrary.instance.GetByType(29);
+				string item7 = LocaleManager.instance.GetItem(byType4.WallTitleId, new string[] { "{level.title}", text });
+				string item8 = LocaleManager.instance.ReplaceMacrosItem(byType4.wallMessage, "{level.title}", text, "{user.score}", levelData.score.ToString());
+				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item7}; wallMessage: {item8}; isPicNull: {byType4.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item7, item8, new Uri(byType4.wall_picture));
+			}
+			else
+			{
+				Debug.Log((object)"TYPE_LEVEL_COMPLETED");
+				ViralityLibItem byType5 = ViralityLibrary.instance.GetByType(13);
+				string item9 = LocaleManager.instance.GetItem(byType5.WallTitleId);
+				string item10 = LocaleManager.instance.ReplaceMacrosItem(byType5.wallMessage, "{level.title}", text, "{user.score}", levelData.score.ToString());
+				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item9}; wallMessage: {item10}; isPicNull: {byType5.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item9, item10, new Uri(byType5.wall_picture));
+			}
+		}, null);
+	}
+
+	private void OnLevelOvertake(IShareResult fbRes)
+	{
+		// A share that the user cancelled arrives with no error but a cancelled raw result, so
+		// both are checked before posting.
+		if (fbRes.Error == null && fbRes.RawResult != "{\"cancelled\":true}")
+		{
+			PostOvertake("virality-level-overtake");
+		}
+		else
+		{
+			Debug.Log((object)fbRes.Error);
+		}
+	}
+
+	private void OnScoreOvertake(IShareResult fbRes)
+	{
+		if (fbRes.Error == null && fbRes.RawResult != "{\"cancelled\":true}")
+		{
+			PostOvertake("virality-score-overtake");
+		}
+		else
+		{
+			Debug.Log((object)fbRes.Error);
+		}
+	}
+
+	/// <summary>
+	/// Posts the overtake story about outrunFriendId, using the picture from the last overtake
+	/// share.
+	/// </summary>
+	private void PostOvertake(string titleLocale)
+	{
+		Debug.Log((object)"Posting overtake!");
+		BaseFriendData bySocialId = FriendsManager.GetBySocialId(outrunFriendId);
+		// Example: first name "Ann" and last name "Lee" give "Ann Lee" for {name}.
+		string text = bySocialId.FirstName + " " + bySocialId.LastName;
+		string text2 = LocaleManager.instance.GetItem(titleLocale).Replace("{name}", text);
+		text2 = text2.Replace("{level}", levelData.levelLib.dotID.ToString());
+		JObject val = CreateJObject(text2, wallPicture, string.Empty, "https://apps.facebook.com/indycat");
+		WallPost("friend", "me/indycat:overtake", ((object)val).ToString());
+	}
+
+	private JObject CreateJObject(string title, string image, string desc, string url)
+	{
+		JObject val = new JObject(new object[5]
+		{
+			new JProperty("fb:app_id", (object)"YOUR_FACEBOOK_APP_ID"),
+			new JProperty("og:title", (object)title),
+			new JProperty("og:image", (object)image),
+			new JProperty("og:description", (object)desc),
+			new JProperty("og:url", (object)url)
+		});
+		return val;
+	}
+
+	/// <summary>
+	/// Both callbacks hide the loading overlay and run OnSharingDone by name 2 seconds later.
+	/// </summary>
+	public void OnNotificationDone(string response)
+	{
+		WindowsManager.instance.HideLoading();
+		((MonoBehaviour)this).Invoke("OnSharingDone", 2f);
+	}
+
+	public void OnWallPostDone(string response)
+	{
+		WindowsManager.instance.HideLoading();
+		((MonoBehaviour)this).Invoke("OnSharingDone", 2f);
+	}
+}

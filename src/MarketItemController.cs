@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class MarketItemController : MonoBehaviour
+{
+	public MarketLibItem data
+	{
+		get;
+		private set;
+	}
+
+	public MarketItemController()
+	{
+	}
+
+	public void Load(MarketLibItem data)
+	{
+	}
+}

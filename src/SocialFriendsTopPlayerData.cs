@@ -1,0 +1,34 @@
+/// <summary>
+/// One row of the top panel; userID "self" marks the player.
+/// </summary>
+public struct SocialFriendsTopPlayerData
+{
+	public enum Places
+	{
+		Gold,
+		Silver,
+		Bronze
+	}
+
+	public string name { get; private set; }
+
+	public int score { get; private set; }
+
+	public string youOrFriendText { get; private set; }
+
+	public string avatarURL { get; private set; }
+
+	public string userID { get; private set; }
+
+	public bool isUserMobile { get; private set; }
+
+	public SocialFriendsTopPlayerData(string name, int score, string youOrFriendText, string avatarURL, string userID, bool isUserMobile)
+	{
+		this.name = name;
+		this.score = score;
+		this.youOrFriendText = youOrFriendText;
+		this.avatarURL = avatarURL;
+		this.userID = userID;
+		this.isUserMobile = isUserMobile;
+	}
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class WindowBankView : MonoBehaviour
+{
+	[SerializeField]
+	public GameObject closeBtn;
+    [SerializeField]
+    public GameObject freeBtn;
+    [SerializeField]
+    public UISprite background;
+
+    [SerializeField]
+    public UIGrid itemsGrid;
+
+    [SerializeField]
+    public UILabel label;
+
+    [SerializeField]
+    public UILabel freeMoney;
+
+    public WindowBankItemStruct AddItem(WindowBankItem item)
+	{
+		GameObject contentPanel = itemsGrid.gameObject;
+        GameObject buttonPrefab = PrefabHelper.GetPrefab("Windows/WindowBank/WindowBankItem");
+		WindowBankItemController controller = buttonPrefab.GetComponent<WindowBankItemController>();
+		controller.Initialize(item);
+
+        GameObject windowBankItem = NGUITools.AddChild(contentPanel, buttonPrefab);
+		WindowBankItemStruct itemStruct = WindowBankItemStruct.CreateNew(windowBankItem.transform.GetChild(3).gameObject, windowBankItem.transform.GetChild(2).gameObject);
+
+        return itemStruct;
+	}
+}
+
+public class WindowBankItemStruct
+{
+	public GameObject button;
+	public GameObject icon;
+
+	public static WindowBankItemStruct CreateNew(GameObject button, GameObject icon)
+	{
+		WindowBankItemStruct itemStruct = new WindowBankItemStruct { button = button, icon = icon };
+		return itemStruct;
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class WindowBoostBuyItem : MonoBehaviour
+{
+	[SerializeField]
+	private UISprite icon;
+
+	[SerializeField]
+	private UILabel label;
+
+	private void Start()
+	{
+	}
+
+	public void Load(BoostDropItem boost)
+	{
+		icon.spriteName = BoostLibrary.instance.GetItem(boost.libItem).GetSpriteName();
+		label.text = boost.count.ToString();
+	}
+}
