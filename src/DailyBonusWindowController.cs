@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Facebook.Unity;
-using Garmerel.Network.Social;
-using Garmerel.Network;
 using Garmerel.Misc;
 using Garmerel.Native.Crossplatform;
 using DorbeVans;

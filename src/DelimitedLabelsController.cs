@@ -1,5 +1,4 @@
 using UnityEngine;
-using PFLocalization;
 
 /// <summary>
 /// Places left, delimiter and right labels in a row, each starting after the previous label's

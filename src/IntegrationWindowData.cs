@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Window contents; a null callback hides its button, and imageName is not read by the window.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Level goals parsed from a level's JSON, bucketed by condition type into one list per kind.

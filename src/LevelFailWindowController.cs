@@ -1,4 +1,3 @@
-using DG.Tweening;
 using PFExtensions;
 using Garmerel;
 using Garmerel.Native.Crossplatform;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Garmerel.Network.Social;
 using Garmerel.Native.Crossplatform;
 
 /// <summary>

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TouchScript.Gestures;
 using UnityEngine;
 
 public class MapScene : BaseScene {

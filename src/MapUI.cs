@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json.Linq;
 using Garmerel.Native.Crossplatform;
-using PFStatic;
 using PFExtensions;
 
 public class MapUI : BaseUI

@@ -1,4 +1,3 @@
-using MiniJSON;
 using System.Collections.Generic;
 using System;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Manager fro special offers and sales

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
-using TMPro;
 
 /// <summary>
 /// Lists up to fifteen non-bonus levels finished with one or two stars, one-star levels first.

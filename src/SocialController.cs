@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Newtonsoft.Json.Linq;
 using Facebook.Unity;
-using DG.Tweening;
 
 /// <summary>
 /// Holds the social panel views it was built with and drives Facebook sign-in and friend invites

@@ -1,4 +1,3 @@
-using MiniJSON;
 using Newtonsoft.Json.Linq;
 using System;
 using UnityEngine;

@@ -1,23 +1,14 @@
 using Facebook.Unity;
 using UnityEngine;
-using GarmeRel;
-using GarmeRel.Security;
 using System;
-using Http;
 using Garmerel.Native.Crossplatform;
 using Garmerel.Native.Crossplatform.Cloud;
 using PFExtensions;
-using Slime;
-using TickReflect.Base;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 using TALTETRA;
 using UnityEngine.SceneManagement;
-using SHttp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PlatformMessaging;
-using Security;
 
 
 public class StartScene: BaseScene

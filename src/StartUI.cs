@@ -1,14 +1,11 @@
 using UnityEngine;
 using System.Collections;
-using PFExperiments;
-using PFBilling;
 using PFExtensions;
 using System;
 using System.Collections.Generic;
 using TALTETRA;
 using Garmerel.Native.Crossplatform;
 using Garmerel.Native.Crossplatform.Cloud;
-using UI.Staff;
 using UnityEngine.Purchasing;
 
 /// <summary>

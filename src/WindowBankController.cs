@@ -4,12 +4,10 @@ using DorbeVans;
 using System;
 using System.Collections.Generic;
 using Garmerel;
-using RALREREX.Analytics.Views;
 using System.Text.RegularExpressions;
 using AppsFlyerSDK;
 using UnityEngine.Purchasing;
 using TALTETRA.Request;
-using RALREREXGames;
 using TALTETRA.Server;
 
 

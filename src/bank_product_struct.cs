@@ -1,5 +1,4 @@
 using System;
-using Facebook.MiniJSON;
 
 [System.Serializable]
 public class bank_product_struct {

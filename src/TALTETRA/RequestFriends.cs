@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using Facebook.Unity;
-using BestHTTP;
-using Soomla;
-using Garmerel.Common;
 
 namespace TALTETRA
 {
