@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using UnityEngine;
+using Garmerel.Native.Crossplatform;
 
 public class InternetHelper : MonoBehaviour
 {

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+namespace Garmerel.Native.Crossplatform
+{
 public class DeviceInfo : MonoBehaviour
 {
     #region Public enums
@@ -36,23 +38,41 @@ public class DeviceInfo : MonoBehaviour
     }
 
     private static AndroidJavaClass javaClass;
+    /// <summary>
+    /// The Android API level, read from the "API-NN" part of SystemInfo.operatingSystem; 0 when it
+    /// has none.
+    /// </summary>
     public static int SDKVersion
     {
         get
         {
-            return javaClass.CallStatic<int>("APIVersion");
+            string os = SystemInfo.operatingSystem;
+            int i = os.IndexOf("API-");
+            int level = 0;
+            if (i >= 0)
+            {
+                int.TryParse(os.Substring(i + 4).Split(' ')[0], out level);
+            }
+            return level;
         }
     }
 
-    public static string bundleVersion
+    public static string BundleVersion
     {
         get
         {
-            return javaClass.CallStatic<string>("GetBundleVersion", Android.GetUnityActivity());
+            return Application.version;
         }
-        private set
-        {
-        }
+    }
+
+    public static bool IsNetworkAvailable()
+    {
+        return Application.internetReachability != NetworkReachability.NotReachable;
+    }
+
+    public static bool IsAppInstalled(string bundleId)
+    {
+        return javaClass.CallStatic<bool>("IsAppInstalled", Android.GetUnityActivity(), bundleId);
     }
 
     public static string systemVersion
@@ -118,4 +138,5 @@ public class DeviceInfo : MonoBehaviour
         }
     }
     #endregion
+}
 }
