@@ -109,6 +109,32 @@ namespace PFExtensions
         }
 
         /// <summary>
+        /// A random item, each as likely as its weight; null when no item has a positive weight.
+        /// </summary>
+        public static AdvDropListItem GetRandomElementByWeight(this AdvDropListItem[] items)
+        {
+            int total = 0;
+            foreach (AdvDropListItem item in items)
+            {
+                total += Mathf.Max(0, item.weight);
+            }
+            if (total <= 0)
+            {
+                return null;
+            }
+            int roll = UnityEngine.Random.Range(0, total);
+            foreach (AdvDropListItem item in items)
+            {
+                roll -= Mathf.Max(0, item.weight);
+                if (roll < 0)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The elements joined by the separator, for logs.
         /// </summary>
         public static string toString<T>(this IEnumerable<T> elements, string separator)
