@@ -323,7 +323,7 @@ public class MapScene : BaseScene {
 		}
 		
 		MovieClipBehaviour mcb = _mapObject.GetComponent<MovieClipBehaviour>();
-		MovieClip mc = mcb.movieClip;
+		pumpkin.display.MovieClip mc = mcb.movieClip;
 		
 		_mapObject.transform.parent = mapContent;
 		_mapObject.transform.localPosition = initPos;
@@ -353,7 +353,7 @@ public class MapScene : BaseScene {
 	}
 
 	private bool orientationChanged;
-	private IEnumerator UpdateMapPosition(MovieClip mc, Transform mapTr, int order) {
+	private IEnumerator UpdateMapPosition(pumpkin.display.MovieClip mc, Transform mapTr, int order) {
         float timer = 0;
         // Waits until the map renderer has a non-zero height, since the movie clip may not have
         // built its mesh yet; gives up after about 10 seconds and uses whatever size is there.
@@ -423,7 +423,7 @@ public class MapScene : BaseScene {
 		return _pu;
 	}
 
-	private IEnumerator InitPillowsAndDots(MovieClip mc, int order) {
+	private IEnumerator InitPillowsAndDots(pumpkin.display.MovieClip mc, int order) {
         yield return new WaitForEndOfFrame();
 
         LevelLibrary levelsLib = LevelLibrary.instance;
