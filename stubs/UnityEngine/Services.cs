@@ -168,6 +168,7 @@ namespace UnityEngine
         public static bool ClearCache() => true;
         public static bool CleanCache() => true;
         public static bool IsVersionCached(string url, int version) => false;
+        public static bool IsVersionCached(string url, Hash128 hash) => false;
         public static bool ready => true;
     }
 
