@@ -175,7 +175,7 @@ public class StartScene: BaseScene
 			return;
 		}
 
-		PlatformCurrent.Sync(onFinish: (profileChange, platform) => {
+		PlatformCurrent.Sync(successCallback: (profileChange, platform) => {
 			
 			#if SPAMTEST
 			Debug.Log("START LOAD: finish user sync");
@@ -183,7 +183,7 @@ public class StartScene: BaseScene
 
 			callChain.ChainComplete();
 
-		}, onError: (isSyncRequestError) => {
+		}, failCallback: (isSyncRequestError) => {
 			Debug.LogError("START LOAD: finish user sync with error");
 			callChain.ChainComplete();
 		});

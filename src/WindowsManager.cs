@@ -311,7 +311,7 @@ public class WindowsManager : MonoBehaviour
 		}
 	}
 
-	public void LockForLayers(string[] layers)
+	public void LockForLayers(params string[] layers)
 	{
 		Debug.Log("Lock for layers: " + layers.toString("\n"));
 

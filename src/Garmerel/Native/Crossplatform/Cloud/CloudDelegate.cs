@@ -1,0 +1,58 @@
+using System;
+using Garmerel.Native.Plugins;
+using UnityEngine;
+
+namespace Garmerel.Native.Crossplatform.Cloud
+{
+	/// <summary>
+	/// The scene object the cloud save service answers to. A load ends with OnFinish, raised by the
+	/// cloud once the save is compared with the local progress.
+	/// </summary>
+	public class CloudDelegate : MonoBehaviour
+	{
+		public enum ECloudStatusCode
+		{
+			None,
+			Same,
+			Error
+		}
+
+		/// <summary>
+		/// Callers subscribe before each load and never unsubscribe, so the handlers are dropped once
+		/// they have been called.
+		/// </summary>
+		public static event Action<ECloudStatusCode> OnFinish;
+
+		private ICloud cloud;
+
+		private void Awake()
+		{
+			cloud = new AmazonCloud();
+			DontDestroyOnLoad(gameObject);
+		}
+
+		public void LoadFromCloud(string gameName)
+		{
+			cloud.LoadFromCloud(gameName, gameObject.name);
+			HandleReceivedSave(CloudStorage.Load(gameName));
+		}
+
+		/// <summary>
+		/// The save the cloud service found; empty when there is none.
+		/// </summary>
+		public void HandleReceivedSave(string save)
+		{
+			cloud.HandleReceivedSave(save);
+		}
+
+		public static void InvokeOnFinish(ECloudStatusCode statusCode)
+		{
+			Action<ECloudStatusCode> handlers = OnFinish;
+			OnFinish = null;
+			if (handlers != null)
+			{
+				handlers(statusCode);
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Garmerel.Native.Crossplatform.Cloud
+{
+	/// <summary>
+	/// A store's cloud save service. The loaded save comes back through the named delegate object,
+	/// which hands it to HandleReceivedSave.
+	/// </summary>
+	public interface ICloud
+	{
+		void LoadFromCloud(string gameName, string goDelegate);
+
+		void HandleReceivedSave(string byteString);
+	}
+}
