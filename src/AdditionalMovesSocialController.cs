@@ -105,7 +105,7 @@ public class AdditionalMovesSocialController
 
     public void Auth(GameObject btn, Action onSuccess)
     {
-        new FacebookAuthorizer(btn, onSuccess).Authorize();
+        new FacebookAuthorizer(btn, (isChange, platform) => onSuccess()).Authorize();
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ public static class FacebookEventManager
         Debug.Log(string.Format("FB event: Activate App"));
     }
 
-    public static void LogMoneySpent(int itemType, int itemId, float amount)
+    public static void LogMoneySpent(LogTable.TransactionType itemType, int itemId, float amount)
     {
         if (!IsLogAvailable())
         {

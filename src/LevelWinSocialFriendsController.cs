@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using TALTETRA;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using Garmerel.Native.Crossplatform;
 using UnityEngine;
 
@@ -275,7 +275,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				Debug.Log((object)"TYPE_FIRST_PLACE_ON_POINTS");
 				ViralityLibItem byType = ViralityLibrary.instance.GetByType(5);
 				string item = LocaleManager.instance.GetItem(byType.WallTitleId);
-				string item2 = LocaleManager.instance.ReplaceMacrosItem(byType.wallMessage, "{level.title}", text, "{level.num}", levelData.levelLib.dotID.ToString());
+				string item2 = LocaleManager.instance.ReplaceMacrosItem(byType.wallMessage, new[] { "{level.title}", text, "{level.num}", levelData.levelLib.dotID.ToString() });
 				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item}; wallMessage: {item2}; isPicNull: {byType.wall_picture}");
 				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item, item2, new Uri(byType.wall_picture));
 			}
@@ -285,7 +285,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				ViralityLibItem byType2 = ViralityLibrary.instance.GetByType(2);
 				// The friend is looked up again by outrunFriendId, so that id must be set by the
 				// outrun check.
-				string item3 = LocaleManager.instance.ReplaceMacrosItem(byType2.wallMessage, "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString());
+				string item3 = LocaleManager.instance.ReplaceMacrosItem(byType2.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
 				string item4 = LocaleManager.instance.GetItem(byType2.WallTitleId);
 				// Stored so PostOvertake can reuse the picture after the feed dialog returns.
 				wallPicture = byType2.wall_picture;
@@ -296,7 +296,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 			{
 				Debug.Log((object)"TYPE_EXCESS_ON_MAP");
 				ViralityLibItem byType3 = ViralityLibrary.instance.GetByType(11);
-				string item5 = LocaleManager.instance.ReplaceMacrosItem(byType3.wallMessage, "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString());
+				string item5 = LocaleManager.instance.ReplaceMacrosItem(byType3.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
 				string item6 = LocaleManager.instance.GetItem(byType3.WallTitleId);
 				wallPicture = byType3.wall_picture;
 				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item6}; wallMessage: {item5}; isPicNull: {byType3.wall_picture}");
@@ -307,7 +307,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				Debug.Log((object)"TYPE_FINISH_3_STARS_LEVEL");
 				ViralityLibItem byType4 = ViralityLibrary.instance.GetByType(29);
 				string item7 = LocaleManager.instance.GetItem(byType4.WallTitleId, new string[] { "{level.title}", text });
-				string item8 = LocaleManager.instance.ReplaceMacrosItem(byType4.wallMessage, "{level.title}", text, "{user.score}", levelData.score.ToString());
+				string item8 = LocaleManager.instance.ReplaceMacrosItem(byType4.wallMessage, new[] { "{level.title}", text, "{user.score}", levelData.score.ToString() });
 				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item7}; wallMessage: {item8}; isPicNull: {byType4.wall_picture}");
 				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item7, item8, new Uri(byType4.wall_picture));
 			}
@@ -316,7 +316,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				Debug.Log((object)"TYPE_LEVEL_COMPLETED");
 				ViralityLibItem byType5 = ViralityLibrary.instance.GetByType(13);
 				string item9 = LocaleManager.instance.GetItem(byType5.WallTitleId);
-				string item10 = LocaleManager.instance.ReplaceMacrosItem(byType5.wallMessage, "{level.title}", text, "{user.score}", levelData.score.ToString());
+				string item10 = LocaleManager.instance.ReplaceMacrosItem(byType5.wallMessage, new[] { "{level.title}", text, "{user.score}", levelData.score.ToString() });
 				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item9}; wallMessage: {item10}; isPicNull: {byType5.wall_picture}");
 				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item9, item10, new Uri(byType5.wall_picture));
 			}

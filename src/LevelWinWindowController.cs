@@ -25,7 +25,7 @@ public class LevelWinWindowController : SocialFriendsWindowController
     /// </summary>
     protected override void Start()
     {
-		WindowsManager.instance.LockForLayers("Windows", "UI");
+		WindowsManager.instance.LockForLayers(new[] { "Windows", "UI" });
     }
 
     protected override void OnClosed()

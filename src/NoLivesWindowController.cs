@@ -1,6 +1,6 @@
 using System.Collections;
 using DorbeVans;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using UnityEngine;
 
 /// <summary>

@@ -7,8 +7,6 @@ using Garmerel;
 using System.Text.RegularExpressions;
 using AppsFlyerSDK;
 using UnityEngine.Purchasing;
-using TALTETRA.Request;
-using TALTETRA.Server;
 
 
 public class WindowBankItem
@@ -60,7 +58,7 @@ public class WindowBankController : OrientableWindowController
 
     private bool hasMediator = false;
 
-    public void Load(Action onCloseCallback)
+    public void Load(Action onCloseCallback = null)
     {
         this.onCloseCallback = onCloseCallback;
         hasMediator = AdvertisementManager.Instance.CheckReadyFlag();
@@ -362,7 +360,7 @@ public class WindowBankController : OrientableWindowController
 
     private void OnAuthPanelClick(GameObject btn)
     {
-        FacebookAuthorizer authorizer = new FacebookAuthorizer(btn, onComplete: (bool isChange, string platform) =>
+        FacebookAuthorizer authorizer = new FacebookAuthorizer(btn, (bool isChange, string platform) =>
         {
             onAuthorizationComplete();
         });

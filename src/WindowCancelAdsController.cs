@@ -226,7 +226,7 @@ public class WindowCancelAdsController : WindowController
         UserData.instance.PaymentsAmount += Convert.ToInt32(purchasedProduct.metadata.localizedPrice);
         UserData.instance.PaymentsCount++;
 
-        AdvertisementManager.Instance.UpdateAdsStatus(AdvertisementManager.AdsStatus.NoInterstitional);
+        AdvertisementManager.Instance.UpdateAdsStatus(AdsStatus.NoInterstitional);
         AdvertisementManager.Instance.UpdateCancelAdsBtn();
         Debug.Log(string.Format("Purchased: prId = {0}, price = {1}, currency = {2}", productStoreSpecificId, purchasedProduct.metadata.localizedPrice.ToString(), purchasedProduct.metadata.isoCurrencyCode));
         AppsFlyerHelper.SendRevenue(purchasedProduct.metadata.localizedPrice.ToString(), productStoreSpecificId);

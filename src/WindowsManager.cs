@@ -817,7 +817,13 @@ public class WindowsManager : MonoBehaviour
 		windowController.Load(localArgs, cloudArgs);
 	}
   
-    public void ShowSupersaleOffer(Action onClose) {}
+	public void ShowSupersaleOffer(Action onClose)
+	{
+		GameObject windowObj = ShowWindow("Windows/WindowSupersale");
+
+		windowObj.GetComponent<SupersaleWindowController>().Show(onClose);
+	}
+
 	public void ShowPauseWindow(Action onClose)
 	{
 		ShowInfo(LocaleManager.instance.GetItem("pause_window_title"),
