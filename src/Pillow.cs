@@ -114,7 +114,7 @@ public class Pillow : MonoBehaviour
         {
             if (animator != null)
             {
-                animator.PlayForward();
+                animator.SetTrigger("Show");
             }
         }
     }
@@ -125,7 +125,7 @@ public class Pillow : MonoBehaviour
         {
             if (animator != null)
             {
-                animator.PlayReverse();
+                animator.SetTrigger("Hide");
             }
         }
     }

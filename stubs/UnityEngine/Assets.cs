@@ -154,3 +154,21 @@ namespace UnityEngine
         public static bool pause { get; set; }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Mecanim's animator: no animation is played; it keeps the triggers and the state asked for.</summary>
+    public class Animator : Behaviour
+    {
+        readonly System.Collections.Generic.HashSet<string> triggers = new System.Collections.Generic.HashSet<string>();
+        public string state { get; private set; } = "";
+        public float speed { get; set; } = 1f;
+        public void SetTrigger(string name) => triggers.Add(name);
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void Play(string stateName) => state = stateName;
+        public void Play(string stateName, int layer) => state = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
+        public void SetBool(string name, bool value) { if (value) triggers.Add(name); else triggers.Remove(name); }
+        public bool GetBool(string name) => triggers.Contains(name);
+    }
+}

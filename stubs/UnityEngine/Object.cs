@@ -133,6 +133,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             transform.SelfAndDescendants(includeInactive).SelectMany(t => t.gameObject.components.OfType<T>()).ToArray();
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
+        public Component GetComponentInParent(Type type) => GetComponentsInParent<Component>(true).FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -193,6 +194,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
+        public Component GetComponentInParent(Type type) => owner.GetComponentInParent(type);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
         public bool CompareTag(string t) => owner.tag == t;
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
