@@ -42,7 +42,7 @@ public class LevelFailWindowController : WindowController
 	protected override void Start()
 	{
 		AudioManager.instance.RemoveMusic("level");
-		AudioManager.instance.PlayLooped("lose_theme_1_1", loop: true, base.gameObject);
+		AudioManager.instance.PlayLooped("lose_theme_1_1", everLooping: true, base.gameObject);
 		base.Start();
 		UIEventListener.Get(closeBtn).onPress += OnCloseClick;
 		UIEventListener.Get(replayBtn).onClick += OnReplayClick;
