@@ -64,7 +64,7 @@ public class Drops
     /// <summary>
     /// The icon of the first drop, or defaultIcon when there is none.
     /// </summary>
-    public string GetIcon(string defaultIcon)
+    public string GetIcon(string defaultIcon = "")
     {
         return items.Count > 0 ? items[0].icon : defaultIcon;
     }

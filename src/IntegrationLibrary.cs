@@ -8,6 +8,11 @@ public class IntegrationLibrary : BaseLibrary
     [SerializeField]
     public List<IntegrationLibItem> items = new List<IntegrationLibItem>();
 
+    /// <summary>
+    /// The book integration whose rewards the advertising popup previews.
+    /// </summary>
+    public static int BELVEMEX_ID = 2;
+
     public static IntegrationLibrary instance { get; private set; }
 
     public override void Init()

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Plays a position tween again from its start.
 /// </summary>
@@ -7,5 +9,29 @@ public static class TweenPositionExtentions
     {
         tween.ResetToBeginning();
         tween.PlayForward();
+    }
+
+    /// <summary>
+    /// Moves the object by delta from where it is now.
+    /// </summary>
+    public static void AnimateFromCurrentPosition(this TweenPosition tween, Vector2 delta)
+    {
+        Vector3 current = tween.transform.localPosition;
+        tween.from = current;
+        tween.to = current + (Vector3)delta;
+        tween.Restart();
+    }
+
+    /// <summary>
+    /// Brings the object back to where it is now, from offset away, after delay.
+    /// </summary>
+    public static void AnimateToCurrentPosition(this TweenPosition tween, Vector2 offset, float delay, float duration)
+    {
+        Vector3 current = tween.transform.localPosition;
+        tween.from = current + (Vector3)offset;
+        tween.to = current;
+        tween.delay = delay;
+        tween.duration = duration;
+        tween.Restart();
     }
 }

@@ -158,11 +158,16 @@ public class UserData
     public int lastTimeLife;
     public int lastHyperAdXShow;
     public int lastSpecialOfferTimestamp;
+    public SpecialOfferState lastSpecialOfferState;
     public bool supersaleRewardGiven;
     #endregion
 
     #region Map and cloud
     public int iLastLevelOpenedFromMap;
+    /// <summary>
+    /// Where the map camera was when the player left the map in this run; not saved.
+    /// </summary>
+    public MapLastPosition lastCamPosition;
     public bool isCloudChainInited;
     public bool isCloudAuthSynced;
     #endregion
@@ -284,6 +289,7 @@ public class UserData
         lastTimeLife = 0;
         lastHyperAdXShow = 0;
         lastSpecialOfferTimestamp = 0;
+        lastSpecialOfferState = SpecialOfferState.show;
         supersaleRewardGiven = false;
 
         iLastLevelOpenedFromMap = 0;
@@ -489,6 +495,7 @@ public class UserData
         lastTimeLife = (int)json["lastTimeLife"];
         lastHyperAdXShow = (int)json["lastHyperAdXShow"];
         lastSpecialOfferTimestamp = (int)json["lastSpecialOfferTimestamp"];
+        lastSpecialOfferState = (SpecialOfferState)(int)json["lastSpecialOfferState"];
         supersaleRewardGiven = (bool)json["supersaleRewardGiven"];
 
         iLastLevelOpenedFromMap = (int)json["iLastLevelOpenedFromMap"];
@@ -564,6 +571,7 @@ public class UserData
             { "lastTimeLife", lastTimeLife },
             { "lastHyperAdXShow", lastHyperAdXShow },
             { "lastSpecialOfferTimestamp", lastSpecialOfferTimestamp },
+            { "lastSpecialOfferState", (int)lastSpecialOfferState },
             { "supersaleRewardGiven", supersaleRewardGiven },
 
             { "iLastLevelOpenedFromMap", iLastLevelOpenedFromMap },

@@ -99,6 +99,14 @@ namespace PFExtensions
         /// <summary>
         /// A uniformly random element; default(T) for an empty list.
         /// </summary>
+        /// <summary>
+        /// The value kept between min and max.
+        /// </summary>
+        public static float ToLimited(this float value, float min, float max)
+        {
+            return Mathf.Clamp(value, min, max);
+        }
+
         public static T GetRandomElement<T>(this IList<T> list)
         {
             if (list == null || list.Count == 0)
