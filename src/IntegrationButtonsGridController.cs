@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using TALTETRA.Request;
 using UnityEngine;
 
 public class IntegrationButtonsGridController : MonoBehaviour
@@ -43,10 +42,10 @@ public class IntegrationButtonsGridController : MonoBehaviour
     {
         GameObject item = NGUITools.AddChild(this.gameObject, _gridItemPrefab);
         item.name = _gridItemPrefab.name + " " + integrationId;
-        var IntegrationButtonController = item.GetComponent<IntegrationButtonController>();
-        if (IntegrationButtonController != null)
+        var integrationButtonController = item.GetComponent<IntegrationButtonController>();
+        if (integrationButtonController != null)
         {
-            IntegrationButtonController.integrationTextId = integrationId;
+            integrationButtonController.integrationTextId = integrationId;
         }
 
         // Counts each button created, so repeated Initialize calls count again.

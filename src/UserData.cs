@@ -101,6 +101,10 @@ public class UserData
     /// The integrations the player has taken part in.
     /// </summary>
     public List<string> integrations;
+    /// <summary>
+    /// The catch-me chase on the map.
+    /// </summary>
+    public CatchMeData catchMe;
     #endregion
 
     #region Gifts and friends
@@ -245,6 +249,7 @@ public class UserData
         buffs = new Dictionary<int, UserBuffData>();
         integrationStatistics = new IntegrationStatisticsData();
         integrations = new List<string>();
+        catchMe = new CatchMeData();
 
         _viralityCount = 0;
         FriendsRequestLife = new Dictionary<string, int>();
@@ -451,6 +456,7 @@ public class UserData
         tutorial.LoadFromSave(json["tutorial"]);
         integrationStatistics.LoadFromSave(json["integrationStatistics"]);
         integrations = json["integrations"].ToObject<List<string>>();
+        catchMe.LoadFromSave(json["catchMe"]);
 
         FriendsRequestLife = json["FriendsRequestLife"].ToObject<Dictionary<string, int>>();
         notAppInvites = json["notAppInvites"].ToObject<List<string>>();
@@ -526,6 +532,7 @@ public class UserData
             { "tutorial", tutorial.ToJson() },
             { "integrationStatistics", integrationStatistics.ToJson() },
             { "integrations", JArray.FromObject(integrations) },
+            { "catchMe", catchMe.ToJson() },
 
             { "FriendsRequestLife", JObject.FromObject(FriendsRequestLife) },
             { "notAppInvites", JArray.FromObject(notAppInvites) },
