@@ -624,7 +624,7 @@ public class WindowsManager : MonoBehaviour
 	{
 		GameObject windowObj = ShowWindow("Windows/TabFriends/TabFriendsWindow");
 
-		windowObj.GetComponent<TabFriendsWindowController>().Load(isGive);
+		windowObj.GetComponent<TabFriendsWindowController>().Load(isGive, false);
 	}
 
 	public void ShowInGameFriends(bool isGive = true)

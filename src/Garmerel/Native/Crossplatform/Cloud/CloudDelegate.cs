@@ -45,6 +45,14 @@ namespace Garmerel.Native.Crossplatform.Cloud
 			cloud.HandleReceivedSave(save);
 		}
 
+		/// <summary>
+		/// Applies the cloud save that the last load received.
+		/// </summary>
+		public void SetLocalData()
+		{
+			cloud.SetLocalData();
+		}
+
 		public static void InvokeOnFinish(ECloudStatusCode statusCode)
 		{
 			Action<ECloudStatusCode> handlers = OnFinish;

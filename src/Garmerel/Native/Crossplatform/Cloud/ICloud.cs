@@ -9,5 +9,6 @@ namespace Garmerel.Native.Crossplatform.Cloud
 		void LoadFromCloud(string gameName, string goDelegate);
 
 		void HandleReceivedSave(string byteString);
+		void SetLocalData();
 	}
 }
