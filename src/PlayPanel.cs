@@ -116,6 +116,7 @@ public class PlayPanel : MonoBehaviour
     private bool sandHitThisTurn;
     private bool waitingAdditionalMoves;
     private bool needGravity;
+    private bool needShuffle;
 
     private List<GemData> pendingSecondaryBombs = new List<GemData>();
     private Dictionary<int, int> spawnCountByCol = new Dictionary<int, int>();
@@ -190,6 +191,8 @@ public class PlayPanel : MonoBehaviour
         canShowAvailableTurn = true;
         isFinished = false;
         isBusy = false;
+        // A board that starts with no move is shuffled once the play begins.
+        needShuffle = !level.gems.CheckHasMoves();
         UpdateHud();
     }
 
@@ -227,6 +230,13 @@ public class PlayPanel : MonoBehaviour
         if (isPaused || isFinished)
         {
             return;
+        }
+
+        if (needShuffle && !isBusy && interactionLocks.Count == 0)
+        {
+            needShuffle = false;
+            isBusy = true;
+            Shuffle();
         }
 
         if (needGravity && !isBusy)
