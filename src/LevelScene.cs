@@ -18,8 +18,8 @@ public class LevelScene : BaseScene
     /// <summary>
     /// The level to play and the ids of the boosts taken before it, set before the scene loads.
     /// </summary>
-    public static LevelLibItem levelLib;
-    public static List<int> boosts;
+    public static LevelLibItem toLevelLib;
+    public static List<int> toStartBoosts;
 
     /// <summary>
     /// Set when the level is won: whether the player had never won it before.
@@ -63,8 +63,8 @@ public class LevelScene : BaseScene
 
         ContentHelper.instance.Init();
 
-        List<int> startBoosts = boosts != null ? boosts : new List<int>();
-        levelData = new LevelData(levelLib, startBoosts);
+        List<int> startBoosts = toStartBoosts != null ? toStartBoosts : new List<int>();
+        levelData = new LevelData(toLevelLib, startBoosts);
         UseStartBoosts(startBoosts);
 
         playPanel.Load(levelData, this);
