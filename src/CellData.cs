@@ -15,24 +15,24 @@ public class CellData
     /// Ids of the cell elements with a fixed meaning. Shells, blocks, dirt and chests are found by
     /// the id lists in Controls instead, and the fetter and snitch ids come from CellElementLibrary.
     /// </summary>
-    private const int ID_GENERATOR = 1;
-    private const int ID_FLOOR = 2;
-    private const int ID_RUNE_RECEIVER = 3;
-    private const int ID_WHIRL = 4;
-    private const int ID_QUICKSAND = 5;
-    private const int ID_SAND_GENERATOR = 7;
-    private const int ID_TORNADO = 8;
-    private const int ID_CHAMELEON = 9;
-    private const int ID_PORTAL_COLOR_CONVERTER = 10;
-    private const int ID_HUNGRY_CAT_POSITION = 11;
-    private const int ID_BUBBLE_START_POSITION = 12;
-    private const int ID_BIRD_START_POSITION = 13;
-    private const int ID_TIMER_BOMB_START_POSITION = 14;
-    private const int ID_MOVABLE_GARBAGE_START_POSITION = 15;
-    private const int ID_ANTILINE_GARBAGE_START_POSITION = 18;
-    private const int ID_IVY = 19;
-    private const int ID_MUST_BE_FILL_ON_START = 20;
-    private const int ID_SNITCH_START_POSITION = 21;
+    private const int ID_GENERATOR = 9;
+    private const int ID_FLOOR = 15;
+    private const int ID_RUNE_RECEIVER = 16;
+    private const int ID_WHIRL = 17;
+    private const int ID_QUICKSAND = 11;
+    private const int ID_SAND_GENERATOR = 12;
+    private const int ID_TORNADO = 13;
+    private const int ID_CHAMELEON = 14;
+    private const int ID_PORTAL_COLOR_CONVERTER = 18;
+    private const int ID_HUNGRY_CAT_POSITION = 19;
+    private const int ID_BUBBLE_START_POSITION = 22;
+    private const int ID_BIRD_START_POSITION = 23;
+    private const int ID_TIMER_BOMB_START_POSITION = 24;
+    private const int ID_MOVABLE_GARBAGE_START_POSITION = 25;
+    private const int ID_ANTILINE_GARBAGE_START_POSITION = 26;
+    private const int ID_IVY = 20;
+    private const int ID_MUST_BE_FILL_ON_START = 21;
+    private const int ID_SNITCH_START_POSITION = 27;
 
     #endregion
 

@@ -15,8 +15,8 @@ public class LevelData
     /// <summary>
     /// Boosts taken before the start that put pieces on the board.
     /// </summary>
-    private const int BOOST_COLOR_BOMB = 1;
-    private const int BOOST_COINS = 2;
+    private const int BOOST_COLOR_BOMB = 7;
+    private const int BOOST_COINS = 12;
     private const int BOOST_CLEWS = 3;
 
     #endregion
