@@ -49,12 +49,12 @@ public class AdditionalMovesSocialController
         };
 
         // Facebook is initialised on first use. The friend request only runs after the init
-        // callback sets PlatformFacebook.isInit.
-        if (!PlatformFacebook.isInit)
+        // callback sets PlatformFB.isInit.
+        if (!PlatformFB.isInit)
         {
             FB.Init(delegate
             {
-                PlatformFacebook.isInit = true;
+                PlatformFB.isInit = true;
                 getInviteFriends();
             });
         }

@@ -148,7 +148,7 @@ public class DailyBonusWindowController: PanelWindowController
 	}
 
 	private void OnServerTimestampReceive(TALTETRA.Request.ResponseStatus status)
-	{	if (status == TALTETRA.Request.ResponseStatus.Ok)
+	{	if (status == TALTETRA.Request.ResponseStatus.SUCCESS)
 		{	Debug.Log("-== serverTimestamp: " + ServerTimestampHandler.Timestamp);
 			Debug.Log("-== startTime.Date: " + startTime.Date);
 			Debug.Log("-== UserData.instance.ServerTime.Date: " + ServerTimestampHandler.ServerTime.Date);

@@ -12,10 +12,10 @@ public class FacebookAuthorizer
     private   Action<bool, string>  _successAction;
     private   Action<bool>          _failAction;
 
-    public FacebookAuthorizer(GameObject authorizeButton, Action<bool, string> successAction, Action<bool> failAction = null)
+    public FacebookAuthorizer(GameObject authorizeButton, Action<bool, string> onComplete, Action<bool> failAction = null)
     {
         _authorizeButton = authorizeButton;
-        _successAction   = successAction;
+        _successAction   = onComplete;
         _failAction      = failAction;
     }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using UnityEngine;
 
 /// <summary>

@@ -180,7 +180,7 @@ public class TabFriendsItemInGameFriendsControllerCanvas : TabFriendsItemBaseCon
         // An empty response list only hides the overlay and leaves the button enabled.
         foreach (var item in response)
         {
-            if (item.state == SocialResponseState.Ok)
+            if (item.state == SocialResponseState.Success)
             {
                 SetButtonEnable(askLifeBtn, false);
                 sendedSocialId.Add(item.friendId);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using TALTETRA;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using Garmerel.Native.Crossplatform;
 using UnityEngine;
 
@@ -186,7 +186,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	private void OnScoreOutrunGet(ResponseStatus status, string response)
 	{
 		isOutranFriendByScore = false;
-		if (status == ResponseStatus.Success)
+		if (status == ResponseStatus.SUCCESS)
 		{
 			JToken val = JToken.Parse(response)["response"];
 			if (val["error"] == null)

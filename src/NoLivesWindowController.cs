@@ -1,6 +1,6 @@
 using System.Collections;
 using DorbeVans;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using UnityEngine;
 
 /// <summary>
@@ -320,7 +320,7 @@ public class NoLivesWindowController : OrientableWindowController
 	/// </summary>
 	private void SetWatchVideo(ResponseStatus status)
 	{
-		if (status == ResponseStatus.Success)
+		if (status == ResponseStatus.SUCCESS)
 		{
 			AdvertisementManager.Instance.OnAdShownEventReceived += OnShowAd;
 			AdvertisementManager.Instance.ShowAdvertisement();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using TALTETRA;
-using TALTETRA.Request;
+using static TALTETRA.Request;
 using Garmerel.Native.Crossplatform;
 using UnityEngine;
 
@@ -43,7 +43,7 @@ public abstract class SocialFriendsBaseController : MonoBehaviour
 	private void OnTopGet(ResponseStatus status, string response)
 	{
 		// Replies that arrive after the object is destroyed are dropped.
-		if (status == ResponseStatus.Success && !onDestroyed)
+		if (status == ResponseStatus.SUCCESS && !onDestroyed)
 		{
 			topsResponse = response;
 			Show();

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TALTETRA.Server;
+using static TALTETRA.Server;
 
 public class TabFriendsWindowController : PanelWindowController
 {

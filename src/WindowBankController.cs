@@ -7,8 +7,8 @@ using Garmerel;
 using System.Text.RegularExpressions;
 using AppsFlyerSDK;
 using UnityEngine.Purchasing;
-using TALTETRA.Request;
-using TALTETRA.Server;
+using static TALTETRA.Request;
+using static TALTETRA.Server;
 
 
 public class WindowBankItem
@@ -230,7 +230,7 @@ public class WindowBankController : OrientableWindowController
 
     private void SetWatchVideo(TALTETRA.Request.ResponseStatus status)
     {
-        if (status == TALTETRA.Request.ResponseStatus.Success)
+        if (status == TALTETRA.Request.ResponseStatus.SUCCESS)
         {
             Debug.Log("Ready to watch video");
             serverTime = ServerTimestampHandler.Timestamp;

@@ -69,7 +69,7 @@ namespace TALTETRA
         /// zone_timestamp | идентификатор библиотеки контента
         /// no_response | при no_response=1 не отдавать json ответ
 		/// </summary>
-		public static void Default(string platformId, string socialId, Action<ResponseStatus, string> callback, bool noResponse=false, bool shortSync=false)
+		public static void Default(string platformId, string socialId, Action<ResponseStatus, string> callback = null, bool noResponse=false, bool shortSync=false)
 		{
 			Main.instance.server.SetServerType(ServerType.SERVER_TYPE_SOCIAL);
 			

@@ -80,7 +80,7 @@ namespace TALTETRA
 			return q;
 		}
 
-		public static void GiveLife(string pids, Action<ResponseStatus, string> callback)
+		public static void GiveLife(string pids, Action<ResponseStatus, string> callback = null)
 		{
 			Main.instance.server.SetServerType(ServerType.SERVER_TYPE_SOCIAL);
 			
