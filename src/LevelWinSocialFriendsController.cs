@@ -186,7 +186,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	private void OnScoreOutrunGet(ResponseStatus status, string response)
 	{
 		isOutranFriendByScore = false;
-		if (status == ResponseStatus.Success)
+		if (status == ResponseStatus.SUCCESS)
 		{
 			JToken val = JToken.Parse(response)["response"];
 			if (val["error"] == null)

@@ -320,7 +320,7 @@ public class NoLivesWindowController : OrientableWindowController
 	/// </summary>
 	private void SetWatchVideo(ResponseStatus status)
 	{
-		if (status == ResponseStatus.Success)
+		if (status == ResponseStatus.SUCCESS)
 		{
 			AdvertisementManager.Instance.OnAdShownEventReceived += OnShowAd;
 			AdvertisementManager.Instance.ShowAdvertisement();

@@ -228,7 +228,7 @@ public class WindowBankController : OrientableWindowController
 
     private void SetWatchVideo(TALTETRA.Request.ResponseStatus status)
     {
-        if (status == TALTETRA.Request.ResponseStatus.Success)
+        if (status == TALTETRA.Request.ResponseStatus.SUCCESS)
         {
             Debug.Log("Ready to watch video");
             serverTime = ServerTimestampHandler.Timestamp;
