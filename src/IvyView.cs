@@ -8,8 +8,8 @@ using UnityEngine;
 public class IvyView : MonoBehaviour
 {
     [SerializeField]
-    public Animator[] ivyMechanicsPositionAnimators;
+    public TweenPosition[] ivyMechanicsPositionAnimators;
 
     [SerializeField]
-    public Animator ivyMechanicsRopeScaleAnimator;
+    public TweenScale ivyMechanicsRopeScaleAnimator;
 }

@@ -82,7 +82,6 @@ public class LevelScene : BaseScene
         Main.instance.onEscapeClick += OnEscapeClick;
 
         GoogleAnalyticsHelper.LogFirstLevelScreens(levelData);
-        LevelSceneFriendForBoostLoader.instance.Load();
 
         // The goals are shown first; the window resumes the play when it closes.
         playPanel.Pause();

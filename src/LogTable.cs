@@ -50,6 +50,26 @@ public static class LogTable
         Write(entry);
     }
 
+    /// <summary>
+    /// A level played to its end: the boosts and moves used, the moves it had, the stars and
+    /// score, the seconds played and the matches of three the player made of all made.
+    /// </summary>
+    public static void AddTransactionLevel(int levelId, int useBoost, int useTurns, int turnsCount, TransactionType type, int stars, int score, int seconds, int match3Self, int match3All)
+    {
+        JObject entry = CreateEntry("level");
+        entry.Add("level", levelId);
+        entry.Add("transaction", type.ToString());
+        entry.Add("use_boost", useBoost);
+        entry.Add("use_turns", useTurns);
+        entry.Add("turns_count", turnsCount);
+        entry.Add("stars", stars);
+        entry.Add("score", score);
+        entry.Add("seconds", seconds);
+        entry.Add("match3_self", match3Self);
+        entry.Add("match3_all", match3All);
+        Write(entry);
+    }
+
     public static void AddTransactionBuy(int levelId, TransactionType type, int itemId, int price, string comment)
     {
         JObject entry = CreateEntry("buy");

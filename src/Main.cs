@@ -4,6 +4,7 @@ using GooglePlayGames.BasicApi;
 using Garmerel;
 using Garmerel.Native;
 using Garmerel.Native.Crossplatform;
+using Garmerel.Misc;
 using PFExtensions;
 using TALTETRA;
 using System;

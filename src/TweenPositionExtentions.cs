@@ -34,4 +34,13 @@ public static class TweenPositionExtentions
         tween.duration = duration;
         tween.Restart();
     }
+
+    /// <summary>
+    /// Puts the object where the tween ends, without playing it.
+    /// </summary>
+    public static void RewindToEnd(this TweenPosition tween)
+    {
+        tween.enabled = false;
+        tween.transform.localPosition = tween.to;
+    }
 }

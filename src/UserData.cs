@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PFExtensions;
@@ -13,6 +14,8 @@ using UnityEngine;
 /// </summary>
 public class UserData
 {
+    private const int SECONDS_IN_DAY = 60 * 60 * 24;
+
     /// <summary>
     /// A session goes on after a pause shorter than this, in seconds.
     /// </summary>
@@ -751,6 +754,48 @@ public class UserData
     public void AddFriendsRequestLife(string key)
     {
         FriendsRequestLife[key] = PFExtension.GetTimestamp();
+    }
+
+    /// <summary>
+    /// Before the friend lists are shown: a request sent more than a day ago no longer holds a
+    /// friend back, so those friends can be asked again.
+    /// </summary>
+    public void InitializeViralityFriends(List<BaseFriendData> nonAppFriends, List<BaseFriendData> appFriends)
+    {
+        int dayAgo = PFExtension.GetTimestamp() - SECONDS_IN_DAY;
+        foreach (string key in FriendsRequestLife.Keys.Where(key => FriendsRequestLife[key] <= dayAgo).ToList())
+        {
+            FriendsRequestLife.Remove(key);
+        }
+    }
+
+    /// <summary>
+    /// The server's time: the last one the server gave, or the device's clock moved by the offset
+    /// kept when the daily bonus was last taken.
+    /// </summary>
+    public DateTime GetServerTime()
+    {
+        if (ServerTimestampHandler.Timestamp > 0)
+        {
+            return ServerTimestampHandler.ServerTime;
+        }
+        return new DateTime(DateTime.Now.Ticks + dailyBonusDelta);
+    }
+
+    /// <summary>
+    /// Works out today's day of the daily bonus run: the day after the last one taken yesterday,
+    /// else (a day missed, the run ended, or none taken yet) the first day. Returns the time it
+    /// was worked out at.
+    /// </summary>
+    public DateTime CalcDailyBonus()
+    {
+        DateTime now = GetServerTime();
+        int daysSince = (now.Date - dailyBonusLastTaken.TimestampToDate().Date).Days;
+        if (dailyBonusLastTaken == 0 || daysSince > 1 || dailyBonusGrade < 1 || dailyBonusGrade > DailyBonusLibrary.instance.items.Count)
+        {
+            dailyBonusGrade = 1;
+        }
+        return now;
     }
 
     public delegate void BoostCountChangeDelegate();
