@@ -139,7 +139,7 @@ public class LocaleManager
                     case Macros.USER_SEX_SEX:
                     case Macros.FRIEND_SEX_SEX:
                         {
-                            itemToSearch = GetItemByGender(itemToSearch, macrosList[i + 1]);
+                            itemToSearch = GetItemByGender(itemToSearch, macrosList[i + 1]).Replace(macrosList[i], string.Empty);
                             break;
                         }
                     case Macros.USER_FULLNAME:
@@ -201,7 +201,7 @@ public class LocaleManager
         {
             try
             {
-                start = itemToSearch.IndexOf("}");
+                start = itemToSearch.IndexOf("}") + 2;
             }
             catch (Exception ex)
             {
