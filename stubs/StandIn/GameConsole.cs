@@ -10,7 +10,8 @@ namespace StandIn
 {
     public static class GameConsole
     {
-        /// <summary>Runs commands until end of input or quit, then ends the application as Unity would.</summary>
+        /// <summary>Runs commands until end of input or quit, then ends the application as Unity would: OnApplicationQuit,
+        /// then every object is destroyed.</summary>
         public static void Run(TextReader input, TextWriter output)
         {
             string line;
@@ -20,6 +21,7 @@ namespace StandIn
                 Execute(line, output);
             }
             Engine.Broadcast("OnApplicationQuit", null);
+            foreach (GameObject root in Engine.Roots.ToList()) UnityEngine.Object.DestroyImmediate(root);
         }
 
         public static void Execute(string line, TextWriter output)

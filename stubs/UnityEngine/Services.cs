@@ -62,7 +62,8 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static ScreenOrientation orientation
         {
-            get => orientationValue ?? (Enum.TryParse(Settings.Get("orientation", "Portrait"), true, out ScreenOrientation o) ? o : ScreenOrientation.Portrait);
+            get => orientationValue != null && orientationValue != ScreenOrientation.AutoRotation ? orientationValue.Value
+                : Enum.TryParse(Settings.Get("orientation", "Portrait"), true, out ScreenOrientation o) ? o : ScreenOrientation.Portrait;
             set => orientationValue = value;
         }
         public static int sleepTimeout { get; set; } = -2;
