@@ -82,6 +82,7 @@ namespace GameServer
             if (path == "/ping.txt") { Reply(context, 200, "text/plain", "OK"); return; }
             if (path == "/library.json")
             {
+                Console.Error.WriteLine("GameServer: library.json");
                 if (File.Exists(libraryPath)) Reply(context, 200, "application/json", File.ReadAllText(libraryPath));
                 else Reply(context, 404, "text/plain", "no library at " + libraryPath);
                 return;
