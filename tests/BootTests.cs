@@ -8,9 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The tests share the engine stand-in's one scene, so they run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class BootTests
 {
     /// <summary>
