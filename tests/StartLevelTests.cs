@@ -4,7 +4,6 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-
 public class StartLevelTests
 {
     const string Window = "UI Root/Panel/WindowStartLevel(Clone)";
