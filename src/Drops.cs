@@ -71,12 +71,15 @@ public class Drops
 }
 
 [Serializable]
-public abstract class BaseDropItem
+public class BaseDropItem
 {
     [SerializeField]
     public int count;
 
-    public abstract string icon { get; }
+    public virtual string icon
+    {
+        get { return string.Empty; }
+    }
 
     public static BaseDropItem Create(JToken source)
     {

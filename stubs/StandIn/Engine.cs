@@ -130,16 +130,12 @@ namespace StandIn
         /// <summary>One frame of the player loop, as Unity runs it.</summary>
         public static void Frame()
         {
-            foreach (Component c in live.ToList())
-                if (!c.started && c.enabledState && !c.destroyed && c is MonoBehaviour mb)
-                {
-                    c.started = true;
-                    if (Messages.Call(c, "Start", null) is System.Collections.IEnumerator e) Coroutines.Start(mb, e);
-                }
+            StartNew();
             Each("Update");
             Invokes.Run();
             Coroutines.Run(false);
             Each("LateUpdate");
+            StartNew();
             Coroutines.Run(true);
             foreach (var d in delayedDestroy.Where(d => d.time <= Time.time).ToList()) { delayedDestroy.Remove(d); DestroyNow(d.obj); }
             foreach (Object o in toDestroy.ToList()) DestroyNow(o);
@@ -147,6 +143,18 @@ namespace StandIn
             if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadSceneNow(s); }
             Time.Advance();
             Input.EndFrame();
+        }
+
+        /// <summary>Start for the behaviours not started yet; Unity also runs it for objects made during a frame
+        /// before that frame ends.</summary>
+        static void StartNew()
+        {
+            foreach (Component c in live.ToList())
+                if (!c.started && c.enabledState && !c.destroyed && c is MonoBehaviour mb)
+                {
+                    c.started = true;
+                    if (Messages.Call(c, "Start", null) is System.Collections.IEnumerator e) Coroutines.Start(mb, e);
+                }
         }
 
         static void Each(string message)
