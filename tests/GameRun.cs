@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using StandIn;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The whole game as the host starts it: the host's settings, a fresh data folder, the game server stand-in in this
+/// process on a port of its own, the boot scene; commands go through the console.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "gamerun-" + Guid.NewGuid().ToString("N"));
+    public readonly int Port;
+    readonly GameServer.StandInServer server;
+
+    public GameRun(bool signIn = false)
+    {
+        Engine.Reset();
+        string root = Directory.GetCurrentDirectory();
+        while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
+        Settings.Load(Path.Combine(root, "host", "settings.ini"));
+        Settings.Set("data_path", DataPath);
+        Settings.Set("resources_path", Path.Combine(root, "src", "Resources"));
+        PlayerPrefs.Reload();
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        Port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        server = GameServer.StandInServer.Start(Port, Path.Combine(DataPath, "server"), Settings.Get("resources_path"));
+        GameServer.HostMap.Install(Settings.Get("server_hosts"), "http://127.0.0.1:" + Port + "/", true);
+        Engine.LoadSceneNow("Boot");
+        Run("wait 10");
+        if (signIn) Run("tap UI Root/StartScene/ui/socialBtn", "wait 8");
+    }
+
+    /// <summary>Console commands; what they print.</summary>
+    public string Run(params string[] lines)
+    {
+        var output = new StringWriter();
+        foreach (string line in lines) GameConsole.Execute(line, output);
+        return output.ToString();
+    }
+
+    /// <summary>A request to the server stand-in, as another player's game would send it.</summary>
+    public JToken Send(string query)
+    {
+        using var http = new HttpClient();
+        return JToken.Parse(http.GetStringAsync("http://127.0.0.1:" + Port + "/?" + query).Result);
+    }
+
+    /// <summary>The gifts and life requests the server stand-in holds.</summary>
+    public JArray Gifts => (JArray)JObject.Parse(File.ReadAllText(Path.Combine(DataPath, "server", "store.json")))["gifts"];
+
+    public static GameObject[] Children(string path) =>
+        Enumerable.Range(0, Engine.Find(path).transform.childCount).Select(i => Engine.Find(path).transform.GetChild(i).gameObject).ToArray();
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        server.Dispose();
+    }
+}
