@@ -198,11 +198,12 @@ public class UICamera : MonoBehaviour
     void Awake() { if (current == null) current = this; }
     void OnDestroy() { if (current == this) current = null; }
 
-    /// <summary>Whether a touch reaches go: its layer is one that the event cameras take, its collider (if any) is on,
-    /// and it is not a disabled button.</summary>
+    /// <summary>Whether a touch reaches go: the fall-through object, or its layer is one that the event cameras take, its
+    /// collider (if any) is on, and it is not a disabled button.</summary>
     internal static bool Accepts(GameObject go)
     {
         if (go == null) return false;
+        if (go == fallThrough) return true;
         Collider c = go.GetComponent<Collider>();
         if (c != null && !c.enabled) return false;
         UIButton b = go.GetComponent<UIButton>();

@@ -40,6 +40,7 @@ namespace StandIn
                 case "tap":
                     if (Target(rest, output) is GameObject tapped)
                     {
+                        tapped = FallThrough(tapped);
                         Touch(tapped, "OnPress", true);
                         Touch(tapped, "OnPress", false);
                         Touch(tapped, "OnClick", null);
@@ -73,6 +74,7 @@ namespace StandIn
                         float dx = float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), dy = float.Parse(w[w.Length - 1], CultureInfo.InvariantCulture);
                         if (!(Target(string.Join(" ", w.Skip(1).Take(w.Length - 3)), output) is GameObject dragged)) break;
                         var delta = new Vector2(dx, dy);
+                        Input.SetTouch(new UnityEngine.Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Began });
                         Touch(dragged, "OnPress", true);
                         Touch(dragged, "OnDragStart", null);
                         Touch(dragged, "OnDrag", delta);
@@ -98,6 +100,18 @@ namespace StandIn
             GameObject go = Engine.Find(path);
             if (go == null) output.WriteLine("no object: " + path);
             return go;
+        }
+
+        /// <summary>A world object with a collider on a layer the UI camera does not take: NGUI's ray misses it, so the
+        /// touch, at the object's point on the screen of the camera that shows it, goes to UICamera.fallThrough.</summary>
+        static GameObject FallThrough(GameObject go)
+        {
+            UICamera ui = UICamera.current;
+            if (ui == null || UICamera.fallThrough == null || go.GetComponent<Collider>() == null || (ui.eventReceiverMask.value & (1 << go.layer)) != 0) return go;
+            Camera cam = Camera.allCameras.FirstOrDefault(c => c.GetComponent<UICamera>() == null && (c.cullingMask & (1 << go.layer)) != 0);
+            if (cam == null) return go;
+            Input.SetTouch(new UnityEngine.Touch { position = cam.WorldToScreenPoint(go.transform.position), phase = TouchPhase.Began });
+            return UICamera.fallThrough;
         }
 
         static void Touch(GameObject go, string message, object arg)

@@ -126,8 +126,20 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        /// <summary>The art's size: a prefab's (the table's "width=", "height="), or that of the art a component of
+        /// the object draws (a uniSWF clip), up and right of the object's position.</summary>
+        float width, height;
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 size = gameObject.GetComponent<IDrawnArt>()?.size ?? new Vector3(width, height, 0f);
+                return new Bounds(transform.position + size / 2, size);
+            }
+        }
     }
+    /// <summary>A component that draws art through the object's renderer (a uniSWF clip): the size of that art.</summary>
+    internal interface IDrawnArt { Vector3 size { get; } }
     public class MeshRenderer : Renderer { }
     public class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get => mesh; set => mesh = value; } }
 

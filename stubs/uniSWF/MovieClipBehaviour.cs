@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace pumpkin.display
 {
-    public class MovieClipBehaviour : MonoBehaviour
+    public class MovieClipBehaviour : MonoBehaviour, IDrawnArt
     {
         /// <summary>The symbol the clip is made from, "file.swf:linkage"; a copy of the object makes its own clip from it.</summary>
         public string symbolName = "";
@@ -19,6 +19,9 @@ namespace pumpkin.display
         }
 
         void Update() => clip?.Step();
+
+        /// <summary>The clip's size, which the object's renderer draws.</summary>
+        Vector3 IDrawnArt.size => new Vector3(movieClip.width, movieClip.height, 0f);
 
         internal override string Shown() =>
             symbolName.Length == 0 ? null : $"clip {symbolName} frame {movieClip.currentFrame}/{movieClip.totalFrames}";
