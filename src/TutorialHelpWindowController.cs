@@ -36,7 +36,11 @@ public class TutorialHelpWindowController : MonoBehaviour
 	public void ChangeText(int scenarioId, Action callback, int step)
 	{
 		this.callback = callback;
-		TutorialController.currentScenario = scenarioId;
+		// Escape waits for a scenario the player still has to pass, not for one shown again.
+		if (TutorialController.instance.OnlyCheckNeedTutorial(scenarioId))
+		{
+			TutorialController.currentScenario = scenarioId;
+		}
 		textLabel.text = LocaleManager.instance.GetItem("tutorial_" + scenarioId + "_" + step);
 	}
 
