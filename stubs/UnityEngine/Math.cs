@@ -232,7 +232,7 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Windows" };
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
         public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
     }
