@@ -124,7 +124,7 @@ public class AdditionalMovesWindowController : WindowController
         }
         else
         {
-            WindowsManager.instance.ShowLevelFail(levelData);
+            PlayPanel.instance.Fail();
         }
     }
 
