@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class LevelEndTests
+{
+    const int PORT = 8971;
+    static GameServer.StandInServer server;
+
+    /// <summary>
+    /// The game started on its own data folder and the level of the given dot opened from the start screen, as the
+    /// start-level window's Play does; the goals window has closed and the play runs.
+    /// </summary>
+    static void PlayLevel(int dot)
+    {
+        Engine.Reset();
+        string dir = Directory.GetCurrentDirectory();
+        while (!File.Exists(Path.Combine(dir, "Game.sln")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
+        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "level-end-tests-" + Guid.NewGuid().ToString("N")));
+        PlayerPrefs.Reload();
+        UserData.instance.Init();
+        server?.Dispose();
+        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
+        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
+        Engine.LoadSceneNow("Boot");
+        Wait(12f);
+
+        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, dot));
+        Wait(5f);
+    }
+
+    static void Wait(float seconds)
+    {
+        float until = Time.time + seconds;
+        while (Time.time < until)
+        {
+            Engine.Frame();
+        }
+    }
+
+    /// <summary>A console command: a touch ("tap PATH") or a message ("call PATH METHOD").</summary>
+    static void Console(string line)
+    {
+        GameConsole.Execute(line, TextWriter.Null);
+    }
+
+    static string[] OpenWindows()
+    {
+        return GameObject.FindGameObjectWithTag("MainUI").transform.Find("Panel").Cast<Transform>().Select(t => t.name).ToArray();
+    }
+
+    [Fact]
+    public void AWonLevelSavesItsStarsAndScoreAndNextOpensTheNextLevelsStartWindow()
+    {
+        PlayLevel(1);
+
+        Console("call Level/playPanel Win");
+        Wait(4f);
+
+        int score = LevelScene.levelData.score;
+        CompletedLevelStatisticsStruct result = UserData.instance.levelStatistics.GetStatistics(1);
+        Assert.Equal(score, result.bestScore);
+        Assert.Equal(LevelScene.levelData.levelLib.GetCompleteStarsCount(score), result.bestStarCount);
+        Assert.Equal(2, UserData.instance.levelStatistics.currentLevel);
+        Assert.Contains("WindowLevelWin(Clone)", OpenWindows());
+
+        Console("tap UI Root/Panel/WindowLevelWin(Clone)/mainPartButtonsController/nextLevelBtn");
+        Wait(2f);
+
+        Assert.Equal(new[] { "WindowStartLevel(Clone)" }, OpenWindows().Where(name => name.StartsWith("Window")));
+    }
+
+    [Fact]
+    public void ALostLevelTakesALife()
+    {
+        PlayLevel(1);
+        int lives = UserData.instance.life.count;
+
+        Console("call Level/playPanel Fail");
+        Wait(2f);
+
+        Assert.Contains("WindowLevelFail(Clone)", OpenWindows());
+        Assert.Equal(lives - 1, UserData.instance.life.count);
+    }
+
+    [Fact]
+    public void ExtraMovesAreOfferedOnceAndBuyingThemAddsMoves()
+    {
+        PlayLevel(1);
+        UserData.instance.money.AddCount("currency2", 100);
+        int turns = LevelScene.levelData.turnsLeft;
+
+        Console("call Level/playPanel OutOfMoves");
+        Wait(2f);
+        Console("tap UI Root/Panel/WindowAdditionalMoves(Clone)/view/buyBtn");
+        Wait(2f);
+
+        Assert.Equal(turns + 5, LevelScene.levelData.turnsLeft);
+        Assert.False(PlayPanel.instance.isFinished);
+        Assert.DoesNotContain(OpenWindows(), name => name.StartsWith("Window"));
+
+        Console("call Level/playPanel OutOfMoves");
+        Wait(2f);
+
+        Assert.Equal(new[] { "WindowLevelFail(Clone)" }, OpenWindows().Where(name => name.StartsWith("Window")));
+    }
+
+    [Fact]
+    public void ReplayWithoutLivesShowsTheNoLivesWindow()
+    {
+        PlayLevel(1);
+        UserData.instance.life.ChangeCount(1 - UserData.instance.life.count);
+
+        Console("call Level/playPanel Fail");
+        Wait(2f);
+        Console("tap UI Root/Panel/WindowLevelFail(Clone)/replayBtn");
+        Wait(2f);
+
+        Assert.Equal(0, UserData.instance.life.count);
+        Assert.Contains("WindowNoLives(Clone)", OpenWindows());
+        Assert.Same(LevelScene.instance, UnityEngine.Object.FindObjectOfType<LevelScene>());
+    }
+}
