@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+    const int PORT = 8972;
+    static GameServer.StandInServer server;
+
+    /// <summary>
+    /// The game started on its own data folder, at the start screen (mapToo: taken to the map by Play, with the
+    /// tutorials passed).
+    /// </summary>
+    static void Start(bool mapToo = false)
+    {
+        Engine.Reset();
+        string dir = Directory.GetCurrentDirectory();
+        while (!File.Exists(Path.Combine(dir, "Game.sln")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
+        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N")));
+        PlayerPrefs.Reload();
+        UserData.instance.Init();
+        // The offer and ad managers live as long as the app; each test starts a new app.
+        foreach ((Type type, string field) in new[] { (typeof(SaleManager), "_instance"), (typeof(AdvertisementManager), "_instance"), (typeof(AppodealController), "_instance"), (typeof(AppodealController), "_created") })
+        {
+            FieldInfo f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
+            f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
+        }
+        server?.Dispose();
+        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
+        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
+        Engine.LoadSceneNow("Boot");
+        Wait(12f);
+        if (mapToo)
+        {
+            UserData.instance.tutorial.PassScenario(1);
+            UserData.instance.tutorial.PassScenario(100500);
+            Console("tap UI Root/StartScene/ui/playBtn");
+            Wait(3f);
+        }
+    }
+
+    static void Wait(float seconds)
+    {
+        float until = Time.time + seconds;
+        while (Time.time < until)
+        {
+            Engine.Frame();
+        }
+    }
+
+    static void Console(string line)
+    {
+        GameConsole.Execute(line, TextWriter.Null);
+    }
+
+    static string Label(string path)
+    {
+        return GameObject.Find(path).GetComponent<UILabel>().text;
+    }
+
+    /// <summary>A timer label's "mm:ss" in seconds.</summary>
+    static int Seconds(string text)
+    {
+        string[] parts = text.Split(':');
+        return int.Parse(parts[parts.Length - 2]) * 60 + int.Parse(parts[parts.Length - 1]);
+    }
+
+    const string BANK = "UI Root/Panel/WindowBank(Clone)/viewLandscapeNormal";
+
+    [Fact]
+    public void ALostLifeComesBackAfterItsPeriodWhileTheHudCountsDown()
+    {
+        Start(true);
+        PlayerLifeData life = UserData.instance.life;
+        life.ChangeCount(-1);
+        Wait(1.5f);
+        int shown = Seconds(Label("UI Root/MapUI/lifeTimeLabel"));
+        Assert.InRange(shown, life.autoIncrementPeriod - 5, life.autoIncrementPeriod);
+
+        life.lastAutoIncrementTime -= 60;
+        Wait(1.5f);
+        Assert.InRange(Seconds(Label("UI Root/MapUI/lifeTimeLabel")), shown - 65, shown - 60);
+        Assert.Equal(life.maxCount - 1, life.count);
+
+        // The period has passed while the app was in the background.
+        life.lastAutoIncrementTime -= life.autoIncrementPeriod;
+        Console("pause");
+        Console("resume");
+        Wait(1.5f);
+
+        Assert.Equal(life.maxCount, life.count);
+        Assert.Equal(life.maxCount + "/" + life.maxCount, Regex.Replace(Label("UI Root/MapUI/lifeCountLabel"), @"\[[^\]]*\]", ""));
+    }
+
+    [Fact]
+    public void ABowPackAnsweredUnpaidChangesNothingAndOneAnsweredPaidAddsItsBows()
+    {
+        Start();
+        WindowsManager.instance.ShowBank();
+        Wait(2f);
+        int bows = BankLibrary.instance.GetByIdentifier("bowpack_1").amount;
+
+        Console("tap " + BANK + "/itemsGrid/WindowBankItem(Clone)/buyButton");
+        Wait(1f);
+        Assert.Equal(0, UserData.instance.money.GetCount("currency2"));
+
+        Store.AnswerPaid = true;
+        try
+        {
+            Console("tap " + BANK + "/itemsGrid/WindowBankItem(Clone)/buyButton");
+            Wait(1f);
+        }
+        finally
+        {
+            Store.AnswerPaid = false;
+        }
+        Assert.Equal(bows, UserData.instance.money.GetCount("currency2"));
+    }
+
+    [Fact]
+    public void TheFreeBowsVideoGivesItsBowsOnceAndStartsTheCooldown()
+    {
+        Start();
+        WindowsManager.instance.ShowBank();
+        Wait(2f);
+
+        Console("tap " + BANK + "/freeBtn");
+        Wait(3f);
+        Assert.Equal(Controls.instance.freeBows, UserData.instance.money.GetCount("currency2"));
+
+        // Opened again within the cooldown, the bank shows the time left and the video cannot be asked for.
+        Console("tap " + BANK + "/closeBtn");
+        Wait(2f);
+        WindowsManager.instance.ShowBank();
+        Wait(2f);
+        Console("tap " + BANK + "/freeBtn");
+        Wait(3f);
+        Assert.Equal(Controls.instance.freeBows, UserData.instance.money.GetCount("currency2"));
+        Assert.Matches(@"^(59|60):\d\d$", Label(BANK + "/label"));
+    }
+
+    [Fact]
+    public void TheOfferIsHiddenAfterAPurchaseThenAfterItsCancelTimeAndShownAgain()
+    {
+        Start();
+        SaleManager offers = SaleManager.Instance;
+        Assert.Equal(SpecialOfferState.show, offers.OfferController.Info.State);
+
+        offers.ChangeOfferState(SpecialOfferState.hideAfterAccept);
+        Wait(1.5f);
+        Assert.False(offers.NeedShow());
+
+        UserData.instance.lastSpecialOfferTimestamp -= Controls.instance.deltaHideSpecialOffer;
+        Wait(1.5f);
+        Assert.Equal(SpecialOfferState.hideAfterCancel, offers.OfferController.Info.State);
+
+        UserData.instance.lastSpecialOfferTimestamp -= Controls.instance.deltaHideAfterCancelSpecialOffer;
+        Wait(1.5f);
+        Assert.Equal(SpecialOfferState.show, offers.OfferController.Info.State);
+        Assert.True(offers.NeedShow());
+        Assert.Equal(SpecialOfferState.show, UserData.instance.lastSpecialOfferState);
+    }
+}
