@@ -14,7 +14,7 @@ public class LevelEndTests
     /// The game started on its own data folder and the level of the given dot opened from the start screen, as the
     /// start-level window's Play does; the goals window has closed and the play runs.
     /// </summary>
-    static void PlayLevel(int dot)
+    static void PlayLevel(int dot, params int[] startBoosts)
     {
         Engine.Reset();
         string dir = Directory.GetCurrentDirectory();
@@ -32,7 +32,11 @@ public class LevelEndTests
         Engine.LoadSceneNow("Boot");
         Wait(12f);
 
-        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, dot));
+        foreach (int boost in startBoosts)
+        {
+            UserData.instance.boosts[boost] = 1;
+        }
+        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, dot), startBoosts.ToList());
         Wait(5f);
     }
 
@@ -75,6 +79,17 @@ public class LevelEndTests
         Wait(2f);
 
         Assert.Equal(new[] { "WindowStartLevel(Clone)" }, OpenWindows().Where(name => name.StartsWith("Window")));
+    }
+
+    [Fact]
+    public void ABoostTakenBeforeTheStartIsSpentAndItsPieceIsOnTheBoard()
+    {
+        const int COLOR_BOMB = 7;
+        PlayLevel(3, COLOR_BOMB);
+
+        Assert.Equal(0, UserData.instance.boosts[COLOR_BOMB]);
+        Assert.Equal(1, LevelScene.levelData.useBoost);
+        Assert.Single(LevelScene.levelData.gems.list, gem => gem.libItem == GemLibrary.instance.colorBombItem);
     }
 
     [Fact]
