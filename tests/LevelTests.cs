@@ -1,0 +1,210 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: the test classes take turns in it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class LevelTests
+{
+    const string GEMS = "Level/playPanel/gemsLayer/GemLayer/";
+
+    /// <summary>
+    /// A fresh player: the game boots, then the level is opened as the map opens it and its board
+    /// is put in play (the prestart window, whose close resumes the play, is not in the build yet).
+    /// </summary>
+    static LevelData Open(int levelId)
+    {
+        Engine.Reset();
+        string dir = Directory.GetCurrentDirectory();
+        while (!File.Exists(Path.Combine(dir, "Game.sln")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
+        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "level-tests-" + System.Guid.NewGuid().ToString("N")));
+        Settings.Set("network", "false");
+        PlayerPrefs.Reload();
+        LibraryManager.instance.CreateLibrary(null);
+        Engine.LoadSceneNow("Boot");
+        Run("frames 2");
+        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(levelId));
+        Run("frames 3");
+        PlayPanel.instance.Resume();
+        return LevelScene.levelData;
+    }
+
+    static string Run(string line)
+    {
+        StringWriter output = new StringWriter();
+        GameConsole.Execute(line, output);
+        return output.ToString();
+    }
+
+    /// <summary>
+    /// Gives the board the colours of the rows (one digit a cell, a colour id), all simple gems.
+    /// </summary>
+    static void Paint(LevelData level, params string[] rows)
+    {
+        for (int row = 0; row < rows.Length; row++)
+        {
+            for (int col = 0; col < rows[row].Length; col++)
+            {
+                GemData gem = level.cells.matrix[row][col].gem;
+                gem.Transform(GemLibrary.instance.simpleItem);
+                gem.SetColor(ColorLibrary.instance.GetItem(rows[row][col] - '0'));
+            }
+        }
+    }
+
+    // No line of three, no move making one except those the tests paint in.
+    static readonly string[] Plain =
+    {
+        "12341234",
+        "34123412",
+        "12341234",
+        "34123412",
+        "12341234",
+        "34123412",
+        "12341234",
+        "34123412",
+    };
+
+    static string[] With(params (int row, string cells)[] changes)
+    {
+        string[] rows = (string[])Plain.Clone();
+        foreach ((int row, string cells) in changes)
+        {
+            rows[row] = cells;
+        }
+        return rows;
+    }
+
+    static void Swap(int row1, int col1, int row2, int col2)
+    {
+        Run("tap " + GEMS + "gem_" + row1 + "_" + col1);
+        Run("tap " + GEMS + "gem_" + row2 + "_" + col2);
+        Run("wait 4");
+    }
+
+    static GemLibItem GroupSpecial(LevelData level)
+    {
+        bool isVertical;
+        int comboType;
+        return PlayPanel.GetGroupSpecial(PlayPanel.FindMatches(level.cells).Single(), out isVertical, out comboType);
+    }
+
+    [Fact]
+    public void MatchesAreFoundAndMakeTheirSpecialGem()
+    {
+        LevelData level = Open(1);
+        GemLibrary gems = GemLibrary.instance;
+
+        Paint(level, Plain);
+        Assert.Empty(PlayPanel.FindMatches(level.cells));
+
+        Paint(level, With((0, "11141234")));
+        Assert.Equal(3, PlayPanel.FindMatches(level.cells).Single().cells.Count);
+        Assert.Null(GroupSpecial(level));
+
+        Paint(level, With((0, "11114234")));
+        Assert.Equal(gems.lineItem, GroupSpecial(level));
+
+        Paint(level, With((0, "11111234")));
+        Assert.Equal(gems.colorBombItem, GroupSpecial(level));
+
+        // An L: three across and three down sharing the corner.
+        Paint(level, With((0, "11141234"), (1, "14123412"), (2, "12341234")));
+        PlayPanel.MatchGroup corner = PlayPanel.FindMatches(level.cells).Single();
+        Assert.Equal(5, corner.cells.Count);
+        Assert.Equal(gems.bombItem, GroupSpecial(level));
+    }
+
+    [Fact]
+    public void ASwapThatMatchesScoresUsesATurnAndTheBoardRefills()
+    {
+        LevelData level = Open(1);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        int turns = level.turnsLeft;
+
+        Swap(0, 2, 1, 2);
+
+        Assert.Equal(turns - 1, level.turnsLeft);
+        Assert.True(level.score >= 60);
+        Assert.All(level.cells.list, cell => Assert.NotNull(cell.gem));
+        Assert.Equal(64, GemsLayer.gemViews.Count);
+        Assert.All(level.cells.list, cell => Assert.Equal(cell, cell.gem.cell));
+        Assert.Contains("\"" + level.score + "\"", Run("show Level/playPanel/scoreLabel"));
+    }
+
+    [Fact]
+    public void ASwapThatMatchesNothingGoesBackAndCostsNoTurn()
+    {
+        LevelData level = Open(1);
+        Paint(level, Plain);
+        GemData first = level.cells.matrix[0][0].gem;
+        int turns = level.turnsLeft;
+
+        Swap(0, 0, 0, 1);
+
+        Assert.Equal(turns, level.turnsLeft);
+        Assert.Equal(0, level.score);
+        Assert.Same(first, level.cells.matrix[0][0].gem);
+    }
+
+    [Fact]
+    public void StarsComeFromThePoints()
+    {
+        LevelData level = Open(1);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        level.score = 2990;
+
+        Swap(0, 2, 1, 2);
+
+        Assert.Contains("\"3\"", Run("show Level/playPanel/starsLabel"));
+        Assert.Equal(2, level.levelLib.GetCompleteStarsCount(2999));
+        Assert.Equal(3, level.levelLib.GetCompleteStarsCount(3000));
+    }
+
+    [Fact]
+    public void MeetingTheGoalsWinsAndSavesTheResult()
+    {
+        LevelData level = Open(1);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        level.score = 1000;
+        for (int i = 0; i < 14; i++)
+        {
+            level.AddCollectedColor(ColorLibrary.instance.GetItem(1));
+        }
+
+        Swap(0, 2, 1, 2);
+
+        Assert.True(PlayPanel.instance.isFinished);
+        Assert.NotNull(UserData.instance.levelStatistics.GetStatistics(1));
+        Assert.NotNull(GameObject.Find("WindowLevelWin(Clone)"));
+    }
+
+    [Fact]
+    public void RunningOutOfTurnsOffersMoreOnceThenLoses()
+    {
+        LevelData level = Open(1);
+        Paint(level, With((0, "22241234"), (1, "34123412")));
+        level.useTurns = level.turnsCount - 1;
+
+        Swap(0, 3, 1, 3);
+
+        Assert.True(level.turnsLeft <= 0);
+        Assert.False(PlayPanel.instance.isFinished);
+        GameObject offer = GameObject.Find("WindowAdditionalMoves(Clone)");
+        Assert.NotNull(offer);
+        offer.SendMessage("OnCloseClick");
+        Run("wait 2");
+
+        Assert.True(PlayPanel.instance.isFinished);
+        Assert.Null(UserData.instance.levelStatistics.GetStatistics(1));
+        Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
+    }
+}
