@@ -16,6 +16,8 @@ public class LevelTests
     /// A fresh player: the game boots, then the level is opened as the map opens it and its board
     /// is put in play (the prestart window, whose close resumes the play, is not in the build yet).
     /// </summary>
+    public static LevelData OpenForScan(int id) { return Open(id); }
+    public static string RunForScan(string l) { return Run(l); }
     static LevelData Open(int levelId)
     {
         Engine.Reset();
@@ -205,6 +207,75 @@ public class LevelTests
 
         Assert.True(PlayPanel.instance.isFinished);
         Assert.Null(UserData.instance.levelStatistics.GetStatistics(1));
+        Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
+    }
+
+    static GemData Make(LevelData level, int row, int col, GemLibItem item, int colorId, bool isVertical = false)
+    {
+        GemData gem = level.cells.matrix[row][col].gem;
+        gem.Transform(item, isVertical);
+        gem.SetColor(ColorLibrary.instance.GetItem(colorId));
+        return gem;
+    }
+
+    [Fact]
+    public void SpecialGemsBlastAsTheirKind()
+    {
+        // A line gem across in a match takes its whole row: four gems of colour 1 there, not three.
+        LevelData level = Open(1);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        Make(level, 0, 0, GemLibrary.instance.lineItem, 1);
+        Swap(0, 2, 1, 2);
+        Assert.True(level.CalculateColorRemainingCount() <= 11);
+
+        // A colour bomb swapped with a gem takes every gem of that colour (16 of colour 1).
+        level = Open(1);
+        Paint(level, Plain);
+        Make(level, 0, 1, GemLibrary.instance.colorBombItem, 2);
+        Swap(0, 1, 0, 0);
+        Assert.Equal(0, level.CalculateColorRemainingCount());
+        Assert.Equal(level.turnsCount - 1, level.turnsLeft);
+    }
+
+    [Fact]
+    public void AMatchOnShellsBreaksThemAndTheGoalCountsDown()
+    {
+        LevelData level = Open(4);
+        Paint(level, With((3, "11241234"), (4, "34113412")));
+        Assert.Contains("shells 16", Run("show Level/playPanel/goalsLabel"));
+
+        Swap(3, 2, 4, 2);
+
+        Assert.True(level.GetShellRemainingCount() <= 13);
+        Assert.Contains("shells " + level.GetShellRemainingCount(), Run("show Level/playPanel/goalsLabel"));
+    }
+
+    [Fact]
+    public void AMatchedBirdFliesForTheBirdGoals()
+    {
+        LevelData level = Open(9);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        Make(level, 0, 0, GemLibrary.instance.birdItem, 1);
+
+        Swap(0, 2, 1, 2);
+
+        Assert.Equal(2, level.GetBirdRemainingCount());
+        Assert.Equal(1, level.CalculateColorBirdRemainingCount());
+    }
+
+    [Fact]
+    public void ATimerBombAtTheEndOfItsCountBlowsAndTheLevelIsLost()
+    {
+        LevelData level = Open(10);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        GemData bomb = Make(level, 5, 5, GemLibrary.instance.timerBombItem, 4);
+        bomb.timerCount = 1;
+        level.TimerBombs.Add(bomb);
+
+        Swap(0, 2, 1, 2);
+        Run("wait 3");
+
+        Assert.True(PlayPanel.instance.isFinished);
         Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
     }
 }
