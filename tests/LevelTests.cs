@@ -16,8 +16,6 @@ public class LevelTests
     /// A fresh player: the game boots, then the level is opened as the map opens it and its board
     /// is put in play (the prestart window, whose close resumes the play, is not in the build yet).
     /// </summary>
-    public static LevelData OpenForScan(int id) { return Open(id); }
-    public static string RunForScan(string l) { return Run(l); }
     static LevelData Open(int levelId)
     {
         Engine.Reset();
