@@ -80,7 +80,7 @@ public class BootTests
     public void TheLoadingChainReachesTheStartScreen()
     {
         NewDevice(true);
-        using (StartServer(8961))
+        using (StartServer(GameRun.FreePort()))
         {
             Launch();
 
@@ -108,7 +108,7 @@ public class BootTests
     public void APlayerSignedInGoesStraightToTheMapOnTheNextStart()
     {
         NewDevice(true);
-        using (StartServer(8962))
+        using (StartServer(GameRun.FreePort()))
         {
             Launch();
             GameConsole.Execute("tap UI Root/StartScene/ui/socialBtn", TextWriter.Null);
@@ -126,8 +126,9 @@ public class BootTests
     {
         NewDevice(true);
         string version = "9.0";
+        string address = "http://127.0.0.1:" + GameRun.FreePort() + "/";
         var server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:8963/");
+        server.Prefixes.Add(address);
         server.Start();
         new Thread(() =>
         {
@@ -145,7 +146,7 @@ public class BootTests
             {
             }
         }) { IsBackground = true }.Start();
-        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:8963/", true);
+        GameServer.HostMap.Install("*.gamehost.example", address, true);
         try
         {
             Engine.LoadSceneNow("Boot");

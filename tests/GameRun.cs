@@ -28,10 +28,7 @@ public sealed class GameRun : IDisposable
         Settings.Set("data_path", DataPath);
         Settings.Set("resources_path", Path.Combine(root, "src", "Resources"));
         PlayerPrefs.Reload();
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        Port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        Port = FreePort();
         server = GameServer.StandInServer.Start(Port, Path.Combine(DataPath, "server"), Settings.Get("resources_path"));
         GameServer.HostMap.Install(Settings.Get("server_hosts"), "http://127.0.0.1:" + Port + "/", true);
         Engine.LoadSceneNow("Boot");
@@ -64,5 +61,15 @@ public sealed class GameRun : IDisposable
     {
         Engine.Reset();
         server.Dispose();
+    }
+
+    /// <summary>A port on this machine that nothing listens on now.</summary>
+    public static int FreePort()
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        return port;
     }
 }

@@ -5,16 +5,13 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// The engine stand-in is one static world: the test classes take turns in it.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class LevelTests
 {
     const string GEMS = "Level/playPanel/gemsLayer/GemLayer/";
 
     /// <summary>
     /// A fresh player: the game boots, then the level is opened as the map opens it and its board
-    /// is put in play (the prestart window, whose close resumes the play, is not in the build yet).
+    /// is put in play once the prestart window has closed by itself.
     /// </summary>
     static LevelData Open(int levelId)
     {
@@ -33,7 +30,7 @@ public class LevelTests
         Run("frames 2");
         GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(levelId));
         Run("frames 3");
-        PlayPanel.instance.Resume();
+        Run("wait 3");
         return LevelScene.levelData;
     }
 

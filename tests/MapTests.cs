@@ -7,7 +7,7 @@ using Xunit;
 
 public class MapTests
 {
-    const int PORT = 8961;
+    static readonly int PORT = GameRun.FreePort();
     static GameServer.StandInServer server;
 
     /// <summary>
