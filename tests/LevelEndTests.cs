@@ -7,7 +7,7 @@ using Xunit;
 
 public class LevelEndTests
 {
-    const int PORT = 8971;
+    static readonly int PORT = GameRun.FreePort();
     static GameServer.StandInServer server;
 
     /// <summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 public class ShopTests
 {
-    const int PORT = 8972;
+    static readonly int PORT = GameRun.FreePort();
     static GameServer.StandInServer server;
 
     /// <summary>
@@ -25,6 +25,7 @@ public class ShopTests
         }
         Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
         Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N")));
+        Settings.Set("network", "true");
         PlayerPrefs.Reload();
         UserData.instance.Init();
         // The offer and ad managers live as long as the app; each test starts a new app.
