@@ -1,5 +1,5 @@
 // Stand-in for Unity's Android bridge on a device without the game's Java plugins: each call is written to the
-// log and answers the default value (an object answer is a further stand-in object); a runnable handed to
+// log with its arguments and answers the default value (an object answer is a further stand-in object); a runnable handed to
 // runOnUiThread runs at once, as the UI thread would run it.
 using System;
 
@@ -16,7 +16,7 @@ namespace UnityEngine
 
         protected T Answer<T>(string member, object[] args)
         {
-            UnityEngine.Debug.Log($"[android] {className}.{member}({args?.Length ?? 0} args)");
+            UnityEngine.Debug.Log($"[android] {className}.{member}({string.Join(", ", args ?? new object[0])})");
             foreach (object a in args ?? new object[0]) if (member == "runOnUiThread" && a is AndroidJavaRunnable r) r();
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className + "." + member);
             return default(T);
