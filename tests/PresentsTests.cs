@@ -49,4 +49,18 @@ public class PresentsTests
         JToken life = game.Gifts.Single(g => (string)g["to"] == "100003");
         Assert.Equal(("100001", "give", 20), ((string)life["from"], (string)life["action"], (int)life["virality_id"]));
     }
+
+    [Fact]
+    public void GetAllAcceptsEveryGift()
+    {
+        using GameRun game = InboxWithALifeAndARequest();
+        UserData.instance.life.ChangeCount(-2);
+        int lives = UserData.instance.life.count;
+
+        game.Run("tap UI Root/PresentsUI/getAllButton", "wait 2", "call UI Root/PresentsUI OnBackClick", "wait 3");
+
+        Assert.Equal(lives + 1, UserData.instance.life.count);
+        Assert.All(game.Gifts, g => Assert.Equal((string)g["to"] == "100001" ? "accepted" : "new", (string)g["state"]));
+        Assert.Equal(3, game.Gifts.Count);
+    }
 }
