@@ -22,6 +22,7 @@ namespace StandIn
         {
             if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject go) return Place(go, parent, cloneSuffix);
+            if (original is Transform t) return Place(t.gameObject, parent, cloneSuffix).transform;
             if (original is Component c && !(c is Transform)) 
             {
                 GameObject copy = Place(c.gameObject, parent, cloneSuffix);
