@@ -113,9 +113,10 @@ public class ReturnFriendWindowController : WindowController
 
             myRewardCount.text = Controls.instance.window_return_friend_reward_count + "x";
 
-            WindowsManager.instance.HideLoading();
-
+            // Listed first, so hiding the loading leaves input on the window's layer.
             Open(true);
+
+            WindowsManager.instance.HideLoading();
           }
         });
       }
