@@ -60,4 +60,21 @@ public class FriendsTests
             Assert.Equal(pillow + new Vector3(0, 10, 0), friend.transform.localPosition);
         }
     }
+
+    [Fact]
+    public void InvitesCountTowardsTheRequestLimitThatHidesAskingFriends()
+    {
+        using GameRun game = SignedInWithFriendsOnTheServer();
+        Controls.instance.sendRequestLimit = 2;
+        game.Run("call UI Root/MapUI/friendsBtn OnClick", "wait 5", "call " + Window + " SwitchTabToNotGameFriends", "wait 2");
+        Assert.Equal(new[] { "Maria Kuznetsova", "Pavel Sokolov" },
+            Rows("allFriendsScrollViewController").Select(row => row.transform.Find("nameLabel").GetComponent<UILabel>().text));
+
+        game.Run("tap " + Window + "/portraitView/inviteBtn", "wait 3");
+
+        Assert.Null(Engine.Find(Window));
+        Assert.True(FriendsManager.CheckRequestLimitExceeded());
+        game.Run("call WindowsManager ShowNoLives", "wait 3");
+        Assert.False(Engine.Find("UI Root/Panel/WindowNoLives(Clone)").transform.Find("viewMainWindow/LivesAsk").gameObject.activeSelf);
+    }
 }
