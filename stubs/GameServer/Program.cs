@@ -29,6 +29,7 @@ namespace GameServer
             int port = int.Parse(Get("server_port", "8931"));
             using (StandInServer server = StandInServer.Start(port, Get("server_data_path", "data/server"), Get("resources_path", "src/Resources")))
             {
+                server.AppVersion = Get("server_app_version", "1.0");
                 Console.WriteLine("GameServer listening on " + server.Address);
                 while (Console.In.ReadLine() != null) { }
             }

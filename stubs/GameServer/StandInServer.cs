@@ -30,6 +30,8 @@ namespace GameServer
         readonly JObject store;
 
         public int Port { get; }
+        /// <summary>The lowest app version the server serves (the answer to the app's version check).</summary>
+        public string AppVersion { get; set; } = "1.0";
         public string Address => "http://127.0.0.1:" + Port + "/";
 
         /// <summary>Starts answering on 127.0.0.1:port; the store is read from (and written to) dataPath/store.json.</summary>
@@ -142,6 +144,7 @@ namespace GameServer
                 case "mobile_virality/get_filter": return GetFilter(q);
                 case "mobile_bank/get": return Bank(q);
                 case "mobile_time/get": return Data(new JObject { ["timestamp"] = Now });
+                case "app_version/check": return Data(new JObject { ["version"] = AppVersion });
                 case "mobile_feedback/check": return FeedbackCheck(q);
                 case "mobile_log/add": return LogAdd(q);
                 case "mobile_log/advertising": return LogAdvertising(q);
