@@ -88,6 +88,30 @@ public class MapTests
         Assert.Single(panel.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("WindowStartLevel")));
     }
 
+    [Fact]
+    public void AfterAWinTheCurrentLevelMarkLeapsToTheNextLevel()
+    {
+        PlayToMap(3);
+        Tap("pillow [4]");
+        Wait(2f);
+        Tap("UI Root/Panel/WindowStartLevel(Clone)/buttonsController/playBtn");
+        Wait(6f);
+        GameConsole.Execute("call Level/playPanel Win", TextWriter.Null);
+        Wait(5f);
+        Tap("UI Root/Panel/WindowLevelWin(Clone)/mainPartButtonsController/closeBtn");
+
+        // The mark is seen on the won level's pillow before it lands on the next one.
+        bool seenOnWon = false;
+        for (float until = Time.time + 6f; Time.time < until; Engine.Frame())
+        {
+            GameObject mark = GameObject.Find("MapScene(Clone)/currentLevelLabel"), won = GameObject.Find("pillow [4]");
+            seenOnWon |= mark != null && won != null && mark.transform.localPosition == won.transform.localPosition;
+        }
+        Assert.True(seenOnWon);
+        Assert.Equal(GameObject.Find("pillow [5]").transform.localPosition, GameObject.Find("MapScene(Clone)/currentLevelLabel").transform.localPosition);
+        Assert.Equal(5, UserData.instance.iLastLevelOpenedFromMap);
+    }
+
     [Theory]
     [InlineData(3, 9)]
     [InlineData(9, 10)]
