@@ -117,4 +117,30 @@ public class StartLevelTests
         Assert.Equal("Level", Engine.CurrentScene);
         Assert.Equal(1, UserData.instance.boosts[3]);
     }
+
+    [Fact]
+    public void TheSignInPanelShowsWhenNotSignedInAndSigningInFromItBringsTheFriendsTopOfTheLevel()
+    {
+        using var game = new GameRun();
+        foreach (var (pid, point) in new[] { ("100002", 6000), ("100003", 2500) })
+        {
+            game.Send("method=mobile_sync&action=default&pid=" + pid + "&level_statistics=" +
+                System.Uri.EscapeDataString("[{\"id\":\"4\",\"point\":\"" + point + "\",\"count\":\"1\",\"new_stars\":\"1\",\"stamp\":\"1\"}]"));
+        }
+        UserData.instance.tutorial.PassScenario(1);
+        UserData.instance.tutorial.PassScenario(100500);
+        string view = "UI Root/Panel/WindowStartLevel(Clone)/viewPortrait";
+
+        WindowsManager.instance.ShowStartLevel(LevelLibrary.instance.GetItem(4));
+        game.Run("wait 2");
+        Assert.NotNull(GameObject.Find(view + "/authPanel"));
+        Assert.Null(GameObject.Find(view + "/topPanel"));
+        game.Run("tap " + view + "/authPanel/button", "wait 10");
+
+        WindowsManager.instance.ShowStartLevel(LevelLibrary.instance.GetItem(4));
+        game.Run("wait 3");
+        Assert.Null(GameObject.Find(view + "/authPanel"));
+        Assert.Equal("Anna", GameObject.Find(view + "/topPanel/itemsList/Gold/userName").GetComponent<UILabel>().text);
+        Assert.Equal("2500", GameObject.Find(view + "/topPanel/itemsList/Silver/points").GetComponent<UILabel>().text);
+    }
 }
