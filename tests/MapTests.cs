@@ -7,7 +7,6 @@ using Xunit;
 
 public class MapTests
 {
-    const int PORT = 8961;
     static GameServer.StandInServer server;
 
     /// <summary>
@@ -27,8 +26,13 @@ public class MapTests
         PlayerPrefs.Reload();
         UserData.instance.Init();
         server?.Dispose();
-        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
-        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
+        // A free port of its own, so runs in other worktrees on this machine don't answer for it.
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        server = GameServer.StandInServer.Start(port, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
+        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + port + "/", true);
         Engine.LoadSceneNow("Boot");
         Wait(12f);
 
