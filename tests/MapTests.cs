@@ -123,7 +123,9 @@ public class MapTests
 
         Tap("UI Root/MapUI/bulbulyatorBtn");
         Wait(2f);
-        Assert.Equal("+10", GameObject.Find("WindowBulbulyator(Clone)/uiPortrait/goalLabel").GetComponent<UILabel>().text);
+        Transform window = GameObject.Find("WindowBulbulyator(Clone)").transform;
+        Assert.Equal("+10", window.Find("uiPortrait/goalLabel").GetComponent<UILabel>().text);
+        Assert.Equal("+10", window.Find("uiLandscape/goalLabel").GetComponent<UILabel>().text);
         Tap("WindowBulbulyator(Clone)/closeBtn");
         Wait(2f);
         Assert.Null(GameObject.Find("WindowBulbulyator(Clone)"));
