@@ -7,7 +7,6 @@ using Xunit;
 
 public class MapTests
 {
-    static readonly int PORT = GameRun.FreePort();
     static GameServer.StandInServer server;
 
     /// <summary>
@@ -27,8 +26,13 @@ public class MapTests
         PlayerPrefs.Reload();
         UserData.instance.Init();
         server?.Dispose();
-        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
-        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
+        // A free port of its own, so runs in other worktrees on this machine don't answer for it.
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        server = GameServer.StandInServer.Start(port, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
+        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + port + "/", true);
         Engine.LoadSceneNow("Boot");
         Wait(12f);
 
@@ -86,6 +90,45 @@ public class MapTests
 
         Tap("pillow [4]");
         Assert.Single(panel.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("WindowStartLevel")));
+    }
+
+    [Fact]
+    public void AfterAWinTheCurrentLevelMarkLeapsToTheNextLevel()
+    {
+        PlayToMap(3);
+        Tap("pillow [4]");
+        Wait(2f);
+        Tap("UI Root/Panel/WindowStartLevel(Clone)/buttonsController/playBtn");
+        Wait(6f);
+        GameConsole.Execute("call Level/playPanel Win", TextWriter.Null);
+        Wait(5f);
+        Tap("UI Root/Panel/WindowLevelWin(Clone)/mainPartButtonsController/closeBtn");
+
+        // The mark is seen on the won level's pillow before it lands on the next one.
+        bool seenOnWon = false;
+        for (float until = Time.time + 6f; Time.time < until; Engine.Frame())
+        {
+            GameObject mark = GameObject.Find("MapScene(Clone)/currentLevelLabel"), won = GameObject.Find("pillow [4]");
+            seenOnWon |= mark != null && won != null && mark.transform.localPosition == won.transform.localPosition;
+        }
+        Assert.True(seenOnWon);
+        Assert.Equal(GameObject.Find("pillow [5]").transform.localPosition, GameObject.Find("MapScene(Clone)/currentLevelLabel").transform.localPosition);
+        Assert.Equal(5, UserData.instance.iLastLevelOpenedFromMap);
+    }
+
+    [Fact]
+    public void TheBulbulyatorButtonOpensItsWindowWithTheGoalsRewardAndCloseClosesIt()
+    {
+        PlayToMap(3);
+
+        Tap("UI Root/MapUI/bulbulyatorBtn");
+        Wait(2f);
+        Transform window = GameObject.Find("WindowBulbulyator(Clone)").transform;
+        Assert.Equal("+10", window.Find("uiPortrait/goalLabel").GetComponent<UILabel>().text);
+        Assert.Equal("+10", window.Find("uiLandscape/goalLabel").GetComponent<UILabel>().text);
+        Tap("WindowBulbulyator(Clone)/closeBtn");
+        Wait(2f);
+        Assert.Null(GameObject.Find("WindowBulbulyator(Clone)"));
     }
 
     [Theory]
