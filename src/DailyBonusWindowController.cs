@@ -106,7 +106,7 @@ public class DailyBonusWindowController: PanelWindowController
 		// Cleared before the scan so a reply with no new friends leaves no stale invite target.
 		_friendForInvite = null;
 		foreach (JToken idInfo in resultInfo["data"])
-		{	string key = idInfo["first_name"] + " " + idInfo["last_name"];
+		{	string key = idInfo["first_name"] + "" + idInfo["last_name"];
 
 			if (!UserData.instance.FriendsRequestLife.ContainsKey(key))
 			{	freeFriends.Add(idInfo);
