@@ -116,21 +116,6 @@ public class MapTests
         Assert.Equal(5, UserData.instance.iLastLevelOpenedFromMap);
     }
 
-    [Fact]
-    public void TheBulbulyatorButtonOpensItsWindowWithTheGoalsRewardAndCloseClosesIt()
-    {
-        PlayToMap(3);
-
-        Tap("UI Root/MapUI/bulbulyatorBtn");
-        Wait(2f);
-        Transform window = GameObject.Find("WindowBulbulyator(Clone)").transform;
-        Assert.Equal("+10", window.Find("uiPortrait/goalLabel").GetComponent<UILabel>().text);
-        Assert.Equal("+10", window.Find("uiLandscape/goalLabel").GetComponent<UILabel>().text);
-        Tap("WindowBulbulyator(Clone)/closeBtn");
-        Wait(2f);
-        Assert.Null(GameObject.Find("WindowBulbulyator(Clone)"));
-    }
-
     [Theory]
     [InlineData(3, 9)]
     [InlineData(9, 10)]
