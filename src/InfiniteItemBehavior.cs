@@ -85,7 +85,15 @@ public class InfiniteItemBehavior : MonoBehaviour
 	/// </summary>
 	public bool VerifyVisibility()
 	{
-		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(panel.transform, transform);
+		return IsInClipRegion(panel, transform);
+	}
+
+	/// <summary>
+	/// Whether any part of the item is inside the panel's clip region (the rows of both lists).
+	/// </summary>
+	public static bool IsInClipRegion(UIPanel panel, Transform item)
+	{
+		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(panel.transform, item);
 		Vector4 clip = panel.finalClipRegion;
 		return bounds.max.x >= clip.x - clip.z / 2 && bounds.min.x <= clip.x + clip.z / 2
 			&& bounds.max.y >= clip.y - clip.w / 2 && bounds.min.y <= clip.y + clip.w / 2;

@@ -81,10 +81,7 @@ public class InfiniteItemBehaviorPF : MonoBehaviour
 	/// </summary>
 	public bool verifyVisibility()
 	{
-		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(panel.transform, transform);
-		Vector4 clip = panel.finalClipRegion;
-		return bounds.max.x >= clip.x - clip.z / 2 && bounds.min.x <= clip.x + clip.z / 2
-			&& bounds.max.y >= clip.y - clip.w / 2 && bounds.min.y <= clip.y + clip.w / 2;
+		return InfiniteItemBehavior.IsInClipRegion(panel, transform);
 	}
 	#endregion
 }

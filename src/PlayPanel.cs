@@ -845,30 +845,8 @@ public class PlayPanel : MonoBehaviour
             return;
         }
 
-        if (cell.block != null || cell.chest != null || cell.HasDirt)
+        if (HitLayer(cell, true))
         {
-            HitCover(cell);
-            return;
-        }
-
-        if (cell.hasQuicksand)
-        {
-            cell.hasQuicksand = false;
-            sandHitThisTurn = true;
-            AddScore(Controls.instance.quicksandHitScore);
-            return;
-        }
-
-        if (cell.hasFetter)
-        {
-            cell.hasFetter = false;
-            AddScore(Controls.instance.fetterHitScore);
-            return;
-        }
-
-        if (cell.hasWhirl)
-        {
-            cell.hasWhirl = false;
             return;
         }
 
@@ -956,6 +934,38 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
+    /// Takes the top layer off the cell (a cover, quicksand, a fetter when fetters count, a
+    /// whirl); false when the cell has none of them, so the hit goes on to its gem.
+    /// </summary>
+    private bool HitLayer(CellData cell, bool fetters)
+    {
+        if (cell.block != null || cell.chest != null || cell.HasDirt)
+        {
+            HitCover(cell);
+            return true;
+        }
+        if (cell.hasQuicksand)
+        {
+            cell.hasQuicksand = false;
+            sandHitThisTurn = true;
+            AddScore(Controls.instance.quicksandHitScore);
+            return true;
+        }
+        if (fetters && cell.hasFetter)
+        {
+            cell.hasFetter = false;
+            AddScore(Controls.instance.fetterHitScore);
+            return true;
+        }
+        if (cell.hasWhirl)
+        {
+            cell.hasWhirl = false;
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
     /// Next to a match: covers, sand, whirls and bubbles take a hit, and the pieces that go only
     /// this way (garbage, snitches, mice) go.
     /// </summary>
@@ -965,21 +975,8 @@ public class PlayPanel : MonoBehaviour
         {
             return;
         }
-        if (cell.block != null || cell.chest != null || cell.HasDirt)
+        if (HitLayer(cell, false))
         {
-            HitCover(cell);
-            return;
-        }
-        if (cell.hasQuicksand)
-        {
-            cell.hasQuicksand = false;
-            sandHitThisTurn = true;
-            AddScore(Controls.instance.quicksandHitScore);
-            return;
-        }
-        if (cell.hasWhirl)
-        {
-            cell.hasWhirl = false;
             return;
         }
         GemData gem = cell.gem;
