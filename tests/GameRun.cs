@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using UnityEngine;
@@ -22,6 +23,7 @@ public sealed class GameRun : IDisposable
     public GameRun(bool signIn = false)
     {
         Engine.Reset();
+        NewApp();
         string root = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
         Settings.Load(Path.Combine(root, "host", "settings.ini"));
@@ -71,5 +73,17 @@ public sealed class GameRun : IDisposable
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
         return port;
+    }
+
+    /// <summary>
+    /// The offer and ad managers live as long as the app; each test starts a new app.
+    /// </summary>
+    public static void NewApp()
+    {
+        foreach ((Type type, string field) in new[] { (typeof(SaleManager), "_instance"), (typeof(AdvertisementManager), "_instance"), (typeof(AppodealController), "_instance"), (typeof(AppodealController), "_created") })
+        {
+            FieldInfo f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
+            f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
+        }
     }
 }

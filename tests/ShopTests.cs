@@ -28,12 +28,7 @@ public class ShopTests
         Settings.Set("network", "true");
         PlayerPrefs.Reload();
         UserData.instance.Init();
-        // The offer and ad managers live as long as the app; each test starts a new app.
-        foreach ((Type type, string field) in new[] { (typeof(SaleManager), "_instance"), (typeof(AdvertisementManager), "_instance"), (typeof(AppodealController), "_instance"), (typeof(AppodealController), "_created") })
-        {
-            FieldInfo f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
-            f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
-        }
+        GameRun.NewApp();
         server?.Dispose();
         server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
         GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);

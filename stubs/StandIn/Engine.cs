@@ -176,6 +176,7 @@ namespace StandIn
             roots.Clear(); live.Clear(); toDestroy.Clear(); delayedDestroy.Clear();
             pendingScene = null; QuitRequested = false;
             Coroutines.Clear(); Invokes.Clear(); Time.Reset(); Input.EndFrame();
+            UnityEngine.Random.InitState(Settings.GetInt("seed", 1));
             Resources.ClearCache();
         }
     }
