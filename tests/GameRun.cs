@@ -76,7 +76,8 @@ public sealed class GameRun : IDisposable
     }
 
     /// <summary>
-    /// The offer and ad managers live as long as the app; each test starts a new app.
+    /// The player's data, the offer and ad managers and the tutorial cat's state live as long as the app; each test starts a
+    /// new app.
     /// </summary>
     public static void NewApp()
     {
@@ -85,5 +86,8 @@ public sealed class GameRun : IDisposable
             FieldInfo f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
             f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
         }
+        UserData.instance.Init();
+        TutorialCatAnimationSlide.catOpened = false;
+        TutorialController.CanToShowCat = false;
     }
 }

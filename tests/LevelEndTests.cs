@@ -17,6 +17,7 @@ public class LevelEndTests
     static void PlayLevel(int dot, params int[] startBoosts)
     {
         Engine.Reset();
+        GameRun.NewApp();
         string dir = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(dir, "Game.sln")))
         {

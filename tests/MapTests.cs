@@ -16,6 +16,7 @@ public class MapTests
     static void PlayToMap(int passedDot)
     {
         Engine.Reset();
+        GameRun.NewApp();
         string dir = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(dir, "Game.sln")))
         {

@@ -88,6 +88,15 @@ namespace StandIn
                         Frames(1);
                         break;
                     }
+                case "pinch":
+                    {
+                        // Two fingers about the screen's centre move apart by D (together when D < 0), ending at least 200 pixels apart.
+                        float d = float.Parse(rest, CultureInfo.InvariantCulture), half = Math.Max(100, 100 + d / 2), x = Screen.width / 2f, y = Screen.height / 2f;
+                        Input.SetTouch(new UnityEngine.Touch { position = new Vector2(x - half, y), deltaPosition = new Vector2(-d / 2, 0), phase = TouchPhase.Moved },
+                            new UnityEngine.Touch { fingerId = 1, position = new Vector2(x + half, y), deltaPosition = new Vector2(d / 2, 0), phase = TouchPhase.Moved });
+                        Frames(1);
+                        break;
+                    }
                 default: output.WriteLine("unknown command: " + w[0]); break;
             }
         }

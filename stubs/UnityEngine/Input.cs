@@ -34,7 +34,7 @@ namespace UnityEngine
         /// <summary>The console: a key held down for the coming frame.</summary>
         public static void PressKey(KeyCode key) => down.Add(key);
         /// <summary>The console: a touch in the coming frame.</summary>
-        public static void SetTouch(Touch t) { touches.Clear(); touches.Add(t); mousePosition = t.position; }
+        public static void SetTouch(params Touch[] t) { touches.Clear(); touches.AddRange(t); mousePosition = t[0].position; }
         internal static void EndFrame() { down.Clear(); touches.Clear(); }
     }
 }

@@ -7,6 +7,8 @@ public class tk2dCamera : MonoBehaviour
 
     public float ZoomFactor { get => zoomFactor; set { zoomFactor = value; UpdateCameraMatrix(); } }
 
+    internal override string Shown() => "zoom " + zoomFactor.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+
     /// <summary>The resolution the camera is laid out for: the screen's.</summary>
     public Vector2 resolution => new Vector2(Screen.width, Screen.height);
 
