@@ -143,6 +143,7 @@ public class Main : MonoBehaviour
             if (!saveBlock && !GlobalSceneManager.instance.isLoad)
             {
                 UserData.instance.Save(false);
+                FindObjectOfType<Garmerel.Native.Crossplatform.Cloud.CloudDelegate>().SaveToCloud();
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Garmerel.Native.Crossplatform;
-using Garmerel.Native.Plugins;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -24,12 +23,21 @@ public class ServicesTests
     }
 
     [Fact]
-    public void SigningInWithTheAccountsCloudSaveRestoresItsProgress()
+    public void WhatAnAccountSavesToTheCloudOnPauseIsRestoredWhenItSignsInOnAnotherDevice()
     {
-        using var game = new GameRun();
-        CloudStorage.Save("indikot_fb100001", "auth_save@{\"currency2\":\"777\"}@{\"1\":3}@{}@False@False@0@2@0@False@0");
+        string cloud = Path.Combine(Path.GetTempPath(), "cloud-tests-" + Guid.NewGuid().ToString("N"));
+        using (var first = new GameRun(signIn: true))
+        {
+            Settings.Set("cloud_path", cloud);
+            UserData.instance.money.SetCount("currency2", 777);
+            UserData.instance.boosts[1] = 3;
+            UserData.instance.dailyBonusGrade = 2;
+            first.Run("pause");
+        }
 
-        game.Run("tap UI Root/StartScene/ui/socialBtn", "wait 8", "tap UI Root/Panel/WindowCloud(Clone)/cloudBtn", "wait 3");
+        using var second = new GameRun();
+        Settings.Set("cloud_path", cloud);
+        second.Run("tap UI Root/StartScene/ui/socialBtn", "wait 8", "tap UI Root/Panel/WindowCloud(Clone)/cloudBtn", "wait 3");
 
         Assert.Equal((777, 3, 2), (UserData.instance.money.GetCount("currency2"), UserData.instance.boosts[1], UserData.instance.dailyBonusGrade));
         Assert.True(UserData.instance.isCloudAuthSynced);

@@ -38,6 +38,7 @@ namespace Garmerel.Native.Crossplatform.Cloud
 				dataString += UserData.instance.feedbackSended + "@";
 				dataString += UserData.instance.ViralityLastSend;
 			}
+			Garmerel.Native.Plugins.CloudStorage.Save(_gameSaveTag, dataString);
 		}
 		
 		public void LoadFromCloud(string gameName, string goDelegate)

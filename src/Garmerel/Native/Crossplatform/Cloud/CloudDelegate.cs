@@ -38,6 +38,15 @@ namespace Garmerel.Native.Crossplatform.Cloud
 		}
 
 		/// <summary>
+		/// Stores the player's progress in the cloud under the name the loads read: the signed-in account's, or the
+		/// local player's.
+		/// </summary>
+		public void SaveToCloud()
+		{
+			cloud.SaveToCloud(SettingsManager.IsPlatform(PlatformLocal.name) ? "indikot_fb" : "indikot_fb" + SettingsManager.GetId());
+		}
+
+		/// <summary>
 		/// The save the cloud service found; empty when there is none.
 		/// </summary>
 		public void HandleReceivedSave(string save)
