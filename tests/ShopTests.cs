@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using PFExtensions;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -15,7 +17,7 @@ public class ShopTests
     /// The game started on its own data folder, at the start screen (mapToo: taken to the map by Play, with the
     /// tutorials passed).
     /// </summary>
-    static void Start(bool mapToo = false)
+    static void Start(bool mapToo = false, Action beforePlay = null)
     {
         Engine.Reset();
         string dir = Directory.GetCurrentDirectory();
@@ -34,6 +36,7 @@ public class ShopTests
         GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
         Engine.LoadSceneNow("Boot");
         Wait(12f);
+        beforePlay?.Invoke();
         if (mapToo)
         {
             UserData.instance.tutorial.PassScenario(1);
@@ -163,5 +166,47 @@ public class ShopTests
         Assert.Equal(SpecialOfferState.show, offers.OfferController.Info.State);
         Assert.True(offers.NeedShow());
         Assert.Equal(SpecialOfferState.show, UserData.instance.lastSpecialOfferState);
+    }
+
+    [Fact]
+    public void AFailPastDot50ShowsAnInterstitialThenTheThanksWindowWhichClosesItself()
+    {
+        Start();
+        // The shipped controls keep the fail interstitial off, and only the advertising level's dot is past 50.
+        Controls.instance.hyperadxLose = true;
+        UserData.instance.levelStatistics.currentLevel = 201;
+        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(11), new List<int>());
+        Wait(5f);
+
+        Console("call Level/playPanel Fail");
+        Wait(3f);
+        Assert.NotNull(GameObject.Find("UI Root/Panel/WindowThanksForAdWatching(Clone)"));
+        Assert.InRange(PFExtension.GetTimestamp() - UserData.instance.lastHyperAdXShow, 0, 5);
+
+        Wait(4f);
+        Assert.Null(GameObject.Find("UI Root/Panel/WindowThanksForAdWatching(Clone)"));
+    }
+
+    [Fact]
+    public void TheSupersaleButtonOpensItsWindowWhoseRewardIsGivenOnceAndThenTheButtonHides()
+    {
+        Start(true, () => Controls.instance.supersaleIsOn = true);
+        const string WINDOW = "UI Root/Panel/WindowSupersale(Clone)";
+
+        Console("tap UI Root/MapUI/_supersaleButton/_button");
+        Wait(1f);
+        // The partner app counts as installed: the window offers the reward.
+        GameObject.Find(WINDOW).transform.Find("_rewardButton").gameObject.SetActive(true);
+        Console("tap " + WINDOW + "/_rewardButton");
+        Wait(2f);
+        Assert.Equal(SupersaleManager.Instance.RewardValue, UserData.instance.money.GetCount("currency2"));
+        Assert.False(GameObject.Find("UI Root/MapUI").transform.Find("_supersaleButton").gameObject.activeSelf);
+
+        WindowsManager.instance.ShowSupersaleOffer(null);
+        Wait(1f);
+        GameObject.Find(WINDOW).transform.Find("_rewardButton").gameObject.SetActive(true);
+        Console("tap " + WINDOW + "/_rewardButton");
+        Wait(2f);
+        Assert.Equal(SupersaleManager.Instance.RewardValue, UserData.instance.money.GetCount("currency2"));
     }
 }
