@@ -79,7 +79,7 @@ public class CatchMeSettings
     /// <summary>
     /// The chase starts only once the current level's dot id is above this.
     /// </summary>
-    public int level_min = 15;
+    public int level_min = 8;
     /// <summary>
     /// How many levels the kitten runs ahead.
     /// </summary>
