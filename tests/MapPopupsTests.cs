@@ -88,4 +88,30 @@ public class MapPopupsTests
             Assert.Empty(GameRun.Children("UI Root/Panel"));
         }
     }
+    [Fact]
+    public void TheKittenCaughtInTimeGivesItsRewardOnce()
+    {
+        using GameRun game = ToMap(9, false, 1, 100500);
+        game.Run("tap UI Root/Panel/WindowDailyBonus(Clone)/continueBtn", "wait 3", "tap UI Root/Panel/WindowRewardInformer(Clone)/_continueBtn", "wait 10");
+        // The kitten has run from the current level's pillow to the target, level_count levels on.
+        Assert.Equal(UserData.instance.catchMe.KittenPath[14], Engine.Find("MapScene(Clone)/kitten(Clone)").transform.position);
+        int money = Money;
+        UserData.instance.isBulbulyatorForceShowed = true;
+        UserData.instance.showRateApp = false;
+        for (int dot = 10; dot <= 13; dot++)
+        {
+            LevelLibItem level = LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, dot);
+            UserData.instance.levelStatistics.AddCompletionResult(level, level.gradingPoints[0]);
+        }
+
+        // The target won (and then won again): the reward and its popup come once.
+        foreach (bool rewarded in new[] { true, false })
+        {
+            GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, 14));
+            game.Run("wait 6", "call Level/playPanel Win", "wait 5", "tap UI Root/Panel/WindowLevelWin(Clone)/mainPartButtonsController/closeBtn", "wait 10");
+            Assert.Equal(rewarded, Engine.Find("UI Root/Panel/WindowCatchMeReward(Clone)") != null);
+            Assert.Equal(money + CatchMeManager.Instance.GetSettings().drops.GetCurrency2Count(), Money);
+            game.Run("tap UI Root/Panel/WindowCatchMeReward(Clone)/_closeBtn", "wait 2");
+        }
+    }
 }
