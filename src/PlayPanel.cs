@@ -31,6 +31,15 @@ public class PlayPanel : MonoBehaviour
 
     private const float WIN_WINDOW_DELAY = 1f;
 
+    /// <summary>
+    /// The boosts the play panel's buttons use during the level (the level's boostAfterStarts).
+    /// </summary>
+    private const int BOOST_HAMMER = 1;
+    private const int BOOST_CAT_BOMB = 5;
+    private const int BOOST_PAW = 6;
+    private const int BOOST_WHIP = 10;
+    private const int BOOST_SHUFFLE = 11;
+
     private enum HitKind
     {
         Match,
@@ -86,6 +95,16 @@ public class PlayPanel : MonoBehaviour
     [SerializeField]
     private GameObject pauseButton;
 
+    /// <summary>
+    /// The grid of the boost buttons, and the button each is copied from (its children: icon,
+    /// countLabel, selection).
+    /// </summary>
+    [SerializeField]
+    private UIGrid boostsGrid;
+
+    [SerializeField]
+    private GameObject boostButtonPrefab;
+
     public List<IvyMechanics> ivyMechanicsList = new List<IvyMechanics>();
 
     public bool isPaused { get; private set; }
@@ -106,6 +125,13 @@ public class PlayPanel : MonoBehaviour
     private bool isBusy;
 
     private GemData selectedGem;
+
+    /// <summary>
+    /// The boost chosen on its button that waits for its target on the board (0: none).
+    /// </summary>
+    private int activeBoost;
+
+    private Dictionary<int, GameObject> boostButtons = new Dictionary<int, GameObject>();
 
     private float idleTime;
 
@@ -148,6 +174,10 @@ public class PlayPanel : MonoBehaviour
         if (instance == this)
         {
             instance = null;
+        }
+        if (level != null)
+        {
+            UserData.instance.onBoostCountChange -= UpdateBoostButtons;
         }
     }
 
@@ -193,6 +223,7 @@ public class PlayPanel : MonoBehaviour
         isBusy = false;
         // A board that starts with no move is shuffled once the play begins.
         needShuffle = !level.gems.CheckHasMoves();
+        CreateBoostButtons();
         UpdateHud();
     }
 
@@ -316,6 +347,12 @@ public class PlayPanel : MonoBehaviour
         }
         idleTime = 0f;
 
+        if (activeBoost != 0)
+        {
+            OnBoostTarget(gem.cell);
+            return;
+        }
+
         if (GemLibrary.instance.IsSnitchItem(gem.libItem) && GemsLayer.gemViews.ContainsKey(gem))
         {
             gemsLayer.AnimateSnitchClick(gem);
@@ -362,7 +399,11 @@ public class PlayPanel : MonoBehaviour
 
     public void OnCellClick(CellData cell)
     {
-        if (cell.gem != null)
+        if (activeBoost != 0 && activeBoost != BOOST_PAW && CanInteract())
+        {
+            OnBoostTarget(cell);
+        }
+        else if (cell.gem != null)
         {
             OnGemClick(cell.gem);
         }
@@ -455,6 +496,160 @@ public class PlayPanel : MonoBehaviour
         turnMade = true;
         sandHitThisTurn = false;
         UpdateHud();
+    }
+
+    #endregion
+
+    #region Boosts
+
+    /// <summary>
+    /// A button for each boost of the level the player may use (a locked one has none), with the
+    /// count the player has ("+" with none: the tap offers to buy one).
+    /// </summary>
+    private void CreateBoostButtons()
+    {
+        if (boostsGrid == null || boostButtonPrefab == null || level.levelLib.boostAfterStarts == null)
+        {
+            return;
+        }
+        foreach (int id in level.levelLib.boostAfterStarts)
+        {
+            BoostLibItem boost = BoostLibrary.instance.GetItem(id);
+            if (boost == null || !boost.needs.TestIsPlayerMeets(UserData.instance))
+            {
+                continue;
+            }
+            GameObject button = NGUITools.AddChild(boostsGrid.gameObject, boostButtonPrefab);
+            button.name = "boost_" + id;
+            button.SetActive(true);
+            button.transform.Find("icon").GetComponent<UISprite>().spriteName = boost.GetSpriteName();
+            int boostId = id;
+            UIEventListener.Get(button).onClick += b => OnBoostClick(boostId);
+            boostButtons[id] = button;
+        }
+        boostsGrid.Reposition();
+        UserData.instance.onBoostCountChange += UpdateBoostButtons;
+        UpdateBoostButtons();
+    }
+
+    private void UpdateBoostButtons()
+    {
+        foreach (KeyValuePair<int, GameObject> button in boostButtons)
+        {
+            int count = GetBoostCount(button.Key);
+            button.Value.transform.Find("countLabel").GetComponent<UILabel>().text = count > 0 ? count.ToString() : "+";
+            button.Value.transform.Find("selection").gameObject.SetActive(button.Key == activeBoost);
+        }
+    }
+
+    private int GetBoostCount(int id)
+    {
+        int count;
+        UserData.instance.boosts.TryGetValue(id, out count);
+        return count;
+    }
+
+    /// <summary>
+    /// A boost the player has is chosen (a second tap puts it back); the shuffle acts at once, the
+    /// others on the cell tapped next. With none the buy window opens.
+    /// </summary>
+    private void OnBoostClick(int id)
+    {
+        if (!CanInteract())
+        {
+            return;
+        }
+        idleTime = 0f;
+        Deselect();
+
+        if (activeBoost == id || GetBoostCount(id) <= 0)
+        {
+            activeBoost = 0;
+            UpdateBoostButtons();
+            if (GetBoostCount(id) <= 0)
+            {
+                WindowsManager.instance.ShowBoostBuy(level.levelLib, id, UpdateBoostButtons);
+            }
+            return;
+        }
+
+        activeBoost = id;
+        if (id == BOOST_SHUFFLE)
+        {
+            UseBoost(id);
+            isBusy = true;
+            Shuffle();
+            return;
+        }
+        UpdateBoostButtons();
+    }
+
+    /// <summary>
+    /// The chosen boost acts on the tapped cell: the hammer smashes its gem, the cat bomb blasts
+    /// around it, the whip clears its row, and the paw swaps the gem tapped first with a neighbour
+    /// tapped next. The boost costs one and no turn; the cascade plays as after a swap.
+    /// </summary>
+    private void OnBoostTarget(CellData cell)
+    {
+        int id = activeBoost;
+        if (id == BOOST_PAW)
+        {
+            GemData gem = cell.gem;
+            if (selectedGem == null || selectedGem == gem || !selectedGem.cell.IsNeighbor(cell))
+            {
+                Deselect();
+                Select(gem);
+                return;
+            }
+            GemData first = selectedGem;
+            Deselect();
+            if (!cell.TestAllowsSwapOutGem() || !GemsLayer.gemViews.ContainsKey(gem))
+            {
+                return;
+            }
+            UseBoost(id);
+            isBusy = true;
+            gemsLayer.AnimatePawSwap(first, gem, () =>
+            {
+                level.gems.Swap(first, gem);
+                ResolveStep(new List<CellData>() { first.cell, gem.cell });
+            });
+            return;
+        }
+
+        UseBoost(id);
+        isBusy = true;
+        HitQueue hits = new HitQueue();
+        if (id == BOOST_WHIP)
+        {
+            gemsLayer.AnimateWhipHit(cell, () =>
+            {
+                AddLine(hits, cell, false);
+                RunHits(hits);
+                AfterHits();
+            });
+            return;
+        }
+        if (id == BOOST_CAT_BOMB)
+        {
+            gemsLayer.BlowBomb(cell);
+            AddArea(hits, cell, 1, HitKind.Blast);
+        }
+        else if (id == BOOST_HAMMER)
+        {
+            hits.Add(cell, HitKind.Blast);
+        }
+        RunHits(hits);
+        AfterHits();
+    }
+
+    private void UseBoost(int id)
+    {
+        UserData.instance.boosts[id] = GetBoostCount(id) - 1;
+        level.useBoost++;
+        activeBoost = 0;
+        UserData.instance.Save();
+        UpdateBoostButtons();
     }
 
     #endregion
