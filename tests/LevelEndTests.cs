@@ -94,6 +94,30 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void TheWhipUsedDuringTheLevelClearsTheTappedRowAndIsUsedUp()
+    {
+        const int WHIP = 10;
+        PlayLevel(9);
+        UserData.instance.levelStatistics.AddCompletionResult(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, 8), 20000);
+        UserData.instance.boosts[WHIP] = 1;
+        Console("call Level/playPanel Replay");
+        Wait(5f);
+        LevelData level = LevelScene.levelData;
+        CellData target = level.cells.list.Last(c => c.gem != null);
+        GemData[] row = level.cells.list.Where(c => c.row == target.row && c.gem != null).Select(c => c.gem).ToArray();
+        int turns = level.turnsLeft;
+
+        Console("tap Level/playPanel/boostsGrid/boost_" + WHIP);
+        Console("tap Level/playPanel/gemsLayer/GemLayer/gem_" + target.row + "_" + target.col);
+        Wait(4f);
+
+        Assert.All(row, gem => Assert.DoesNotContain(gem, level.gems.list));
+        Assert.Equal(0, UserData.instance.boosts[WHIP]);
+        Assert.Equal(1, level.useBoost);
+        Assert.Equal(turns, level.turnsLeft);
+    }
+
+    [Fact]
     public void ALostLevelTakesALife()
     {
         PlayLevel(1);
