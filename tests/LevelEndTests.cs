@@ -131,6 +131,27 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void ExitFromTheSettingsAsksTakesALifeOnceAndGoesToTheMap()
+    {
+        PlayLevel(1);
+        UserData.instance.tutorial.PassScenario(1);
+        int lives = UserData.instance.life.count;
+
+        Console("tap Level/playPanel/pauseButton");
+        Console("tap UI Root/Panel/WindowSettings(Clone)/exitBtn");
+        Wait(1f);
+        Assert.Contains("WindowAlert(Clone)", OpenWindows());
+        Assert.True(PlayPanel.instance.isPaused);
+        Console("tap UI Root/Panel/WindowAlert(Clone)/okBtn");
+        Wait(2f);
+        Console("tap UI Root/Panel/WindowLevelFail(Clone)/closeBtn");
+        Wait(3f);
+
+        Assert.Equal(lives - 1, UserData.instance.life.count);
+        Assert.Equal("Map", Engine.CurrentScene);
+    }
+
+    [Fact]
     public void ExtraMovesAreOfferedOnceAndBuyingThemAddsMoves()
     {
         PlayLevel(1);
