@@ -344,6 +344,7 @@ public class MapUI : BaseUI
                 callChain.AddChain(TryShowBulbulator);
                 callChain.AddChain(TryShowNews);	
                 callChain.AddChain(TryShowRateApp);
+                callChain.AddChain(TryShowFeedback);
                 callChain.AddChain(TryShowIntegrationButtons);
                 callChain.AddChain(TryShowIntegrationReward);
                 callChain.AddChain(TryShowIntegrationBook);
