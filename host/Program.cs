@@ -31,8 +31,10 @@ public static class Program
         int port = Settings.GetInt("server_port", 8931);
         GameServer.StandInServer server = null;
         if (Settings.GetBool("server_start", true))
+        {
             server = GameServer.StandInServer.Start(port, Settings.Get("server_data_path", "data/server"), Settings.Get("resources_path", "src/Resources"));
             server.AppVersion = Settings.Get("server_app_version", "1.0");
+        }
         GameServer.HostMap.Install(Settings.Get("server_hosts", "*.gamehost.example"), "http://127.0.0.1:" + port + "/", Settings.GetBool("network", true));
         return server;
     }
