@@ -124,6 +124,7 @@ public class PlayPanel : MonoBehaviour
     private int turnsSinceBird;
     private int turnsSinceTimerBomb;
     private int turnNumber;
+    private int whirlsGenerated;
 
     private bool levelHasGenerators;
 
@@ -1648,6 +1649,7 @@ public class PlayPanel : MonoBehaviour
             boardChanged |= GrowQuicksand();
             boardChanged |= MoveTornados();
             ChangeChameleons();
+            GenerateWhirl();
             MoveSnitches();
             foreach (SnitchMechanics generator in snitchGenerators)
             {
@@ -1808,6 +1810,27 @@ public class PlayPanel : MonoBehaviour
             {
                 gemsLayer.ShowTransformation(gem);
             }
+        }
+    }
+
+    /// <summary>
+    /// On a level with the whirl generator, with whirlProbability a turn puts a whirl over a simple
+    /// gem, while fewer than whirlOnFieldCount are on the board and fewer than whirlMaxCount came.
+    /// </summary>
+    private void GenerateWhirl()
+    {
+        LevelLibItem lib = level.levelLib;
+        if (!HasGenerator(LevelLibItem.ID_WHIRL_GENERATOR) || whirlsGenerated >= lib.whirlMaxCount
+            || level.cells.list.Count(c => c.hasWhirl) >= lib.whirlOnFieldCount || UnityEngine.Random.value >= lib.whirlProbability)
+        {
+            return;
+        }
+        List<CellData> targets = level.cells.list.Where(c => c.gem != null && GemLibrary.instance.IsSimpleItem(c.gem.libItem)
+            && c.TestAllowsSwapOutGem()).ToList();
+        if (targets.Count > 0)
+        {
+            targets.GetRandomElement().hasWhirl = true;
+            whirlsGenerated++;
         }
     }
 

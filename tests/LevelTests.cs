@@ -13,7 +13,7 @@ public class LevelTests
     /// A fresh player: the game boots, then the level is opened as the map opens it and its board
     /// is put in play once the prestart window has closed by itself.
     /// </summary>
-    static LevelData Open(int levelId)
+    internal static LevelData Open(int levelId)
     {
         Engine.Reset();
         string dir = Directory.GetCurrentDirectory();
@@ -34,7 +34,7 @@ public class LevelTests
         return LevelScene.levelData;
     }
 
-    static string Run(string line)
+    internal static string Run(string line)
     {
         StringWriter output = new StringWriter();
         GameConsole.Execute(line, output);
@@ -80,7 +80,7 @@ public class LevelTests
         return rows;
     }
 
-    static void Swap(int row1, int col1, int row2, int col2)
+    internal static void Swap(int row1, int col1, int row2, int col2)
     {
         Run("tap " + GEMS + "gem_" + row1 + "_" + col1);
         Run("tap " + GEMS + "gem_" + row2 + "_" + col2);
@@ -205,7 +205,7 @@ public class LevelTests
         Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
     }
 
-    static GemData Make(LevelData level, int row, int col, GemLibItem item, int colorId, bool isVertical = false)
+    internal static GemData Make(LevelData level, int row, int col, GemLibItem item, int colorId, bool isVertical = false)
     {
         GemData gem = level.cells.matrix[row][col].gem;
         gem.Transform(item, isVertical);
