@@ -76,8 +76,8 @@ public sealed class GameRun : IDisposable
     }
 
     /// <summary>
-    /// The player's data, the offer and ad managers and the tutorial cat's state live as long as the app; each test starts a
-    /// new app.
+    /// The player's data, the offer and ad managers, the tutorial cat's state and the feedback flag live as long as the
+    /// app; each test starts a new app.
     /// </summary>
     public static void NewApp()
     {
@@ -89,5 +89,6 @@ public sealed class GameRun : IDisposable
         UserData.instance.Init();
         TutorialCatAnimationSlide.catOpened = false;
         TutorialController.CanToShowCat = false;
+        Main.feedBackShow = false;
     }
 }

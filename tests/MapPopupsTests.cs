@@ -114,4 +114,18 @@ public class MapPopupsTests
             game.Run("tap UI Root/Panel/WindowCatchMeReward(Clone)/_closeBtn", "wait 2");
         }
     }
+
+    [Fact]
+    public void APayingPlayerIsAskedForFeedbackOnceARun()
+    {
+        using GameRun game = ToMap(5, false, 1, 100500);
+        UserData.instance.paid = true;
+        foreach (bool asked in new[] { true, false })
+        {
+            GlobalSceneManager.instance.ShowMap();
+            game.Run("wait 8");
+            Assert.Equal(asked, Engine.Find("UI Root/Panel/WindowFeedbackAsk(Clone)") != null);
+            game.Run("tap UI Root/Panel/WindowFeedbackAsk(Clone)/noBtn", "wait 2");
+        }
+    }
 }
