@@ -90,6 +90,8 @@ public class GoalTests
             level.score = level.levelLib.gradingPoints[0];
             level.useTurns = level.turnsCount - 1;
             Paint(level);
+            // The pieces falling in after the play come from a random of their own, started alike on each run.
+            UnityEngine.Random.InitState(1);
             play(level, met);
             Run("wait 3");
             GameObject.Find("WindowAdditionalMoves(Clone)")?.SendMessage("OnCloseClick");
