@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -15,31 +13,12 @@ public class GoalTests
 
     static LevelData Open(int levelId)
     {
-        Engine.Reset();
-        GameRun.NewApp();
-        string dir = Directory.GetCurrentDirectory();
-        while (!File.Exists(Path.Combine(dir, "Game.sln")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
-        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "goal-tests-" + Guid.NewGuid().ToString("N")));
-        Settings.Set("network", "false");
-        PlayerPrefs.Reload();
-        LibraryManager.instance.CreateLibrary(null);
-        Engine.LoadSceneNow("Boot");
-        Run("frames 2");
-        GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(levelId));
-        Run("frames 3", "wait 4");
-        return LevelScene.levelData;
+        LevelData level = LevelTests.Open(levelId);
+        Run("wait 1");
+        return level;
     }
 
-    static string Run(params string[] lines)
-    {
-        StringWriter output = new StringWriter();
-        foreach (string line in lines) GameConsole.Execute(line, output);
-        return output.ToString();
-    }
+    static string Run(params string[] lines) => string.Concat(lines.Select(LevelTests.Run));
 
     static ColorLibItem Color(int id) => ColorLibrary.instance.GetItem(id);
 

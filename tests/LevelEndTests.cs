@@ -7,31 +7,16 @@ using Xunit;
 
 public class LevelEndTests
 {
-    static readonly int PORT = GameRun.FreePort();
-    static GameServer.StandInServer server;
+    static GameRun game;
 
     /// <summary>
-    /// The game started on its own data folder and the level of the given dot opened from the start screen, as the
-    /// start-level window's Play does; the goals window has closed and the play runs.
+    /// A new run of the game and the level of the given dot opened from the start screen, as the start-level window's
+    /// Play does; the goals window has closed and the play runs.
     /// </summary>
     static void PlayLevel(int dot, params int[] startBoosts)
     {
-        Engine.Reset();
-        GameRun.NewApp();
-        string dir = Directory.GetCurrentDirectory();
-        while (!File.Exists(Path.Combine(dir, "Game.sln")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
-        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "level-end-tests-" + Guid.NewGuid().ToString("N")));
-        PlayerPrefs.Reload();
-        UserData.instance.Init();
-        server?.Dispose();
-        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
-        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
-        Engine.LoadSceneNow("Boot");
-        Wait(12f);
+        game?.Dispose();
+        game = new GameRun();
 
         foreach (int boost in startBoosts)
         {

@@ -16,6 +16,7 @@ public class LevelTests
     internal static LevelData Open(int levelId)
     {
         Engine.Reset();
+        GameRun.NewApp();
         string dir = Directory.GetCurrentDirectory();
         while (!File.Exists(Path.Combine(dir, "Game.sln")))
         {

@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Garmerel.Native.Crossplatform;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -32,10 +30,7 @@ public class ServerTests
         Settings.Set("fb_friends", "100002:Anna:Smirnova:female:true;100003:Oleg:Ivanov:male:true;100004:Maria:Kuznetsova:female:false");
         PlayerPrefs.Reload();
 
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = GameRun.FreePort();
         string serverData = Path.Combine(dataPath, "server");
         StandInServer server = serverUp ? StandInServer.Start(port, serverData, resourcesPath ?? Settings.Get("resources_path")) : null;
         HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + port + "/", true);

@@ -10,32 +10,15 @@ using Xunit;
 
 public class ShopTests
 {
-    static readonly int PORT = GameRun.FreePort();
-    static GameServer.StandInServer server;
+    static GameRun game;
 
     /// <summary>
-    /// The game started on its own data folder, at the start screen (mapToo: taken to the map by Play, with the
-    /// tutorials passed).
+    /// A new run of the game, at the start screen (mapToo: taken to the map by Play, with the tutorials passed).
     /// </summary>
     static void Start(bool mapToo = false, Action beforePlay = null)
     {
-        Engine.Reset();
-        string dir = Directory.GetCurrentDirectory();
-        while (!File.Exists(Path.Combine(dir, "Game.sln")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        Settings.Set("resources_path", Path.Combine(dir, "src", "Resources"));
-        Settings.Set("data_path", Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N")));
-        Settings.Set("network", "true");
-        PlayerPrefs.Reload();
-        UserData.instance.Init();
-        GameRun.NewApp();
-        server?.Dispose();
-        server = GameServer.StandInServer.Start(PORT, Path.Combine(Settings.Get("data_path"), "server"), Settings.Get("resources_path"));
-        GameServer.HostMap.Install("*.gamehost.example", "http://127.0.0.1:" + PORT + "/", true);
-        Engine.LoadSceneNow("Boot");
-        Wait(12f);
+        game?.Dispose();
+        game = new GameRun();
         beforePlay?.Invoke();
         if (mapToo)
         {
