@@ -700,61 +700,47 @@ public class PlayPanel : MonoBehaviour
         return FindMatches(level.cells);
     }
 
+    /// <summary>
+    /// The cell at index i of a row (horizontal) or a column.
+    /// </summary>
+    private static CellData CellInLine(CellListData cells, bool horizontal, int line, int i)
+    {
+        return horizontal ? cells.matrix[line][i] : cells.matrix[i][line];
+    }
+
     public static List<MatchGroup> FindMatches(CellListData cells)
     {
         List<MatchRun> runs = new List<MatchRun>();
 
-        for (int row = 0; row < cells.rowCount; row++)
+        // The rows first, then the columns: a run is three or more matchable gems of one colour in a line.
+        foreach (bool horizontal in new[] { true, false })
         {
-            int col = 0;
-            while (col < cells.colCount)
+            int lineCount = horizontal ? cells.rowCount : cells.colCount, length = horizontal ? cells.colCount : cells.rowCount;
+            for (int line = 0; line < lineCount; line++)
             {
-                CellData start = cells.matrix[row][col];
-                int end = col + 1;
-                if (IsMatchable(start))
+                int i = 0;
+                while (i < length)
                 {
-                    while (end < cells.colCount && IsMatchable(cells.matrix[row][end]) && cells.matrix[row][end].gem.color == start.gem.color)
+                    CellData start = CellInLine(cells, horizontal, line, i);
+                    int end = i + 1;
+                    if (IsMatchable(start))
                     {
-                        end++;
-                    }
-                    if (end - col >= 3)
-                    {
-                        MatchRun run = new MatchRun() { horizontal = true };
-                        for (int c = col; c < end; c++)
+                        while (end < length && IsMatchable(CellInLine(cells, horizontal, line, end)) && CellInLine(cells, horizontal, line, end).gem.color == start.gem.color)
                         {
-                            run.cells.Add(cells.matrix[row][c]);
+                            end++;
                         }
-                        runs.Add(run);
-                    }
-                }
-                col = end;
-            }
-        }
-
-        for (int col = 0; col < cells.colCount; col++)
-        {
-            int row = 0;
-            while (row < cells.rowCount)
-            {
-                CellData start = cells.matrix[row][col];
-                int end = row + 1;
-                if (IsMatchable(start))
-                {
-                    while (end < cells.rowCount && IsMatchable(cells.matrix[end][col]) && cells.matrix[end][col].gem.color == start.gem.color)
-                    {
-                        end++;
-                    }
-                    if (end - row >= 3)
-                    {
-                        MatchRun run = new MatchRun() { horizontal = false };
-                        for (int r = row; r < end; r++)
+                        if (end - i >= 3)
                         {
-                            run.cells.Add(cells.matrix[r][col]);
+                            MatchRun run = new MatchRun() { horizontal = horizontal };
+                            for (int k = i; k < end; k++)
+                            {
+                                run.cells.Add(CellInLine(cells, horizontal, line, k));
+                            }
+                            runs.Add(run);
                         }
-                        runs.Add(run);
                     }
+                    i = end;
                 }
-                row = end;
             }
         }
 
