@@ -92,7 +92,7 @@ public class LevelData
     private List<GemData> fishPool = new List<GemData>();
     private List<GemData> snitchPool = new List<GemData>();
 
-    private int runesCollected;
+    private Dictionary<int, int> runesCollected = new Dictionary<int, int>();
     private int birdsCollected;
     private int timerBombsDefused;
     private Dictionary<int, int> colorCollected = new Dictionary<int, int>();
@@ -385,18 +385,25 @@ public class LevelData
     /// </summary>
     public void AddCollectedColor(ColorLibItem color)
     {
-        if (color == null)
+        if (color != null)
         {
-            return;
+            AddCount(colorCollected, color.id);
         }
-        int count;
-        colorCollected.TryGetValue(color.id, out count);
-        colorCollected[color.id] = count + 1;
     }
 
-    public void AddRuneCollected()
+    /// <summary>
+    /// A rune brought down counts for the goal of its kind.
+    /// </summary>
+    public void AddRuneCollected(GemLibItem rune)
     {
-        runesCollected++;
+        AddCount(runesCollected, rune.id);
+    }
+
+    private static void AddCount(Dictionary<int, int> counts, int id)
+    {
+        int count;
+        counts.TryGetValue(id, out count);
+        counts[id] = count + 1;
     }
 
     public void AddBirdCollected(ColorLibItem color)
@@ -404,9 +411,7 @@ public class LevelData
         birdsCollected++;
         if (color != null)
         {
-            int count;
-            colorBirdsCollected.TryGetValue(color.id, out count);
-            colorBirdsCollected[color.id] = count + 1;
+            AddCount(colorBirdsCollected, color.id);
         }
     }
 
@@ -489,14 +494,12 @@ public class LevelData
         return GetShellRemainingCount() == 0;
     }
 
-    public int CalculateGuideRemainingCount()
+    /// <summary>
+    /// The runes still to bring down, of the one goal given or of all the rune goals.
+    /// </summary>
+    public int CalculateGuideRemainingCount(BaseLevelCondition only = null)
     {
-        int total = 0;
-        foreach (GuideLevelCondition condition in levelLib.conditions.guide)
-        {
-            total += condition.GetTotalCount();
-        }
-        return Math.Max(0, total - runesCollected);
+        return CalculateRemainingById(levelLib.conditions.guide, runesCollected, only);
     }
 
     public bool TestGuideGoalDone()
@@ -504,16 +507,9 @@ public class LevelData
         return CalculateGuideRemainingCount() == 0;
     }
 
-    public int CalculateColorRemainingCount()
+    public int CalculateColorRemainingCount(BaseLevelCondition only = null)
     {
-        int remaining = 0;
-        foreach (ColorLevelCondition condition in levelLib.conditions.color)
-        {
-            int count;
-            colorCollected.TryGetValue(condition.id, out count);
-            remaining += Math.Max(0, condition.GetTotalCount() - count);
-        }
-        return remaining;
+        return CalculateRemainingById(levelLib.conditions.color, colorCollected, only);
     }
 
     public bool TestColorConditionComplete()
@@ -521,14 +517,26 @@ public class LevelData
         return CalculateColorRemainingCount() == 0;
     }
 
-    public int CalculateColorBirdRemainingCount()
+    public int CalculateColorBirdRemainingCount(BaseLevelCondition only = null)
+    {
+        return CalculateRemainingById(levelLib.conditions.colorBird, colorBirdsCollected, only);
+    }
+
+    /// <summary>
+    /// What is left of each goal on an item (a colour, a rune) against what was collected of that
+    /// item; only the one goal given, when there is one.
+    /// </summary>
+    private static int CalculateRemainingById<T>(List<T> conditions, Dictionary<int, int> collected, BaseLevelCondition only) where T : BaseLevelCondition
     {
         int remaining = 0;
-        foreach (ColorBirdLevelCondition condition in levelLib.conditions.colorBird)
+        foreach (T condition in conditions)
         {
-            int count;
-            colorBirdsCollected.TryGetValue(condition.id, out count);
-            remaining += Math.Max(0, condition.GetTotalCount() - count);
+            if (only == null || condition == only)
+            {
+                int count;
+                collected.TryGetValue(condition.id, out count);
+                remaining += Math.Max(0, condition.GetTotalCount() - count);
+            }
         }
         return remaining;
     }

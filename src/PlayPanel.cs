@@ -1384,7 +1384,7 @@ public class PlayPanel : MonoBehaviour
             {
                 continue;
             }
-            level.AddRuneCollected();
+            level.AddRuneCollected(gem.libItem);
             AddScore(Controls.instance.runeGoalScore);
             if (GemsLayer.gemViews.ContainsKey(gem))
             {
@@ -2242,12 +2242,9 @@ public class PlayPanel : MonoBehaviour
     private int GetRemainingCount(BaseLevelCondition condition)
     {
         if (condition is ShellLevelCondition) return level.GetShellRemainingCount();
-        if (condition is GuideLevelCondition) return level.CalculateGuideRemainingCount();
-        if (condition is ColorLevelCondition)
-        {
-            return level.CalculateColorRemainingCount();
-        }
-        if (condition is ColorBirdLevelCondition) return level.CalculateColorBirdRemainingCount();
+        if (condition is GuideLevelCondition) return level.CalculateGuideRemainingCount(condition);
+        if (condition is ColorLevelCondition) return level.CalculateColorRemainingCount(condition);
+        if (condition is ColorBirdLevelCondition) return level.CalculateColorBirdRemainingCount(condition);
         if (condition is BirdLevelCondition) return level.GetBirdRemainingCount();
         if (condition is TimerBombLevelCondition) return level.CalculateTimerBombRemainingCount();
         if (condition is ComboLevelCondition)

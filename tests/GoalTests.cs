@@ -85,12 +85,12 @@ public class GoalTests
     [Fact]
     public void GuideRunesAtTheReceiversWin()
     {
-        // Level 5: three runes to bring down to the receivers of the bottom row.
-        AssertGoal(5, "dropDown_6", (level, met) =>
+        // Level 5: two runes 6 and a rune 10 to bring down to the receivers of the bottom row; each counts for its own goal.
+        AssertGoal(5, "dropDown_10", (level, met) =>
         {
             foreach (int col in met ? new[] { 5, 6, 7 } : new[] { 6, 7 })
             {
-                level.cells.matrix[7][col].gem.Transform(GemLibrary.instance.GetItem(6));
+                level.cells.matrix[7][col].gem.Transform(GemLibrary.instance.GetItem(met && col == 7 ? 10 : 6));
             }
             Line(level, 3, 0, 3, 1);
         });

@@ -43,7 +43,8 @@ public class LevelTests
     }
 
     /// <summary>
-    /// Gives the board the colours of the rows (one digit a cell, a colour id), all simple gems.
+    /// Gives the board the colours of the rows (one digit a cell, a colour id), all simple gems; a cell
+    /// with no gem stays empty.
     /// </summary>
     static void Paint(LevelData level, params string[] rows)
     {
@@ -52,6 +53,7 @@ public class LevelTests
             for (int col = 0; col < rows[row].Length; col++)
             {
                 GemData gem = level.cells.matrix[row][col].gem;
+                if (gem == null) continue;
                 gem.Transform(GemLibrary.instance.simpleItem);
                 gem.SetColor(ColorLibrary.instance.GetItem(rows[row][col] - '0'));
             }
@@ -204,6 +206,20 @@ public class LevelTests
         Assert.True(PlayPanel.instance.isFinished);
         Assert.Null(UserData.instance.levelStatistics.GetStatistics(1));
         Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
+    }
+
+    [Fact]
+    public void EachColourGoalCounterCountsDownItsOwnColour()
+    {
+        // Level 3: 20 gems of colour 2 and 20 of colour 3 (its top row has no corners); a line of colour 2.
+        LevelData level = Open(3);
+        Assert.Contains("gems_2 20 | gems_3 20", Run("show Level/playPanel/goalsLabel"));
+        Paint(level, With((0, "12242341")));
+        UnityEngine.Random.InitState(1);
+
+        Swap(0, 3, 0, 4);
+
+        Assert.Contains("gems_2 17 | gems_3 20", Run("show Level/playPanel/goalsLabel"));
     }
 
     internal static GemData Make(LevelData level, int row, int col, GemLibItem item, int colorId, bool isVertical = false)
