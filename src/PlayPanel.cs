@@ -140,7 +140,6 @@ public class PlayPanel : MonoBehaviour
 
     private bool turnMade;
     private bool sandHitThisTurn;
-    private bool waitingAdditionalMoves;
     private bool needGravity;
     private bool needShuffle;
 
@@ -247,16 +246,6 @@ public class PlayPanel : MonoBehaviour
         if (level == null)
         {
             return;
-        }
-
-        if (waitingAdditionalMoves && WindowsManager.instance.GetOpenWindowsCount() == 0)
-        {
-            // The offer was closed: with no turn bought the level is lost.
-            waitingAdditionalMoves = false;
-            if (!isFinished && level.turnsLeft <= 0)
-            {
-                Fail();
-            }
         }
 
         if (isPaused || isFinished)
@@ -2151,7 +2140,8 @@ public class PlayPanel : MonoBehaviour
 
     /// <summary>
     /// The turns are used up with goals left: once a level the additional turns are offered, and
-    /// else (or when the offer is closed without buying) the level is lost.
+    /// else the level is lost. The board stays busy while the offer is open: its window goes on
+    /// with the level when they are bought, or fails it once closed.
     /// </summary>
     private void OutOfMoves()
     {
@@ -2159,8 +2149,6 @@ public class PlayPanel : MonoBehaviour
         if (!LevelScene.additionalMovesShowed && afterLosing != null && afterLosing.Count > 0)
         {
             LevelScene.additionalMovesShowed = true;
-            waitingAdditionalMoves = true;
-            isBusy = false;
             WindowsManager.instance.ShowAdditionalMoves(level, BoostLibrary.instance.GetItem(afterLosing[0]), OnAdditionalMoves);
             return;
         }
@@ -2171,7 +2159,6 @@ public class PlayPanel : MonoBehaviour
     {
         level.turnsCount += ADDITIONAL_TURNS;
         level.useBoost++;
-        waitingAdditionalMoves = false;
         isBusy = false;
         Resume();
         UpdateHud();

@@ -205,7 +205,36 @@ public class LevelTests
 
         Assert.True(PlayPanel.instance.isFinished);
         Assert.Null(UserData.instance.levelStatistics.GetStatistics(1));
-        Assert.NotNull(GameObject.Find("WindowLevelFail(Clone)"));
+        Assert.Single(GameRun.Children("UI Root/Panel"), window => window.name == "WindowLevelFail(Clone)");
+    }
+
+    [Fact]
+    public void ExtraMovesBoughtOnTheLastTurnGoOnWithTheLevelUntilItIsWon()
+    {
+        LevelData level = Open(1);
+        UserData.instance.money.AddCount("currency2", 100);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        level.useTurns = level.turnsCount - 1;
+
+        Swap(0, 2, 1, 2);
+        Run("tap UI Root/Panel/WindowAdditionalMoves(Clone)/view/buyBtn");
+        Run("wait 2");
+
+        Assert.Equal(5, level.turnsLeft);
+        Assert.False(PlayPanel.instance.isFinished);
+        Assert.Null(GameObject.Find("WindowLevelFail(Clone)"));
+
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        level.score = 1000;
+        for (int i = 0; i < 15; i++)
+        {
+            level.AddCollectedColor(ColorLibrary.instance.GetItem(1));
+        }
+        Swap(0, 2, 1, 2);
+
+        Assert.Equal(4, level.turnsLeft);
+        Assert.NotNull(GameObject.Find("WindowLevelWin(Clone)"));
+        Assert.Null(GameObject.Find("WindowLevelFail(Clone)"));
     }
 
     [Fact]
