@@ -48,6 +48,12 @@ public class LevelData
     public int useTurns;
 
     /// <summary>
+    /// On a level restricted by time: the seconds left, with those the extra-time gems and the
+    /// offer added.
+    /// </summary>
+    public float timeLeft;
+
+    /// <summary>
     /// How many boosts were used on this level.
     /// </summary>
     public int useBoost;
@@ -125,6 +131,7 @@ public class LevelData
         }
 
         turnsCount = levelLib.restriction != null && levelLib.restriction.isTurnType ? levelLib.restriction.value : 0;
+        timeLeft = isTimeLevel ? levelLib.restriction.value : 0;
 
         feedCatCondition = levelLib.conditions.feedCats.Count > 0 ? levelLib.conditions.feedCats[0] : null;
         fishCountToCollect = feedCatCondition != null ? feedCatCondition.value : 0;
@@ -714,6 +721,22 @@ public class LevelData
     public int turnsLeft
     {
         get { return turnsCount - useTurns; }
+    }
+
+    /// <summary>
+    /// A level restricted by time (its restriction is of another type than turns).
+    /// </summary>
+    public bool isTimeLevel
+    {
+        get { return levelLib.restriction != null && levelLib.restriction.type != null && !levelLib.restriction.isTurnType; }
+    }
+
+    /// <summary>
+    /// The turns, or on a time level the seconds, are used up.
+    /// </summary>
+    public bool isRestrictionUsedUp
+    {
+        get { return isTimeLevel ? timeLeft <= 0 : levelLib.restriction != null && levelLib.restriction.isTurnType && turnsLeft <= 0; }
     }
 
     #endregion

@@ -25,6 +25,11 @@ public class PlayPanel : MonoBehaviour
     private const int ADDITIONAL_TURNS = 5;
 
     /// <summary>
+    /// The gem that adds Controls.extraTimeBonus seconds on a time level when it goes.
+    /// </summary>
+    private const int GEM_EXTRA_TIME = 5;
+
+    /// <summary>
     /// The time the removed gems take to blow before the others fall.
     /// </summary>
     private const float BLOW_DELAY = 0.25f;
@@ -251,6 +256,19 @@ public class PlayPanel : MonoBehaviour
         if (isPaused || isFinished)
         {
             return;
+        }
+
+        // A time level's seconds run while no window is open; when they are out and the board is
+        // still, the level ends as one out of turns does.
+        if (level.isTimeLevel && WindowsManager.instance.GetOpenWindowsCount() == 0)
+        {
+            level.timeLeft = Mathf.Max(0f, level.timeLeft - Time.deltaTime);
+            UpdateHud();
+            if (level.timeLeft <= 0 && !isBusy)
+            {
+                isBusy = true;
+                EndTurn();
+            }
         }
 
         if (needShuffle && !isBusy && interactionLocks.Count == 0)
@@ -1210,7 +1228,8 @@ public class PlayPanel : MonoBehaviour
 
     /// <summary>
     /// Takes a gem off the board, with what its kind does when it goes: a bird flies away, a
-    /// timer bomb is defused, a fish goes to the cat, a snitch or a mouse is caught.
+    /// timer bomb is defused, a fish goes to the cat, a snitch or a mouse is caught, an
+    /// extra-time gem adds seconds to a time level.
     /// </summary>
     private void RemoveGem(GemData gem)
     {
@@ -1258,6 +1277,10 @@ public class PlayPanel : MonoBehaviour
         else if (library.IsAntilineGarbageItem(gem.libItem))
         {
             AddScore(Controls.instance.antilineGarbageHitScore);
+        }
+        else if (gem.libItem.id == GEM_EXTRA_TIME && level.isTimeLevel)
+        {
+            level.timeLeft += Controls.instance.extraTimeBonus;
         }
 
         if (hasView)
@@ -1705,6 +1728,11 @@ public class PlayPanel : MonoBehaviour
 
         GemData gem = new GemData();
         gem.LoadSimple(level.GetRandomLevelColor());
+        // On a time level a gem at times adds seconds.
+        if (level.isTimeLevel && Controls.instance.GenerateExtraTimeGenerationDecision())
+        {
+            gem.Transform(GemLibrary.instance.GetItem(GEM_EXTRA_TIME));
+        }
         return gem;
     }
 
@@ -1841,7 +1869,7 @@ public class PlayPanel : MonoBehaviour
             return;
         }
 
-        if (level.levelLib.restriction != null && level.levelLib.restriction.isTurnType && level.turnsLeft <= 0)
+        if (level.isRestrictionUsedUp)
         {
             OutOfMoves();
             return;
@@ -2115,8 +2143,8 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// All goals met: the turns left turn into points, the result is saved, and the win window
-    /// comes.
+    /// All goals met: the turns (or seconds) left turn into points, the result is saved, and the
+    /// win window comes.
     /// </summary>
     private void Win()
     {
@@ -2125,6 +2153,10 @@ public class PlayPanel : MonoBehaviour
         if (level.levelLib.restriction != null && level.levelLib.restriction.isTurnType && level.turnsLeft > 0)
         {
             AddScore(level.turnsLeft * Controls.instance.convertingTurnsToScore);
+        }
+        else if (level.isTimeLevel)
+        {
+            AddScore((int)level.timeLeft * Controls.instance.convertingTimeToScore);
         }
         UpdateHud();
 
@@ -2139,9 +2171,9 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The turns are used up with goals left: once a level the additional turns are offered, and
-    /// else the level is lost. The board stays busy while the offer is open: its window goes on
-    /// with the level when they are bought, or fails it once closed.
+    /// The turns (or seconds) are used up with goals left: once a level the additional turns (or
+    /// seconds) are offered, and else the level is lost. The board stays busy while the offer is
+    /// open: its window goes on with the level when they are bought, or fails it once closed.
     /// </summary>
     private void OutOfMoves()
     {
@@ -2157,7 +2189,14 @@ public class PlayPanel : MonoBehaviour
 
     private void OnAdditionalMoves()
     {
-        level.turnsCount += ADDITIONAL_TURNS;
+        if (level.isTimeLevel)
+        {
+            level.timeLeft += Controls.instance.addTimes;
+        }
+        else
+        {
+            level.turnsCount += ADDITIONAL_TURNS;
+        }
         level.useBoost++;
         isBusy = false;
         Resume();
@@ -2194,7 +2233,8 @@ public class PlayPanel : MonoBehaviour
         }
         if (turnsLabel != null)
         {
-            turnsLabel.text = level.levelLib.restriction != null && level.levelLib.restriction.isTurnType ? level.turnsLeft.ToString() : string.Empty;
+            turnsLabel.text = level.isTimeLevel ? Mathf.CeilToInt(level.timeLeft).ToString()
+                : level.levelLib.restriction != null && level.levelLib.restriction.isTurnType ? level.turnsLeft.ToString() : string.Empty;
         }
         if (goalsLabel != null)
         {

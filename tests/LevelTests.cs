@@ -251,6 +251,32 @@ public class LevelTests
         Assert.Contains("gems_2 17 | gems_3 20", Run("show Level/playPanel/goalsLabel"));
     }
 
+    [Fact]
+    public void ATimeLevelCountsDownGainsSecondsFromAnExtraTimeGemAndFailsWhenTheTimeIsOut()
+    {
+        // Level 18 gives 90 seconds, which run once the prestart window has closed.
+        LevelData level = Open(18);
+        float start = level.timeLeft;
+        Assert.InRange(start, 80f, 90f);
+        Paint(level, With((0, "11241234"), (1, "34113412")));
+        Make(level, 0, 0, GemLibrary.instance.GetItem(5), 1);
+        UnityEngine.Random.InitState(1);
+
+        Swap(0, 2, 1, 2);
+
+        Assert.InRange(level.timeLeft, start - 4.2f + Controls.instance.extraTimeBonus, start - 4f + Controls.instance.extraTimeBonus);
+        Assert.Contains("\"" + Mathf.CeilToInt(level.timeLeft) + "\"", Run("show Level/playPanel/turnsLabel"));
+
+        Run("wait " + Mathf.CeilToInt(level.timeLeft + 1));
+        GameObject offer = GameObject.Find("WindowAdditionalMoves(Clone)");
+        Assert.NotNull(offer);
+        Assert.Equal(0f, level.timeLeft);
+        offer.SendMessage("OnCloseClick");
+        Run("wait 2");
+
+        Assert.Single(GameRun.Children("UI Root/Panel"), window => window.name == "WindowLevelFail(Clone)");
+    }
+
     internal static GemData Make(LevelData level, int row, int col, GemLibItem item, int colorId, bool isVertical = false)
     {
         GemData gem = level.cells.matrix[row][col].gem;
