@@ -2126,8 +2126,8 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// All goals met: the turns left turn into points, the result is saved, and the win window
-    /// comes.
+    /// All goals met: the turns left turn into points, the result is saved and its statistics go to
+    /// the game server, and the win window comes.
     /// </summary>
     private void Win()
     {
@@ -2142,6 +2142,7 @@ public class PlayPanel : MonoBehaviour
         LevelScene.IsItFirstWinForCurrentLevel = UserData.instance.levelStatistics.GetStatistics(level.levelLib.id) == null;
         UserData.instance.levelStatistics.AddCompletionResult(level.levelLib, level.score);
         UserData.instance.Save(false);
+        TALTETRA.RequestSync.Levels(SettingsManager.GetPlatform(), SettingsManager.GetId(), callback: UserData.instance.levelStatistics.ClearLevelsForSync);
 
         this.Invoke(WIN_WINDOW_DELAY, () =>
         {

@@ -62,6 +62,17 @@ public class FriendsTests
     }
 
     [Fact]
+    public void ARestartKeepsTheFriendsOnTheMap()
+    {
+        using GameRun game = SignedInWithFriendsOnTheServer();
+
+        game.Restart();
+
+        Assert.Equal(new[] { "Anna", "Oleg" }, GameRun.Children("MapScene(Clone)/Friends")
+            .Select(friend => friend.transform.Find("nameLabel").GetComponent<UILabel>().text).OrderBy(name => name));
+    }
+
+    [Fact]
     public void InvitesCountTowardsTheRequestLimitThatHidesAskingFriends()
     {
         using GameRun game = SignedInWithFriendsOnTheServer();

@@ -38,6 +38,15 @@ public sealed class GameRun : IDisposable
         if (signIn) Run("tap UI Root/StartScene/ui/socialBtn", "wait 8");
     }
 
+    /// <summary>The app quits and starts again on the same data folder and server: the start screen, or the map for a signed-in player.</summary>
+    public void Restart()
+    {
+        Engine.Reset();
+        NewApp();
+        Engine.LoadSceneNow("Boot");
+        Run("wait 10");
+    }
+
     /// <summary>Console commands; what they print.</summary>
     public string Run(params string[] lines)
     {
@@ -76,8 +85,8 @@ public sealed class GameRun : IDisposable
     }
 
     /// <summary>
-    /// The player's data, the offer and ad managers, the tutorial cat's state and the feedback flag live as long as the
-    /// app; each test starts a new app.
+    /// The player's data, the offer and ad managers, the friends, the tutorial cat's state and the feedback flag live as
+    /// long as the app; each test starts a new app.
     /// </summary>
     public static void NewApp()
     {
@@ -87,6 +96,7 @@ public sealed class GameRun : IDisposable
             f.SetValue(null, f.FieldType == typeof(bool) ? (object)false : null);
         }
         UserData.instance.Init();
+        FriendsManager.Clear();
         TutorialCatAnimationSlide.catOpened = false;
         TutorialController.CanToShowCat = false;
         Main.feedBackShow = false;

@@ -91,6 +91,18 @@ public class ServerTests
     }
 
     [Fact]
+    public void AWonLevelOfASignedInPlayerReachesItsFriendsTop()
+    {
+        // A new player who signs in is taken to the first level.
+        using var game = new GameRun(signIn: true);
+
+        game.Run("call Level/playPanel Win", "wait 4");
+
+        JToken top = game.Send("method=mobile_contacts&action=top&pid=100002&level=1&pids=100001")["response"]["data"];
+        Assert.Equal(("100001", LevelScene.levelData.score), ((string)top.Single()["pid"], (int)top.Single()["point"]));
+    }
+
+    [Fact]
     public void WithTheServerDownTheLocalSaveIsKept()
     {
         Start(null, serverUp: false);

@@ -214,7 +214,8 @@ namespace GameServer
             if (int.TryParse(q["currency"], out int currency)) user["currency"]["currency2"] = currency;
             if (int.TryParse(q["level"], out int level) && level > (int)user["level"]) user["level"] = level;
             if (!string.IsNullOrEmpty(q["level_statistics"])) MergeStatistics(user, JArray.Parse(q["level_statistics"]));
-            if (q["app_friends"] != null)
+            // The game sends the friends its sign-in found; a sync without them (after a restart) keeps those stored.
+            if (!string.IsNullOrEmpty(q["app_friends"]))
                 user["app_friends"] = new JArray(q["app_friends"].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
             user["last_seen"] = Now;
 
