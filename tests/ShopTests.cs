@@ -152,12 +152,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void AFailPastDot50ShowsAnInterstitialThenTheThanksWindowWhichClosesItself()
+    public void AFailPastDot50ShowsAnInterstitialThenTheThanksWindowWhichPaysTheServersRewardAndClosesItself()
     {
         Start();
-        // The shipped controls keep the fail interstitial off, and only the advertising level's dot is past 50.
-        Controls.instance.hyperadxLose = true;
+        // Only the advertising level's dot is past 50.
         UserData.instance.levelStatistics.currentLevel = 201;
+        int money = UserData.instance.money.GetCount("currency2");
         GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(11), new List<int>());
         Wait(5f);
 
@@ -165,6 +165,8 @@ public class ShopTests
         Wait(3f);
         Assert.NotNull(GameObject.Find("UI Root/Panel/WindowThanksForAdWatching(Clone)"));
         Assert.InRange(PFExtension.GetTimestamp() - UserData.instance.lastHyperAdXShow, 0, 5);
+        // The ads part of the server stand-in's sync answer names one bow.
+        Assert.Equal(money + 1, UserData.instance.money.GetCount("currency2"));
 
         Wait(4f);
         Assert.Null(GameObject.Find("UI Root/Panel/WindowThanksForAdWatching(Clone)"));

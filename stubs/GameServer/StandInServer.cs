@@ -1,6 +1,7 @@
 // Stands in for the game's server (the TALTETRA requests): HTTP on 127.0.0.1, one request at a time. Everything it
-// knows (users, level statistics, friends, gifts, filters, logs) is kept in store.json in its data folder and every
-// answer is made from that; it serves the game's own library file at the lib_url it returns.
+// knows (users, level statistics, friends, gifts, filters, logs, the ads part of the sync answer) is kept in store.json
+// in its data folder and every answer is made from that; it serves the game's own library file at the lib_url it
+// returns.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -49,6 +50,9 @@ namespace GameServer
             foreach (string key in new[] { "gifts", "logs", "billing_offers", "news" })
                 if (!(store[key] is JArray)) store[key] = new JArray();
             if (store["next_id"] == null) store["next_id"] = 1;
+            // The ads every player gets: status 0 (all kinds) and the rewards a watched interstitial draws from by weight.
+            if (!(store["ads"] is JObject))
+                store["ads"] = new JObject { ["status"] = 0, ["drops"] = new JArray(new JObject { ["weight"] = 1, ["drops"] = new JObject { ["currency2"] = 1 } }) };
 
             listener.Prefixes.Add(Address);
             listener.Start();
@@ -237,7 +241,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>The sync answer's data: the stored user, its money and level statistics, the library and the news.</summary>
+        /// <summary>The sync answer's data: the stored user, its money and level statistics, the library, the news and the ads.</summary>
         JObject UserData(JObject user, string baseUrl)
         {
             var profile = new JObject();
@@ -254,6 +258,7 @@ namespace GameServer
                 ["try_lib_url"] = lib,
                 ["library_url"] = lib,
                 ["news"] = store["news"].DeepClone(),
+                ["ads"] = store["ads"].DeepClone(),
             };
         }
 
