@@ -34,6 +34,7 @@ public static class Program
         {
             server = GameServer.StandInServer.Start(port, Settings.Get("server_data_path", "data/server"), Settings.Get("resources_path", "src/Resources"));
             server.AppVersion = Settings.Get("server_app_version", "1.0");
+            server.Country = Settings.Get("server_country", "");
         }
         GameServer.HostMap.Install(Settings.Get("server_hosts", "*.gamehost.example"), "http://127.0.0.1:" + port + "/", Settings.GetBool("network", true));
         return server;

@@ -30,6 +30,7 @@ namespace GameServer
             using (StandInServer server = StandInServer.Start(port, Get("server_data_path", "data/server"), Get("resources_path", "src/Resources")))
             {
                 server.AppVersion = Get("server_app_version", "1.0");
+                server.Country = Get("server_country", "");
                 Console.WriteLine("GameServer listening on " + server.Address);
                 while (Console.In.ReadLine() != null) { }
             }

@@ -33,6 +33,8 @@ namespace GameServer
         public int Port { get; }
         /// <summary>The lowest app version the server serves (the answer to the app's version check).</summary>
         public string AppVersion { get; set; } = "1.0";
+        /// <summary>The country a player's sync is located in (a server finds it from the device's address).</summary>
+        public string Country { get; set; } = "";
         public string Address => "http://127.0.0.1:" + Port + "/";
 
         /// <summary>Starts answering on 127.0.0.1:port; the store is read from (and written to) dataPath/store.json.</summary>
@@ -197,7 +199,6 @@ namespace GameServer
                     ["social_id"] = key.StartsWith("pid:") ? q["pid"] : "0",
                     ["register_date"] = Now,
                     ["paid"] = 0,
-                    ["country"] = "",
                     ["level"] = 1,
                     ["currency"] = new JObject(),
                     ["level_statistics"] = new JObject(),
@@ -222,6 +223,7 @@ namespace GameServer
             if (!string.IsNullOrEmpty(q["app_friends"]))
                 user["app_friends"] = new JArray(q["app_friends"].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
             user["last_seen"] = Now;
+            user["country"] = Country;
 
             return Data(UserData(user, baseUrl));
         }
