@@ -98,6 +98,8 @@ public class MapPopupsTests
         int money = Money;
         UserData.instance.isBulbulyatorForceShowed = true;
         UserData.instance.showRateApp = false;
+        // No win interstitial: its bow would count in the money too.
+        Controls.instance.hyperadxWin = false;
         for (int dot = 10; dot <= 13; dot++)
         {
             LevelLibItem level = LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, dot);
