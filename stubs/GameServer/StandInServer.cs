@@ -1,6 +1,7 @@
 // Stands in for the game's server (the TALTETRA requests): HTTP on 127.0.0.1, one request at a time. Everything it
-// knows (users, level statistics, friends, gifts, filters, logs) is kept in store.json in its data folder and every
-// answer is made from that; it serves the game's own library file at the lib_url it returns.
+// knows (users, level statistics, friends, gifts, filters, logs, the ads part of the sync answer) is kept in store.json
+// in its data folder and every answer is made from that; it serves the game's own library file at the lib_url it
+// returns.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -32,6 +33,8 @@ namespace GameServer
         public int Port { get; }
         /// <summary>The lowest app version the server serves (the answer to the app's version check).</summary>
         public string AppVersion { get; set; } = "1.0";
+        /// <summary>The country a player's sync is located in (a server finds it from the device's address).</summary>
+        public string Country { get; set; } = "";
         public string Address => "http://127.0.0.1:" + Port + "/";
 
         /// <summary>Starts answering on 127.0.0.1:port; the store is read from (and written to) dataPath/store.json.</summary>
@@ -49,6 +52,9 @@ namespace GameServer
             foreach (string key in new[] { "gifts", "logs", "billing_offers", "news" })
                 if (!(store[key] is JArray)) store[key] = new JArray();
             if (store["next_id"] == null) store["next_id"] = 1;
+            // The ads every player gets: status 0 (all kinds) and the rewards a watched interstitial draws from by weight.
+            if (!(store["ads"] is JObject))
+                store["ads"] = new JObject { ["status"] = 0, ["drops"] = new JArray(new JObject { ["weight"] = 1, ["drops"] = new JObject { ["currency2"] = 1 } }) };
 
             listener.Prefixes.Add(Address);
             listener.Start();
@@ -193,7 +199,6 @@ namespace GameServer
                     ["social_id"] = key.StartsWith("pid:") ? q["pid"] : "0",
                     ["register_date"] = Now,
                     ["paid"] = 0,
-                    ["country"] = "",
                     ["level"] = 1,
                     ["currency"] = new JObject(),
                     ["level_statistics"] = new JObject(),
@@ -214,9 +219,11 @@ namespace GameServer
             if (int.TryParse(q["currency"], out int currency)) user["currency"]["currency2"] = currency;
             if (int.TryParse(q["level"], out int level) && level > (int)user["level"]) user["level"] = level;
             if (!string.IsNullOrEmpty(q["level_statistics"])) MergeStatistics(user, JArray.Parse(q["level_statistics"]));
-            if (q["app_friends"] != null)
+            // The game sends the friends its sign-in found; a sync without them (after a restart) keeps those stored.
+            if (!string.IsNullOrEmpty(q["app_friends"]))
                 user["app_friends"] = new JArray(q["app_friends"].Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
             user["last_seen"] = Now;
+            user["country"] = Country;
 
             return Data(UserData(user, baseUrl));
         }
@@ -236,7 +243,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>The sync answer's data: the stored user, its money and level statistics, the library and the news.</summary>
+        /// <summary>The sync answer's data: the stored user, its money and level statistics, the library, the news and the ads.</summary>
         JObject UserData(JObject user, string baseUrl)
         {
             var profile = new JObject();
@@ -253,6 +260,7 @@ namespace GameServer
                 ["try_lib_url"] = lib,
                 ["library_url"] = lib,
                 ["news"] = store["news"].DeepClone(),
+                ["ads"] = store["ads"].DeepClone(),
             };
         }
 
