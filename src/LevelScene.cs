@@ -165,10 +165,30 @@ public class LevelScene : BaseScene
     }
 
     /// <summary>
-    /// The back key with no window open asks whether to leave the level.
+    /// Whether a window was open as the frame began: the window manager's back handler runs before
+    /// OnEscapeClick and has closed the top window by then.
+    /// </summary>
+    private bool windowWasOpen;
+
+    private void LateUpdate()
+    {
+        windowWasOpen = WindowsManager.instance.HasOpenWindows();
+    }
+
+    /// <summary>
+    /// The back key with a window open only closes that window (the manager does), and the level goes
+    /// on once none is left; with no window open it asks whether to leave the level.
     /// </summary>
     private void OnEscapeClick()
     {
+        if (windowWasOpen)
+        {
+            if (WindowsManager.instance.HasNoOpenWindows())
+            {
+                PlayPanel.instance.Resume();
+            }
+            return;
+        }
         if (shownQuitConfirm || PlayPanel.instance.isFinished || WindowsManager.instance.GetOpenWindowsCount() > 0)
         {
             return;

@@ -137,6 +137,29 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void BackWithAWindowOpenClosesOnlyThatWindowAndThePlayGoesOn()
+    {
+        PlayLevel(1);
+        UserData.instance.tutorial.PassScenario(1);
+
+        Console("tap Level/playPanel/pauseButton");
+        Wait(1f);
+        Assert.Contains("WindowSettings(Clone)", OpenWindows());
+        Console("key escape");
+        Wait(1f);
+        Assert.DoesNotContain(OpenWindows(), name => name.StartsWith("Window"));
+        Assert.False(PlayPanel.instance.isPaused);
+
+        Console("key escape");
+        Wait(1f);
+        Assert.Contains("WindowAlert(Clone)", OpenWindows());
+        Console("key escape");
+        Wait(1f);
+        Assert.DoesNotContain(OpenWindows(), name => name.StartsWith("Window"));
+        Assert.False(PlayPanel.instance.isPaused);
+    }
+
+    [Fact]
     public void ExtraMovesAreOfferedOnceAndBuyingThemAddsMoves()
     {
         PlayLevel(1);
