@@ -17,7 +17,8 @@ public class TutorialController
 	public static bool CanToShowCat;
 
 	/// <summary>
-	/// The scenario CheckNeedTutorial last started.
+	/// The scenario CheckNeedTutorial last started; it ends (Clear) when the cat that shows it goes
+	/// with the map.
 	/// </summary>
 	private int startedScenario;
 

@@ -23,9 +23,13 @@ public class TutorialHelpWindowController : MonoBehaviour
 		UIEventListener.Get(okBtn).onClick += OnOkClick;
 	}
 
+	/// <summary>
+	/// The cat goes with the map, and its scenario and the map's input lock end with it.
+	/// </summary>
 	private void OnDestroy()
 	{
-		TutorialController.currentScenario = -1;
+		TutorialController.instance.Clear();
+		HiderWithHighlightedAreaManager.Instance.IsLock = false;
 	}
 
 	public void Load(int scenarioId, Action callback = null)
@@ -36,8 +40,9 @@ public class TutorialHelpWindowController : MonoBehaviour
 	public void ChangeText(int scenarioId, Action callback, int step)
 	{
 		this.callback = callback;
-		// Escape waits for a scenario the player still has to pass, not for one shown again.
-		if (TutorialController.instance.OnlyCheckNeedTutorial(scenarioId))
+		// Escape waits for the scenario the map started and the player still has to pass, not for
+		// one shown again or passed as the cat loads.
+		if (TutorialController.instance.NotEndedScenario == scenarioId)
 		{
 			TutorialController.currentScenario = scenarioId;
 		}

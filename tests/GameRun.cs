@@ -89,6 +89,7 @@ public sealed class GameRun : IDisposable
         UserData.instance.Init();
         TutorialCatAnimationSlide.catOpened = false;
         TutorialController.CanToShowCat = false;
+        TutorialController.instance.Clear();
         Main.feedBackShow = false;
     }
 }

@@ -89,6 +89,28 @@ public class MapPopupsTests
         }
     }
     [Fact]
+    public void TheCatTutorialEndsWithTheMapSoItsLevelTakesTapsAndBack()
+    {
+        using GameRun game = ToMap(2, false, 1);
+        game.Run("tap UI Root/Panel/WindowBank(Clone)/viewPortraitNormal/closeBtn", "wait 5", "tap pillow [3]", "wait 3",
+                 "tap UI Root/Panel/WindowStartLevel(Clone)/buttonsController/playBtn", "wait 8");
+        Assert.Equal(3, LevelScene.levelData.levelLib.dotID);
+
+        game.Run("tap Level/playPanel/pauseButton", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowSettings(Clone)"));
+        game.Run("key escape", "wait 1", "key escape", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowAlert(Clone)"));
+    }
+
+    [Fact]
+    public void BackOnTheFirstMapOfAPlayerPastTheCatsLevelsAsksToQuit()
+    {
+        using GameRun game = ToMap(9, false, 1);
+        game.Run("key escape", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowAlert(Clone)"));
+    }
+
+    [Fact]
     public void TheKittenCaughtInTimeGivesItsRewardOnce()
     {
         using GameRun game = ToMap(9, false, 1, 100500);
