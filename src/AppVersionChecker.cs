@@ -51,6 +51,8 @@ public static class AppVersionChecker
 
 			if (IsAppNeedUpdate)
 			{
+				// The loading stops before its chain creates the library, so the prompt's strings come from the shipped one.
+				LibraryManager.instance.CreateLibrary(null);
 				WindowsManager.instance.ShowInfo(LocaleManager.instance.GetItem("window-alert-title"), LocaleManager.instance.GetItem("app-need-update"), () =>
 				{
 					Application.OpenURL(Main.playStoreLink);

@@ -153,7 +153,8 @@ public class BootTests
             Assert.True(RunUntil(() => GameObject.Find("UI Root/Panel/WindowInfo(Clone)") != null));
             Assert.True(AppVersionChecker.IsAppNeedUpdate);
             Assert.True(GlobalSceneManager.instance.isLoad);
-            Assert.Equal(LocaleManager.instance.GetItem("app-need-update"), Text("WindowInfo(Clone)/descriptionLabel"));
+            Assert.Equal("Внимание", Text("WindowInfo(Clone)/titleLabel"));
+            Assert.Equal("Вышла новая версия игры. Обнови игру, чтобы продолжить.", Text("WindowInfo(Clone)/descriptionLabel"));
 
             GameConsole.Execute("key escape", TextWriter.Null);
 
