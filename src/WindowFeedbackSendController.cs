@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Where the player writes the feedback: Write opens the support page and marks the feedback as
-/// sent, which reports true; Close reports false.
+/// Where the player writes the feedback: Write opens the support page, marks the feedback as sent
+/// and gives its reward (feedbackPrizeCount bows, which the map then shows), which reports true;
+/// Close reports false.
 /// </summary>
 public class WindowFeedbackSendController : WindowController
 {
@@ -32,6 +33,7 @@ public class WindowFeedbackSendController : WindowController
 	{
 		Main.OpenSupportWebView();
 		UserData.instance.feedbackSended = true;
+		UserData.instance.money.AddCount(CurrencyLibrary.instance.GetItem(Currency.Money).name, Controls.instance.feedbackPrizeCount);
 		UserData.instance.Save();
 		Close(true, true);
 		if (callback != null)

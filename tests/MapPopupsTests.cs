@@ -150,4 +150,19 @@ public class MapPopupsTests
             game.Run("tap UI Root/Panel/WindowFeedbackAsk(Clone)/noBtn", "wait 2");
         }
     }
+
+    [Fact]
+    public void TheFeedbackRewardReachesTheMoney()
+    {
+        using GameRun game = ToMap(5, false, 1, 100500);
+        UserData.instance.paid = true;
+        GlobalSceneManager.instance.ShowMap();
+        game.Run("wait 8", "tap UI Root/Panel/WindowFeedbackAsk(Clone)/yesBtn", "wait 2");
+        int money = Money;
+
+        game.Run("tap UI Root/Panel/WindowFeedbackSend(Clone)/writeBtn", "wait 2");
+
+        Assert.Equal(money + Controls.instance.feedbackPrizeCount, Money);
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowRewardInformer(Clone)"));
+    }
 }
