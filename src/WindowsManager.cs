@@ -364,6 +364,8 @@ public class WindowsManager : MonoBehaviour
 	public void ShowCancelAds()
 	{
 		GameObject windowObject = ShowWindow("Windows/WindowCancelAds");
+		// The map's button wants no answer; the window calls its callback on a close, a cancel or a failure.
+		windowObject.GetComponent<WindowCancelAdsController>().Load(closed => { });
 	}
 
 	public void ShowNotifications()

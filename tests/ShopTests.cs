@@ -108,6 +108,20 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheRemoveAdsPurchaseAnsweredUnpaidClosesItsWindowAndTheAdsStay()
+    {
+        Start(true);
+        WindowsManager.instance.ShowCancelAds();
+        Wait(1f);
+
+        Console("tap UI Root/Panel/WindowCancelAds(Clone)/_buyBtn");
+        Wait(1f);
+
+        Assert.Null(GameObject.Find("UI Root/Panel/WindowCancelAds(Clone)"));
+        Assert.False(UserData.instance.adsCanceled);
+    }
+
+    [Fact]
     public void TheFreeBowsVideoGivesItsBowsOnceAndStartsTheCooldown()
     {
         Start();
