@@ -99,6 +99,7 @@ public sealed class GameRun : IDisposable
         FriendsManager.Clear();
         TutorialCatAnimationSlide.catOpened = false;
         TutorialController.CanToShowCat = false;
+        TutorialController.instance.Clear();
         Main.feedBackShow = false;
     }
 }

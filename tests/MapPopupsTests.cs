@@ -89,6 +89,28 @@ public class MapPopupsTests
         }
     }
     [Fact]
+    public void TheCatTutorialEndsWithTheMapSoItsLevelTakesTapsAndBack()
+    {
+        using GameRun game = ToMap(2, false, 1);
+        game.Run("tap UI Root/Panel/WindowBank(Clone)/viewPortraitNormal/closeBtn", "wait 5", "tap pillow [3]", "wait 3",
+                 "tap UI Root/Panel/WindowStartLevel(Clone)/buttonsController/playBtn", "wait 8");
+        Assert.Equal(3, LevelScene.levelData.levelLib.dotID);
+
+        game.Run("tap Level/playPanel/pauseButton", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowSettings(Clone)"));
+        game.Run("key escape", "wait 1", "key escape", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowAlert(Clone)"));
+    }
+
+    [Fact]
+    public void BackOnTheFirstMapOfAPlayerPastTheCatsLevelsAsksToQuit()
+    {
+        using GameRun game = ToMap(9, false, 1);
+        game.Run("key escape", "wait 1");
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowAlert(Clone)"));
+    }
+
+    [Fact]
     public void TheKittenCaughtInTimeGivesItsRewardOnce()
     {
         using GameRun game = ToMap(9, false, 1, 100500);
@@ -129,5 +151,20 @@ public class MapPopupsTests
             Assert.Equal(asked, Engine.Find("UI Root/Panel/WindowFeedbackAsk(Clone)") != null);
             game.Run("tap UI Root/Panel/WindowFeedbackAsk(Clone)/noBtn", "wait 2");
         }
+    }
+
+    [Fact]
+    public void TheFeedbackRewardReachesTheMoney()
+    {
+        using GameRun game = ToMap(5, false, 1, 100500);
+        UserData.instance.paid = true;
+        GlobalSceneManager.instance.ShowMap();
+        game.Run("wait 8", "tap UI Root/Panel/WindowFeedbackAsk(Clone)/yesBtn", "wait 2");
+        int money = Money;
+
+        game.Run("tap UI Root/Panel/WindowFeedbackSend(Clone)/writeBtn", "wait 2");
+
+        Assert.Equal(money + Controls.instance.feedbackPrizeCount, Money);
+        Assert.NotNull(Engine.Find("UI Root/Panel/WindowRewardInformer(Clone)"));
     }
 }
