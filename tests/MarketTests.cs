@@ -30,4 +30,18 @@ public class MarketTests
         Assert.Equal(boost.count, UserData.instance.boosts[boost.libItem]);
         Assert.NotNull(Engine.Find("UI Root/Panel/WindowBank(Clone)"));
     }
+
+    [Fact]
+    public void AnItemIsBoughtAgainAfterTheBankWindowCloses()
+    {
+        using var game = new GameRun();
+        game.Run("call GlobalSceneManager ShowMarket", "wait 3");
+        UserData.instance.money.AddCount("currency2", 2 * MarketLibrary.instance.GetForMarket()[0].price.count);
+        string buy = "tap UI Root/MarketScene/ui/itemsGrid/WindowMarketItem(Clone)/buyBtn";
+
+        game.Run(buy, "wait 3", "tap UI Root/MarketScene/ui/bankButton", "wait 3", "tap UI Root/Panel/WindowBank(Clone)/viewPortraitNormal/closeBtn", "wait 3", buy, "wait 1");
+
+        Assert.Null(Engine.Find("UI Root/Panel/WindowBank(Clone)"));
+        Assert.Equal(0, UserData.instance.money.GetCount(CurrencyLibrary.instance.GetItem(2)));
+    }
 }
