@@ -91,4 +91,19 @@ public class MapTests
         Assert.Equal(2, MapScene.instance.currentZone.id);
         Assert.Equal(levelShown, MapScene.toLevelId);
     }
+
+    [Fact]
+    public void APinchZoomsTheMapJustEnteredFromALevel()
+    {
+        using GameRun game = PlayToMap(3);
+        game.Run("tap pillow [4]", "wait 2", "tap UI Root/Panel/WindowStartLevel(Clone)/buttonsController/playBtn", "wait 6",
+                 "call Level/playPanel Win", "wait 5", "tap UI Root/Panel/WindowLevelWin(Clone)/mainPartButtonsController/closeBtn", "wait 6");
+        tk2dCamera camera = GlobalSceneManager.instance.mainCamera;
+        float zoom = camera.ZoomFactor;
+
+        game.Run("pinch 300", "wait 1");
+
+        Assert.NotNull(MapScene.instance);
+        Assert.True(camera.ZoomFactor > zoom);
+    }
 }
