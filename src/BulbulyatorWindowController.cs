@@ -431,7 +431,7 @@ public class BulbulyatorWindowController : PanelWindowController
 
 		if (GlobalSceneManager.instance.IsMapScene())
 		{
-			var mapBase = uiRootGameObject.GetComponent<MapUI>();
+			var mapBase = uiRootGameObject.GetComponentInChildren<MapUI>();
 			if (mapBase != null)
 				mapBase.CheckBulbylator();
 		}
@@ -477,7 +477,7 @@ public class BulbulyatorWindowController : PanelWindowController
 	{
 		if (GlobalSceneManager.instance.IsMapScene())
 		{
-			var mapBase = uiRootGameObject.GetComponent<MapUI>();
+			var mapBase = uiRootGameObject.GetComponentInChildren<MapUI>();
 			if (mapBase != null)
 				mapBase.UpdateBulbulyatorCounter();
 		}

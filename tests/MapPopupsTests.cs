@@ -71,6 +71,7 @@ public class MapPopupsTests
         game.Run("tap UI Root/MapUI/bulbulyatorBtn", "wait 3", "tap UI Root/Panel/WindowBulbulyator(Clone)/uiPortrait/rewardBtn", "wait 2");
         Assert.Equal(money + GoalLibrary.instance.GetItem(1).drops.GetCurrency2Count(), Money);
         Assert.False(UserData.instance.bulbulyatorActive);
+        Assert.Null(Engine.Find("UI Root/MapUI/bulbulyatorBtn"));
     }
 
     [Fact]
