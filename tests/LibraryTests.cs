@@ -33,7 +33,7 @@ public class LibraryTests
         Assert.Equal(2, ZoneLibrary.instance.GetByLevel(9).id);
         Assert.Equal(2, MapLibrary.instance.GetByOrder(2).id);
         Assert.Null(MapLibrary.instance.GetByOrder(0));
-        Assert.Equal(4, MapLibrary.instance.GetItem(99).id);
+        Assert.Equal(8, MapLibrary.instance.GetItem(99).id);
 
         // A level's board is its field moved to row 0, column 0.
         LevelLibItem level = LevelLibrary.instance.GetItem(3);

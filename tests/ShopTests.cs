@@ -155,9 +155,7 @@ public class ShopTests
     public void AFailPastDot50ShowsAnInterstitialThenTheThanksWindowWhichClosesItself()
     {
         Start();
-        // The shipped controls keep the fail interstitial off, and only the advertising level's dot is past 50.
-        Controls.instance.hyperadxLose = true;
-        UserData.instance.levelStatistics.currentLevel = 201;
+        UserData.instance.levelStatistics.currentLevel = 51;
         GlobalSceneManager.instance.ShowLevel(LevelLibrary.instance.GetItem(11), new List<int>());
         Wait(5f);
 
@@ -171,9 +169,21 @@ public class ShopTests
     }
 
     [Fact]
+    public void APlayerPastDot50SeesTheRemoveAdsButtonAndCanWatchAVideoForALife()
+    {
+        Start(true, () => { UserData.instance.levelStatistics.currentLevel = 51; UserData.instance.life.ChangeCount(-5); });
+        Assert.NotNull(GameObject.Find("UI Root/MapUI/cancelAdsBtn"));
+
+        game.Run("tap UI Root/Panel/WindowDailyBonus(Clone)/closeBtn", "wait 2", "tap UI Root/Panel/WindowGameNotification(Clone)/notNowButton", "wait 2",
+                 "tap UI Root/MapUI/livesBtn", "wait 2", "tap UI Root/Panel/WindowNoLives(Clone)/viewMainWindow/watchBtn", "wait 3");
+        Assert.InRange(PFExtension.GetTimestamp() - UserData.instance.lastTimeLife, 0, 5);
+        Assert.Matches(@"^(29|30):\d\d$", Label("UI Root/Panel/WindowNoLives(Clone)/viewMainWindow/watchBtn/label"));
+    }
+
+    [Fact]
     public void TheSupersaleButtonOpensItsWindowWhoseRewardIsGivenOnceAndThenTheButtonHides()
     {
-        Start(true, () => Controls.instance.supersaleIsOn = true);
+        Start(true);
         const string WINDOW = "UI Root/Panel/WindowSupersale(Clone)";
 
         Console("tap UI Root/MapUI/_supersaleButton/_button");
