@@ -469,8 +469,9 @@ public class PlayPanel : MonoBehaviour
             return;
         }
 
+        // Only a line through one of the two swapped gems keeps the swap: the board may start with a line of its own.
         level.gems.Swap(first, second);
-        bool hasMatch = FindMatches().Count > 0;
+        bool hasMatch = FindMatches().Any(group => group.cells.Contains(first.cell) || group.cells.Contains(second.cell));
         level.gems.Swap(first, second);
 
         if (!hasMatch)

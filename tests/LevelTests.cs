@@ -141,8 +141,9 @@ public class LevelTests
     [Fact]
     public void ASwapThatMatchesNothingGoesBackAndCostsNoTurn()
     {
+        // The board may start with a line (here on row 7): a swap that makes none of its own still goes back.
         LevelData level = Open(1);
-        Paint(level, Plain);
+        Paint(level, With((7, "22241234")));
         GemData first = level.cells.matrix[0][0].gem;
         int turns = level.turnsLeft;
 
