@@ -373,7 +373,8 @@ public class CellData
         {
             return false;
         }
-        if (this.gem.libItem.isFixed || this.gem.bubble != null)
+        // A mouse has no view to swap (GemsLayer.CreateGemView).
+        if (this.gem.libItem.isFixed || this.gem.bubble != null || GemLibrary.instance.IsMouseItem(this.gem.libItem))
         {
             return false;
         }

@@ -143,6 +143,32 @@ public class MechanicsTests
     }
 
     [Fact]
+    public void ABoardWhoseOnlyMoveGoesThroughAMouseIsShuffled()
+    {
+        // Level 14, with the paw (level 7 passed): the 3 at (6, 6) would line up with (7, 4) and (7, 5) only by a
+        // swap with the mouse at (7, 6), which has no view to swap. The paw's swap makes no line and leaves no move,
+        // so the board is shuffled.
+        const int PAW = 6;
+        LevelTests.Open(14);
+        UserData.instance.levelStatistics.AddCompletionResult(LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, 7), 20000);
+        UserData.instance.boosts[PAW] = 1;
+        LevelTests.Run("call Level/playPanel Replay");
+        LevelTests.Run("wait 5");
+        LevelData level = LevelScene.levelData;
+        Paint(level, (7, "34123312"));
+        Assert.True(GemLibrary.instance.IsMouseItem(Gem(level, 7, 6).libItem));
+        GemData[] Threes() => new[] { Gem(level, 7, 4), Gem(level, 7, 5), Gem(level, 6, 6) };
+        GemData[] painted = Threes();
+
+        LevelTests.Run("tap Level/playPanel/boostsGrid/boost_" + PAW);
+        LevelTests.Swap(0, 0, 0, 1);
+
+        Assert.Equal(0, UserData.instance.boosts[PAW]);
+        Assert.NotEqual(painted, Threes());
+        Assert.True(level.gems.CheckHasMoves());
+    }
+
+    [Fact]
     public void ALineBlastTakesMovableGarbageButNotAntilineGarbage()
     {
         LevelData level = LevelTests.Open(16);
