@@ -1676,7 +1676,7 @@ public class PlayPanel : MonoBehaviour
             {
                 return level.PopRuneForGeneration();
             }
-            if (level.HasFishForGeneration && gems.fishCount == 0)
+            if (level.HasFishForGeneration && Controls.instance.GenerateFishGenerationDecision())
             {
                 return level.PopFishForGeneration();
             }

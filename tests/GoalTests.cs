@@ -140,6 +140,25 @@ public class GoalTests
     }
 
     [Fact]
+    public void LevelTenIsWonOnceItsTimerBombsAreDefused()
+    {
+        // Two timer bombs are placed and the refill brings the others, timerBombMaxInterval turns apart: each is
+        // matched while its count runs, and a plain line on row 6 is played while none is on the board.
+        LevelData level = Open(10);
+        level.score = level.levelLib.gradingPoints[0];
+        for (int turn = 0; turn < 20 && !PlayPanel.instance.isFinished; turn++)
+        {
+            MechanicsTests.Paint(level);
+            CellData bomb = level.TimerBombs.Select(b => b.cell).FirstOrDefault(c => c != null) ?? level.cells.matrix[6][0];
+            Line(level, bomb.row, bomb.col > 5 ? bomb.col - 2 : bomb.col, 3, bomb.row < 7 ? 1 : -1);
+        }
+        Run("wait 3");
+
+        Assert.Equal(0, level.CalculateTimerBombRemainingCount());
+        Assert.NotNull(GameObject.Find("WindowLevelWin(Clone)"));
+    }
+
+    [Fact]
     public void ComboGoalsCountTheFiguresMade()
     {
         // Level 6: figures of each kind; the last one missing is a line of four across.

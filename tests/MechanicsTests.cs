@@ -24,7 +24,7 @@ public class MechanicsTests
     /// Colours the simple gems after the rows (Plain where a row is not given); the other pieces
     /// and the empty cells stay as the level has them.
     /// </summary>
-    static void Paint(LevelData level, params (int row, string cells)[] changes)
+    internal static void Paint(LevelData level, params (int row, string cells)[] changes)
     {
         // The first board is shuffled unseeded (ArrayHelper); from the painted board on, the refills
         // repeat.
