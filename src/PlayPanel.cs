@@ -229,13 +229,19 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The gems the level puts at its bubble start cells begin in a bubble.
+    /// The gems the level puts at its bubble start cells begin in a bubble; a bubble piece of the
+    /// layout is a gem of a level colour in a bubble, as the generated ones are.
     /// </summary>
     private void WrapBubbleStartGems()
     {
         foreach (CellData cell in level.cells.list)
         {
-            if (cell.hasBubbleStartPosition && cell.gem != null && cell.gem.libItem.isColored)
+            bool isBubblePiece = cell.gem != null && GemLibrary.instance.IsBubbleItem(cell.gem.libItem);
+            if (isBubblePiece)
+            {
+                cell.gem.LoadSimple(level.GetRandomLevelColor());
+            }
+            if ((cell.hasBubbleStartPosition || isBubblePiece) && cell.gem != null && cell.gem.libItem.isColored)
             {
                 cell.gem.bubble = new BubbleController(level.levelLib.bubbleLayerCount);
             }

@@ -202,6 +202,27 @@ public class GoalTests
     }
 
     [Fact]
+    public void TheBubblesOfALayoutBurstAndCount()
+    {
+        // Level 12's bubble pieces at (3, 1) and (3, 6) are gems of a level colour in bubbles of two layers, as the
+        // generated ones: two matches next to the first burst it, and the goal counts it.
+        LevelData level = Open(12);
+        GemData bubbled = level.cells.matrix[3][1].gem;
+        Assert.True(GemLibrary.instance.IsSimpleItem(bubbled.libItem) && bubbled.color != null);
+        Assert.Equal(2, bubbled.bubble.layerCount);
+
+        for (int i = 0; i < 2; i++)
+        {
+            Paint(level);
+            Line(level, 2, 0, 3, -1);
+        }
+
+        Assert.Null(bubbled.bubble);
+        Assert.Same(bubbled, level.cells.matrix[3][1].gem);
+        Assert.Contains("bubble " + (15 - level.currentBurstBubbleCount) + "\"", Run("show Level/playPanel/goalsLabel"));
+    }
+
+    [Fact]
     public void FeedCatGoalCountsTheFishBlasted()
     {
         // Level 13: the fish at (2, 1) and (2, 6) go to the cat when the line gem of the match blasts their row.
