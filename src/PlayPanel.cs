@@ -233,13 +233,19 @@ public class PlayPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The gems the level puts at its bubble start cells begin in a bubble.
+    /// The gems the level puts at its bubble start cells begin in a bubble; a bubble piece of the
+    /// layout is a gem of a level colour in a bubble, as the generated ones are.
     /// </summary>
     private void WrapBubbleStartGems()
     {
         foreach (CellData cell in level.cells.list)
         {
-            if (cell.hasBubbleStartPosition && cell.gem != null && cell.gem.libItem.isColored)
+            bool isBubblePiece = cell.gem != null && GemLibrary.instance.IsBubbleItem(cell.gem.libItem);
+            if (isBubblePiece)
+            {
+                cell.gem.LoadSimple(level.GetRandomLevelColor());
+            }
+            if ((cell.hasBubbleStartPosition || isBubblePiece) && cell.gem != null && cell.gem.libItem.isColored)
             {
                 cell.gem.bubble = new BubbleController(level.levelLib.bubbleLayerCount);
             }
@@ -476,8 +482,9 @@ public class PlayPanel : MonoBehaviour
             return;
         }
 
+        // Only a line through one of the two swapped gems keeps the swap: the board may start with a line of its own.
         level.gems.Swap(first, second);
-        bool hasMatch = FindMatches().Count > 0;
+        bool hasMatch = FindMatches().Any(group => group.cells.Contains(first.cell) || group.cells.Contains(second.cell));
         level.gems.Swap(first, second);
 
         if (!hasMatch)
@@ -1687,7 +1694,7 @@ public class PlayPanel : MonoBehaviour
             {
                 return level.PopRuneForGeneration();
             }
-            if (level.HasFishForGeneration && gems.fishCount == 0)
+            if (level.HasFishForGeneration && Controls.instance.GenerateFishGenerationDecision())
             {
                 return level.PopFishForGeneration();
             }

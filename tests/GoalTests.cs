@@ -140,6 +140,25 @@ public class GoalTests
     }
 
     [Fact]
+    public void LevelTenIsWonOnceItsTimerBombsAreDefused()
+    {
+        // Two timer bombs are placed and the refill brings the others, timerBombMaxInterval turns apart: each is
+        // matched while its count runs, and a plain line on row 6 is played while none is on the board.
+        LevelData level = Open(10);
+        level.score = level.levelLib.gradingPoints[0];
+        for (int turn = 0; turn < 20 && !PlayPanel.instance.isFinished; turn++)
+        {
+            MechanicsTests.Paint(level);
+            CellData bomb = level.TimerBombs.Select(b => b.cell).FirstOrDefault(c => c != null) ?? level.cells.matrix[6][0];
+            Line(level, bomb.row, bomb.col > 5 ? bomb.col - 2 : bomb.col, 3, bomb.row < 7 ? 1 : -1);
+        }
+        Run("wait 3");
+
+        Assert.Equal(0, level.CalculateTimerBombRemainingCount());
+        Assert.NotNull(GameObject.Find("WindowLevelWin(Clone)"));
+    }
+
+    [Fact]
     public void ComboGoalsCountTheFiguresMade()
     {
         // Level 6: figures of each kind; the last one missing is a line of four across.
@@ -180,6 +199,27 @@ public class GoalTests
             level.cells.matrix[3][3].gem.bubble = new BubbleController(met ? 1 : 2);
             Line(level, 2, 2, 3, -1);
         });
+    }
+
+    [Fact]
+    public void TheBubblesOfALayoutBurstAndCount()
+    {
+        // Level 12's bubble pieces at (3, 1) and (3, 6) are gems of a level colour in bubbles of two layers, as the
+        // generated ones: two matches next to the first burst it, and the goal counts it.
+        LevelData level = Open(12);
+        GemData bubbled = level.cells.matrix[3][1].gem;
+        Assert.True(GemLibrary.instance.IsSimpleItem(bubbled.libItem) && bubbled.color != null);
+        Assert.Equal(2, bubbled.bubble.layerCount);
+
+        for (int i = 0; i < 2; i++)
+        {
+            Paint(level);
+            Line(level, 2, 0, 3, -1);
+        }
+
+        Assert.Null(bubbled.bubble);
+        Assert.Same(bubbled, level.cells.matrix[3][1].gem);
+        Assert.Contains("bubble " + (15 - level.currentBurstBubbleCount) + "\"", Run("show Level/playPanel/goalsLabel"));
     }
 
     [Fact]
