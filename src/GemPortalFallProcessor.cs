@@ -36,7 +36,8 @@ public class GemPortalFallProcessor
 		this.targetCell = targetCell;
 		this.gem = targetCell.gem;
 		this.view = view;
-		this.targetY = 0;
+		// The first phase ends when the view has fallen out through the bottom of the entry cell.
+		this.targetY = -(sourceCell.row + 1) * PlayPanel.CELL_HEIGHT;
 		this.colorTransformFunc = colorTransformFunc;
 		this.callback = callback;
 		// The inherited fall speed is capped at maxSpeed.
@@ -70,9 +71,11 @@ public class GemPortalFallProcessor
 		}
 
 		dy -= speed;
+		Vector3 position = view.transform.localPosition;
+		view.transform.localPosition = new Vector3 (position.x, Mathf.Max (dy, targetY), position.z);
 
-		// targetY is 0 on the first phase, so the exit is reached when the view falls to local y
-		// 0.
+		// On the first phase targetY is the bottom of the entry cell, so the exit is reached when
+		// the view has fallen out of it.
 		if (dy <= targetY)
 		{
 			if (isOut)

@@ -175,7 +175,7 @@ public class GemsLayer : MonoBehaviour
         };
 
         var gemView = gemViews[targetCell.gem];
-        GemPortalFallProcessor fallProcessor = new GemPortalFallProcessor(sourceCell, targetCell, gemView, null, myCallback, scene);
+        GemPortalFallProcessor fallProcessor = new GemPortalFallProcessor(sourceCell, targetCell, gemView, colorTransformFunc, myCallback, scene);
         fallProcessor.Start();
     }
 

@@ -130,16 +130,30 @@ public class MechanicsTests
     }
 
     [Fact]
-    public void AGemThroughAPortalWithAConverterTakesTheNextColour()
+    public void AGemThroughAPortalWithAConverterFallsOutOfTheEntryAndTakesTheNextColour()
     {
         LevelData level = LevelTests.Open(14);
         Paint(level, (6, "12343234"), (7, "34121312"));
         GemData entering = Gem(level, 3, 0);
+        UnityEngine.Transform view = GemsLayer.gemViews[entering].transform;
+        UnityEngine.Vector3 start = view.localPosition;
 
-        LevelTests.Swap(7, 4, 7, 5);
+        // The swap as LevelTests.Swap makes it, a frame at a time: the gem is seen falling out below the entry, in
+        // its column, before it comes out of the exit and lands in its cell.
+        LevelTests.Run("tap Level/playPanel/gemsLayer/GemLayer/gem_7_4");
+        LevelTests.Run("tap Level/playPanel/gemsLayer/GemLayer/gem_7_5");
+        bool seenFallingOut = false;
+        for (int frame = 0; frame < 120; frame++)
+        {
+            LevelTests.Run("frames 1");
+            seenFallingOut |= view.localPosition.x == start.x && view.localPosition.y < start.y;
+        }
 
+        Assert.True(seenFallingOut);
         Assert.Equal(4, entering.cell.col);
         Assert.Equal(4, entering.color.id);
+        Assert.Equal((entering.cell.col * PlayPanel.CELL_WIDTH, -entering.cell.row * PlayPanel.CELL_HEIGHT),
+            ((int)view.localPosition.x, (int)view.localPosition.y));
     }
 
     [Fact]
