@@ -96,6 +96,9 @@ public class LevelWinButtonsController: SocialFriendsButtonsBaseController
 				windowController.RunNextLevel();
 			}
 		}
+		else
+		{	OnNextLevelClick(btn);
+		}
 	}
 
 	/// <summary>

@@ -68,6 +68,27 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void WithSharingOffTheCombinedButtonOfTheFirstPlaceBannerOpensTheNextLevelsStartWindow()
+    {
+        game?.Dispose();
+        game = new GameRun();
+        foreach (var (pid, point) in new[] { ("100002", 500), ("100003", 300) })
+        {
+            game.Send("method=mobile_sync&action=default&pid=" + pid + "&level_statistics=" +
+                Uri.EscapeDataString("[{\"id\":\"1\",\"point\":\"" + point + "\",\"count\":\"1\",\"new_stars\":\"1\",\"stamp\":\"1\"}]"));
+        }
+        game.Run("tap UI Root/StartScene/ui/socialBtn", "wait 15");
+        Controls.instance.viralityLevelWonBest = false;
+
+        Console("call Level/playPanel Win");
+        Wait(6f);
+        Console("tap UI Root/Panel/WindowLevelWin(Clone)/socialController/fadingController/fadingPartButtonsController/shareAndNextLeveBtn");
+        Wait(2f);
+
+        Assert.Equal(new[] { "WindowStartLevel(Clone)" }, OpenWindows().Where(name => name.StartsWith("Window")));
+    }
+
+    [Fact]
     public void ABoostTakenBeforeTheStartIsSpentAndItsPieceIsOnTheBoard()
     {
         const int COLOR_BOMB = 7;
