@@ -32,9 +32,9 @@ public class LevelWinStarController : MonoBehaviour
 	private void Awake()
 	{
 		mainStarSprite = ((Component)this).gameObject.GetComponent<UISprite>();
-		// GetComponentInChildren also searches this object, so the ghost may be the main sprite
-		// when no child sprite comes first.
-		ghostStarSprite = ((Component)this).gameObject.GetComponentInChildren<UISprite>();
+		// The ghost is the child that the ghost animators move; a lookup in children would find
+		// this object's own sprite first.
+		ghostStarSprite = ((Component)ghostStarPositionAnimator).gameObject.GetComponent<UISprite>();
 	}
 
 	public void SetToGold()
