@@ -152,11 +152,10 @@ public class LevelLibrary : BaseLibrary
             {
                 sortedLevels.Add(libLevelPair.Value);
             }
-            // Any usual level with a dot shared by an earlier level is absent from levelByDot.
+            // Any usual level with a dot shared by an earlier level is absent from levelByDot, so
+            // the search starts at the level that holds the completed level's dot.
             sortedLevels.Sort(SortComparison);
-            LevelLibItem currentLevel = sortedLevels.Find(l=>l.id == completedLevel.id);
-            // IndexOf gives -1 when the completed level is not in the map, and GetRange then
-            // throws.
+            LevelLibItem currentLevel = sortedLevels.Find(l=>l.dotID == completedLevel.dotID);
             int currentLvlIndex = sortedLevels.IndexOf(currentLevel);
             int length = sortedLevels.Count - currentLvlIndex;
             List<LevelLibItem> availableLevels = sortedLevels.GetRange(currentLvlIndex, length);
