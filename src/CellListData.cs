@@ -135,7 +135,7 @@ public class CellListData {
             cellData.Load(levelCellData);
 
             if (cellData.shell != null) this.shellCount++;
-            // Once set, this flag is never reset here, not even by Clear.
+            // Once set, this flag is not reset here; Clear resets it for the next level.
             if (!quicksandModeLevel) {
                 if (cellData.hasQuicksand || cellData.hasSandGenerator) {
                     quicksandModeLevel = true;
@@ -546,8 +546,13 @@ public class CellListData {
         this.rowCount = 0;
         this.colCount = 0;
         specialElementChecklist.Clear();
+        startChestCount = 0;
+        currentChestCount = 0;
+        tornadoCellList.Clear();
+        chameleonCellList.Clear();
 
         hasTimerBombsStartPositions = false;
+        quicksandModeLevel = false;
         hasIvy = false;
         hasSnitch = false;
         hasSnitchGenerator = false;
