@@ -1036,7 +1036,7 @@ public class GemListData
             }
         }
 
-        callback(minMoveCheck != 0);
+        callback(CheckHasMoves());
     }
 
     /// <summary>
