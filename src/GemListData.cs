@@ -1137,6 +1137,7 @@ public class GemListData
         levelLib = null;
         this.availableTurns.Clear();
         hasTimerBombsStartPositions = false;
+        hasSnitchPositions = false;
     }
 
     public List<GemData> GetRandomTurnVariant()
