@@ -367,7 +367,7 @@ public class GemsLayer : MonoBehaviour
                 Debug.LogWarning("Trying to ask for null cell");
             }
             
-            if (gemData.cell == null || gemData.cell.hasFetter || gemData.cell.hasWhirl || gemData.libItem.isGuidable || gemData.cell.isMechanicsBody)
+            if (gemData.cell == null || gemData.cell.hasFetter || gemData.cell.hasWhirl || gemData.libItem.isGuidable || gemData.cell.isMechanicsBody || gemData.cell.HasDirt)
             {
                 continue;
             }
