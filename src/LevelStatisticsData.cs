@@ -131,7 +131,7 @@ public class LevelStatisticsData
                 }
                 else
                 {
-                    lastPassedLevel = LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, result - 1).id;
+                    lastPassedLevel = LevelLibrary.instance.FindLevel(LevelLibItem.TYPE_USUAL, list[0]).id;
                 }
             }
         }
