@@ -320,6 +320,12 @@ public class MapScene : BaseScene {
 			string mapSWFName = string.Format("map_{0}.swf", order);
 			
 			_mapObject = InstantiateMovieClipBehaviourGameObject(mapSWFName, "map", "map #" + order);
+			// The bundles hold no such clip either: handled as a failed bundle load.
+			if(_mapObject == null)
+			{
+				InitMap(null, bundle);
+				return;
+			}
 		}
 		
 		MovieClipBehaviour mcb = _mapObject.GetComponent<MovieClipBehaviour>();
@@ -475,8 +481,6 @@ public class MapScene : BaseScene {
                 }
 
                 if (pillow == null) {
-                    Pillow _pillowItemObject = Instantiate(pillowPrefab).GetComponent<Pillow>();
-
                     LevelLibItem levelLibData;
 
                     if(currentZone.isAdvertasing) {
@@ -494,6 +498,7 @@ public class MapScene : BaseScene {
                         break;
                     }
 
+                    Pillow _pillowItemObject = Instantiate(pillowPrefab).GetComponent<Pillow>();
                     _pillowItemObject.Load(levelLibData);
 
                     _pillowItemObject.transform.parent = pillowsTransform;
