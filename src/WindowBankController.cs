@@ -208,6 +208,8 @@ public class WindowBankController : OrientableWindowController
         Debug.Log("OnFreeClick");
         if (hasMediator)
         {
+            // Taken off first, so a click after a failed one does not add it twice.
+            AdvertisementManager.Instance.OnAdShownEventReceived -= OnShowAd;
             AdvertisementManager.Instance.OnAdShownEventReceived += OnShowAd;
         }
 
@@ -248,6 +250,11 @@ public class WindowBankController : OrientableWindowController
                 viewPortrait.label.fontSize = 80;
                 Time();
             }
+        }
+        else
+        {
+            AdvertisementManager.Instance.OnAdShownEventReceived -= OnShowAd;
+            SetEnableFreeBtn(true);
         }
     }
 

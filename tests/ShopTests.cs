@@ -127,6 +127,10 @@ public class ShopTests
         Start();
         WindowsManager.instance.ShowBank();
         Wait(2f);
+        // Offline, the tap is refused and the button comes back.
+        Settings.Set("network", "false");
+        Console("tap " + BANK + "/freeBtn");
+        Settings.Set("network", "true");
 
         Console("tap " + BANK + "/freeBtn");
         Wait(3f);
