@@ -120,13 +120,19 @@ public class PlayerLifeData
         if (quitTimestamp != 0)
         {
             lastAutoIncrementTime = quitTimestamp;
-            quitTimestamp = 0;
             int delta = -1;
             if (UserData.instance.buffs.ContainsKey(BuffLibrary.ID_INFINITY_LIFE_ONE_HOUR))
             {
                 delta = 0;
             }
+            // Spent from full, ChangeCount starts the clock now; it goes back to the quit time.
+            bool wasFull = isFull;
             ChangeCount(delta);
+            if (wasFull)
+            {
+                lastAutoIncrementTime = quitTimestamp;
+            }
+            quitTimestamp = 0;
         }
         CheckAutoIncrement();
     }

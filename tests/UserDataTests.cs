@@ -87,6 +87,12 @@ public class UserDataTests
         user.Save(true);
         Assert.Equal(4, Restart().life.count);
 
+        // A period has passed since the level was left: its life has come back.
+        user = NewStart();
+        user.life.quitTimestamp = PFExtension.GetTimestamp() - PERIOD - 10;
+        user.Save(true);
+        Assert.Equal(5, Restart().life.count);
+
         user = NewStart();
         user.ApplyDrops(new Drops(JToken.Parse("[{type: 'buff', id: 1}]")));
         user.life.quitTimestamp = PFExtension.GetTimestamp();
