@@ -229,6 +229,7 @@ public class AdMapUI : BaseUI
             // Reschedules itself every second while lives are not full; the full branch does not
             // reschedule, so the loop stops there and restarts through OnLifesChange.
             this.Invoke(1f, UpdateLifeTime);
+            lifeTimerPanel.SetActive(true);
             livesBtn.SetActive(true);
             // Narrower label shifted left to leave room for the timer; the full state widens it
             // back to 110 at x 117.

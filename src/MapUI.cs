@@ -744,6 +744,8 @@ public class MapUI : BaseUI
             // every second.
             int buffTimeLeft = UserData.instance.life.GetTimeToNextAutoIncrement();
             lifeTimeLabel.text = buffTimeLeft.SecondsToTime(false, true, true);
+            lifeTimerPanel.SetActive(true);
+            lifeCountLabel.text = FormLifeCountText();
 
             this.Invoke(1f, () => UpdateLifeTime());
             _heartIcon.spriteName = "ico_life_82x82"; 

@@ -66,6 +66,7 @@ public class ShopTests
         Wait(1.5f);
         int shown = Seconds(Label("UI Root/MapUI/lifeTimeLabel"));
         Assert.InRange(shown, life.autoIncrementPeriod - 5, life.autoIncrementPeriod);
+        Assert.True(GameObject.Find("UI Root/MapUI").transform.Find("lifeTimerPanel").gameObject.activeSelf);
 
         life.lastAutoIncrementTime -= 60;
         Wait(1.5f);
@@ -80,6 +81,13 @@ public class ShopTests
 
         Assert.Equal(life.maxCount, life.count);
         Assert.Equal(life.maxCount + "/" + life.maxCount, Regex.Replace(Label("UI Root/MapUI/lifeCountLabel"), @"\[[^\]]*\]", ""));
+
+        // The video ad screen's HUD shows the timer too.
+        Console("tap UI Root/MapUI/videoAdvBtn");
+        Wait(5f);
+        life.ChangeCount(-1);
+        Wait(1.5f);
+        Assert.True(GameObject.Find("UI Root/AdMapUI").transform.Find("lifeTimerPanel").gameObject.activeSelf);
     }
 
     [Fact]
