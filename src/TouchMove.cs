@@ -84,7 +84,7 @@ public class TouchMove : MonoBehaviour
             }
         }
 
-        float xMin = tk2dCam.resolution.x;
+        float xMin = startPos.x - Mathf.Abs(startPos.x - tk2dCam.resolution.x);
         float xMax = startPos.x + Mathf.Abs(startPos.x - tk2dCam.resolution.x);
               
         limCamPos = CamGO.transform.position;

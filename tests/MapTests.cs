@@ -37,6 +37,7 @@ public class MapTests
         Pillow current = pillows.Single(p => p.level.id == 4);
         Assert.Equal(current.transform.localPosition.y, GameObject.Find("MapScene(Clone)/currentLevelLabel").transform.localPosition.y);
         Assert.Equal(current.transform.localPosition.y, GlobalSceneManager.instance.mainCamera.transform.localPosition.y, 0);
+        Assert.Equal(current.transform.localPosition.x, GlobalSceneManager.instance.mainCamera.transform.localPosition.x, 0);
         Assert.True(pillows.Single(p => p.level.id == 1).transform.Find("star3").gameObject.activeSelf);
         Assert.False(pillows.Single(p => p.level.id == 2).transform.Find("star3").gameObject.activeSelf);
     }
