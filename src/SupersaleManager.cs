@@ -148,6 +148,8 @@ public class SupersaleManager
                 Application.systemLanguage);
             OnCheckDone(Application.systemLanguage == SystemLanguage.Russian);
         };
+        // No country is known, so there is no code: the handler goes by the system language.
+        OnLocationDetected(string.Empty);
     }
 
     /// <summary>

@@ -210,6 +210,13 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheSupersaleButtonIsHiddenOnAnEnglishDeviceOfNoKnownCountry()
+    {
+        Start(true, () => Settings.Set("language", "English"));
+        Assert.False(GameObject.Find("UI Root/MapUI").transform.Find("_supersaleButton").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheSupersaleButtonOpensItsWindowWhoseRewardIsGivenOnceAndThenTheButtonHides()
     {
         Start(true);
