@@ -163,6 +163,12 @@ public class IntegrationOfferWindowController : WindowController
             _data.closeButtonCallback();
     }
 
+    protected override void OnDestroy()
+    {
+        Main.instance.onEscapeClick -= OnEscClose;
+        base.OnDestroy();
+    }
+
     void OnRightButtonClick(GameObject btn)
     {
         // With dontCloseOnSuccess set the window stays open after the callback.

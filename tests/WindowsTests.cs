@@ -82,6 +82,22 @@ public class WindowsTests
     }
 
     [Fact]
+    public void AnIntegrationOfferClosedAnswersNoLaterEscape()
+    {
+        BootTests.NewDevice(false);
+        BootTests.Launch();
+        int closed = 0;
+
+        WindowsManager.instance.ShowIntegrationPopup(new IntegrationWindowData { reward = new List<BoostDropItem>(), closeButtonCallback = () => closed++ });
+        Frames(10);
+        Console("tap _closeBtn");
+        Frames(10);
+        Console("key escape");
+        Frames(10);
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
     public void TheOrientationLockStaysSetAfterARestart()
     {
         BootTests.NewDevice(false);
