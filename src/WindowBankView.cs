@@ -22,10 +22,10 @@ public class WindowBankView : MonoBehaviour
 	{
 		GameObject contentPanel = itemsGrid.gameObject;
         GameObject buttonPrefab = PrefabHelper.GetPrefab("Windows/WindowBank/WindowBankItem");
-		WindowBankItemController controller = buttonPrefab.GetComponent<WindowBankItemController>();
-		controller.Initialize(item);
 
         GameObject windowBankItem = NGUITools.AddChild(contentPanel, buttonPrefab);
+		WindowBankItemController controller = windowBankItem.GetComponent<WindowBankItemController>();
+		controller.Initialize(item);
 		WindowBankItemStruct itemStruct = WindowBankItemStruct.CreateNew(windowBankItem.transform.GetChild(3).gameObject, windowBankItem.transform.GetChild(2).gameObject);
 
         return itemStruct;

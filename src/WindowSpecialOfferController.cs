@@ -164,6 +164,11 @@ public class WindowSpecialOfferController : WindowController
     {
         _callback(true);
         base.CloseViaBackButton(forced);
+
+		if(_callbackTwo != null)
+		{
+			_callbackTwo();
+		}
     }
 
     private void OnBuyClick(GameObject btn)
