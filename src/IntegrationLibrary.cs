@@ -60,7 +60,7 @@ public class IntegrationLibrary : BaseLibrary
             TimeSpan dateStart = TimeSpan.FromSeconds(integration.dateStart);
             TimeSpan dateFinish = TimeSpan.FromSeconds(integration.dateFinish);
 
-            TimeSpan curenetTime = DateTime.Now - new DateTime(1970, 1, 1);
+            TimeSpan curenetTime = DateTime.UtcNow - new DateTime(1970, 1, 1);
 
             if (integration.type == type && curenetTime >= dateStart && curenetTime <= dateFinish) {
 

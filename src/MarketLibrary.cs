@@ -65,9 +65,8 @@ public class MarketLibrary : BaseLibrary
                 bool include = true;
                 foreach(BuffDropItem buff in item.drops.GetBuffItems())
                 {
-                    // Each buff overwrites include, so only the last buff in the drops decides
-                    // whether the item appears.
-                    include = !UserData.instance.buffs.ContainsKey(buff.id);
+                    // Owning any of the item's buffs keeps it out of the market.
+                    include = include && !UserData.instance.buffs.ContainsKey(buff.id);
                 }
                 if(include) list.Add(item);
             }

@@ -28,9 +28,8 @@ public class RequestSyncParser
 
 	public static string GetLibraryLanguage(string libraryUrl)
 	{
-		// Takes the first lowercase run after a digit, one any character and "_", such as "en" in
-		// "lib_42_en_".
-		string pattern = @"(?<=[0-9]._)[a-z]+(?=_)";
+		// Takes the first lowercase run after a digit and "_", such as "en" in "lib_42_en_".
+		string pattern = @"(?<=[0-9]_)[a-z]+(?=_)";
 		Regex reg = new Regex(pattern);
 		Match mat = reg.Match(libraryUrl);
 		string lang = mat.ToString();

@@ -290,7 +290,7 @@ namespace TALTETRA
 			// The base query is built from SettingsManager's stored platform and id, not from the
 			// arguments, and this runs after the account may have been stored above. Because it is
 			// a full default query, it may also write the synchronized account again.
-			q = GetDefaultQuery(SettingsManager.GetPlatform(), SettingsManager.GetId(), true, false);
+			q = GetDefaultQuery(SettingsManager.GetPlatform(), SettingsManager.GetId(), noResponse, false);
 			
 			// Statistics use the account resolved from the arguments, which can differ from the
 			// pid in the base query.
