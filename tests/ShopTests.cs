@@ -66,6 +66,7 @@ public class ShopTests
         Wait(1.5f);
         int shown = Seconds(Label("UI Root/MapUI/lifeTimeLabel"));
         Assert.InRange(shown, life.autoIncrementPeriod - 5, life.autoIncrementPeriod);
+        Assert.True(GameObject.Find("UI Root/MapUI").transform.Find("lifeTimerPanel").gameObject.activeSelf);
 
         life.lastAutoIncrementTime -= 60;
         Wait(1.5f);
@@ -80,6 +81,13 @@ public class ShopTests
 
         Assert.Equal(life.maxCount, life.count);
         Assert.Equal(life.maxCount + "/" + life.maxCount, Regex.Replace(Label("UI Root/MapUI/lifeCountLabel"), @"\[[^\]]*\]", ""));
+
+        // The video ad screen's HUD shows the timer too.
+        Console("tap UI Root/MapUI/videoAdvBtn");
+        Wait(5f);
+        life.ChangeCount(-1);
+        Wait(1.5f);
+        Assert.True(GameObject.Find("UI Root/AdMapUI").transform.Find("lifeTimerPanel").gameObject.activeSelf);
     }
 
     [Fact]
@@ -127,6 +135,10 @@ public class ShopTests
         Start();
         WindowsManager.instance.ShowBank();
         Wait(2f);
+        // Offline, the tap is refused and the button comes back.
+        Settings.Set("network", "false");
+        Console("tap " + BANK + "/freeBtn");
+        Settings.Set("network", "true");
 
         Console("tap " + BANK + "/freeBtn");
         Wait(3f);
@@ -195,6 +207,13 @@ public class ShopTests
                  "tap UI Root/MapUI/livesBtn", "wait 2", "tap UI Root/Panel/WindowNoLives(Clone)/viewMainWindow/watchBtn", "wait 3");
         Assert.InRange(PFExtension.GetTimestamp() - UserData.instance.lastTimeLife, 0, 5);
         Assert.Matches(@"^(29|30):\d\d$", Label("UI Root/Panel/WindowNoLives(Clone)/viewMainWindow/watchBtn/label"));
+    }
+
+    [Fact]
+    public void TheSupersaleButtonIsHiddenOnAnEnglishDeviceOfNoKnownCountry()
+    {
+        Start(true, () => Settings.Set("language", "English"));
+        Assert.False(GameObject.Find("UI Root/MapUI").transform.Find("_supersaleButton").gameObject.activeSelf);
     }
 
     [Fact]
