@@ -294,8 +294,9 @@ public class AppodealController : MonoBehaviour, IAdv
             Debug.LogWarning("### Show intersitial");
 
             UserData.instance.lastHyperAdXShow = PFExtension.GetTimestamp();
-            // AdvReward unsubscribes itself on the first result, and it pays whatever the result
-            // is, Failed included.
+            // AdvReward unsubscribes itself on the first result, and it pays only a Finished one;
+            // a show before that result does not add a second handler.
+            AdvertisementManager.Instance.OnAdShownEventReceived -= AdvReward;
             AdvertisementManager.Instance.OnAdShownEventReceived += AdvReward;
             Appodeal.show(Appodeal.INTERSTITIAL);
         }
@@ -304,7 +305,10 @@ public class AppodealController : MonoBehaviour, IAdv
     private void AdvReward(AdResult result)
     {
         Debug.LogWarning("### ADVREWARD!");
-        GiveReward(true);
+        if (result == AdResult.Finished)
+        {
+            GiveReward(true);
+        }
         AdvertisementManager.Instance.OnAdShownEventReceived -= AdvReward;
     }
 

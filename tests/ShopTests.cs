@@ -183,6 +183,12 @@ public class ShopTests
 
         Wait(4f);
         Assert.Null(GameObject.Find("UI Root/Panel/WindowThanksForAdWatching(Clone)"));
+
+        // Two shows before the first one's result pay one reward.
+        AdvertisementManager.Instance.ShowInterstitial();
+        AdvertisementManager.Instance.ShowInterstitial();
+        Wait(3f);
+        Assert.Equal(money + 2, UserData.instance.money.GetCount("currency2"));
     }
 
     [Fact]
