@@ -160,7 +160,12 @@ public class AppodealController : MonoBehaviour, IAdv
         // Drains everything queued, including actions enqueued during the loop, in a single frame.
         while (ExecuteOnMainThread.Count > 0)
         {
-            ExecuteOnMainThread.Dequeue().Invoke();
+            System.Action action;
+            lock (ExecuteOnMainThread)
+            {
+                action = ExecuteOnMainThread.Dequeue();
+            }
+            action.Invoke();
         }
     }
 
@@ -171,7 +176,7 @@ public class AppodealController : MonoBehaviour, IAdv
     {
         // The work is queued and run from Update so that game state is only touched on the Unity
         // main thread.
-        ExecuteOnMainThread.Enqueue(() =>
+        System.Action action = () =>
         {
             _callbackReceived = true;
             Debug.Log("appodeal: _adsShowCallback = " + _adsShowCallback);
@@ -185,7 +190,12 @@ public class AppodealController : MonoBehaviour, IAdv
             if (_adsShowCallback) {
                 AdvertisementManager.Instance.OnAdShownEventInvoke(result);
             }
-        });
+        };
+        // The listeners call this on the SDK's thread, while Update dequeues on the main thread.
+        lock (ExecuteOnMainThread)
+        {
+            ExecuteOnMainThread.Enqueue(action);
+        }
     }
 
     /// <summary>
