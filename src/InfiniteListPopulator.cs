@@ -45,8 +45,8 @@ public class InfiniteListPopulator : MonoBehaviour
     /// </summary>
     public Hashtable dataTracker = new Hashtable();
     /// <summary>
-    /// Filled at the same time as dataTracker during InitListItemWithIndex. Reset copies it back
-    /// into dataTracker.
+    /// Filled at the same time as dataTracker during InitListItemWithIndex, and cleared with it.
+    /// Reset copies it back into dataTracker.
     /// </summary>
     public Hashtable backupDataTracker = new Hashtable();
     private ArrayList originalData = new ArrayList();
@@ -71,7 +71,7 @@ public class InfiniteListPopulator : MonoBehaviour
 		if (itemPrefab == null){
 			Debug.LogError("InfiniteListPopulator:: itemPrefab is not assigned");
 		}
-		if (itemPrefab.GetComponent<InfiniteItemBehavior>() == null){
+		else if (itemPrefab.GetComponent<InfiniteItemBehavior>() == null){
 			Debug.LogError("InfiniteListPopulator:: itemPrefab is not InfinityItemBehavior");
 		}
 
@@ -115,6 +115,9 @@ public class InfiniteListPopulator : MonoBehaviour
 
         startIndex = inStartIndex;
         dataTracker.Clear();
+        backupDataTracker.Clear();
+        // The destroyed rows' handlers go with them.
+        onLateReset = null;
 
         // These are copies, so later changes to the caller's list do not shift bound rows.
         originalData = new ArrayList(inDataList);

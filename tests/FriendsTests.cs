@@ -36,6 +36,10 @@ public class FriendsTests
         game.Run("tap UI Root/MapUI/friendsBtn", "wait 5");
         Assert.Equal(new[] { "Anna Smirnova", "Oleg Ivanov" },
             Rows("inGameFriendsScrollViewController").Select(row => row.transform.Find("nameLabel").GetComponent<UILabel>().text));
+        // The lists can be loaded again.
+        Engine.Find(Window).GetComponent<TabFriendsWindowController>().LoadScrollViews();
+        game.Run("wait 3");
+        Assert.Equal(2, Rows("inGameFriendsScrollViewController").Length);
 
         game.Run("tap " + Window + "/portraitView/checkAllBtn");
         Rows("inGameFriendsScrollViewController")[1].transform.Find("checkFieldBtn").SendMessage("OnClick", null);
