@@ -58,7 +58,7 @@ public class InfiniteListPopulatorPF : MonoBehaviour
 		if (itemPrefab == null){
 			Debug.LogError("InfiniteListPopulatorPF:: itemPrefab is not assigned");
 		}
-		if (itemPrefab.GetComponent<InfiniteItemBehaviorPF>() == null){
+		else if (itemPrefab.GetComponent<InfiniteItemBehaviorPF>() == null){
 			Debug.LogError("InfiniteListPopulatorPF:: itemPrefab is not InfinityItemBehavior");
 		}
 	}
@@ -163,17 +163,18 @@ public class InfiniteListPopulatorPF : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shifts a row by the width of the whole pool. Example: 30 × 300 = 9000 units.
+	/// Shifts a row by the width of the whole pool, left for a smaller index and right for a larger
+	/// one. Example: 30 × 300 = 9000 units.
 	/// </summary>
 	private void PrepareListItemWithIndex(Transform item, int newIndex, int oldIndex)
 	{
         if (newIndex < oldIndex)
         {
-            item.localPosition += new Vector3(poolSize * cellWidth, 0f, 0f);
+            item.localPosition -= new Vector3(poolSize * cellWidth, 0f, 0f);
         }
         else
         {
-            item.localPosition -= new Vector3(poolSize * cellWidth, 0f, 0f);
+            item.localPosition += new Vector3(poolSize * cellWidth, 0f, 0f);
         }
 
 		item.GetComponent<InfiniteItemBehaviorPF>().itemDataIndex = newIndex;
