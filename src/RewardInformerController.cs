@@ -52,4 +52,10 @@ public class RewardInformerController : WindowController
         if(_closeCallback != null)
             _closeCallback();
     }
+
+    protected override void OnDestroy()
+    {
+        Main.instance.onEscapeClick -= OnEscClose;
+        base.OnDestroy();
+    }
 }

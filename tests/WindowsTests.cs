@@ -82,6 +82,22 @@ public class WindowsTests
     }
 
     [Fact]
+    public void ARewardInformerClosedByItsButtonAnswersItsCallbackOnce()
+    {
+        BootTests.NewDevice(false);
+        BootTests.Launch();
+        int answers = 0;
+
+        WindowsManager.instance.ShowRewardInformer(new List<BaseDropItem>(), () => answers++);
+        Frames(10);
+        Console("tap _continueBtn");
+        Frames(10);
+        Console("key escape");
+        Frames(10);
+        Assert.Equal(1, answers);
+    }
+
+    [Fact]
     public void TheOrientationLockStaysSetAfterARestart()
     {
         BootTests.NewDevice(false);
