@@ -140,7 +140,10 @@ public class WindowsManager : MonoBehaviour
 			Debug.Log("Hider: window removed from list, name is " + (nulledWindow == null ? "NULL" : nulledWindow.name));
 		}
 
-		TrySendClosedAllWindowsAction();
+		if(nulledWindows.Count > 0)
+		{
+			TrySendClosedAllWindowsAction();
+		}
 	}
 
 	private void CloseCurrentWindow()
@@ -192,7 +195,7 @@ public class WindowsManager : MonoBehaviour
 
 	/// <summary>
 	/// Always closes index 0 as many times as there were windows, relying on Close removing the
-	/// window from the list; a null entry stays at index 0 and is not closed.
+	/// window from the list; a destroyed window's entry is only removed.
 	/// </summary>
 	public void CloseAllOpened()
 	{
@@ -203,6 +206,10 @@ public class WindowsManager : MonoBehaviour
 			if(window != null)
 			{
 				window.Close();
+			}
+			else
+			{
+				RemoveOpenedWindow(window);
 			}
 		}
 	}
