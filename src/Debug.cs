@@ -69,9 +69,7 @@ public static class Debug
     {
         if (UnityEngine.Debug.isDebugBuild)
         {
-            // The message is converted with ToString before logging, so a null message throws here
-            // while the other Log methods do not.
-            UnityEngine.Debug.LogWarning(message.ToString());
+            UnityEngine.Debug.LogWarning(message);
         }
     }
 
@@ -79,15 +77,18 @@ public static class Debug
     {
         if (UnityEngine.Debug.isDebugBuild)
         {
-            UnityEngine.Debug.LogWarning(message.ToString(), context);
+            UnityEngine.Debug.LogWarning(message, context);
         }
     }
 
-    static public void DrawLine(Vector3 start, Vector3 end, Color color = new Color(), float duration = 0.0f, bool depthTest = true)
+    /// <summary>
+    /// Without a color the line is white, as in Unity.
+    /// </summary>
+    static public void DrawLine(Vector3 start, Vector3 end, Color? color = null, float duration = 0.0f, bool depthTest = true)
     {
         if (UnityEngine.Debug.isDebugBuild)
         {
-            UnityEngine.Debug.DrawLine(start, end, color, duration, depthTest);
+            UnityEngine.Debug.DrawLine(start, end, color ?? Color.white, duration, depthTest);
         }
     }
 
