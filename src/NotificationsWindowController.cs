@@ -23,6 +23,7 @@ public class NotificationsWindowController : OrientableWindowController
 		// When the master switch is off, every category is forced off, no matter what was saved.
 		if (UserData.instance.mainNotification)
 		{
+			SetGameNotificationsState(true);
 			SetNoLifesState(UserData.instance.liveNotification);
 			SetNewsState(UserData.instance.newsNotification);
 			SetSpecialOffersState(UserData.instance.specialNotification);
