@@ -55,6 +55,8 @@ public class ThanksForAdWatchingWindowController : MonoBehaviour
 
 	private void Close()
 	{
+		// A close by the button cancels the timer that would close the window again.
+		StopAllCoroutines();
 		if (closeDelegate == null)
 		{
 			this.OnFadeOutComplete();
