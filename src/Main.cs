@@ -118,6 +118,8 @@ public class Main : MonoBehaviour
                 // The message count is recorded before requesting presents, so
                 // OnMessageCountChange can tell whether new ones arrived.
                 this.prevMessageCount = UserData.instance.viralityCount;
+                // A handler left by an earlier resume whose request changed no count is not added twice.
+                UserData.instance.onMessageCountChange -= OnMessageCountChange;
                 UserData.instance.onMessageCountChange += OnMessageCountChange;
                 PresentsUI.GetPresentsCount();
             }
@@ -361,6 +363,7 @@ public class Main : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         callback(www.texture);
+        www.Dispose();
     }
     public delegate void EscapeHandler();
 }
