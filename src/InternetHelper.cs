@@ -24,6 +24,7 @@ public class InternetHelper : MonoBehaviour
 
         if (DeviceInfo.NetworkType == 1 && !DeviceInfo.isWiFiConnected)
         {
+            _lastResult = false;
             return false;
         }
 
