@@ -73,6 +73,8 @@ namespace GallaDex
 				
 			}
 			
+			// Only the i entries filled above are combined.
+			System.Array.Resize(ref combine, i);
 			parentMeshFilter.mesh.CombineMeshes(combine);
 			
 			
