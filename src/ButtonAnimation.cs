@@ -1,15 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// Each press or release adds a new TweenScale component, and they pile up on the object.
+/// Each press or release adds a new TweenScale component in place of the last one.
 /// </summary>
 public class ButtonAnimation : MonoBehaviour
 {
+	private TweenScale lastTween;
+
 	private void OnPress(bool pressed)
 	{
+		if(lastTween != null)
+		{
+			Destroy(lastTween);
+		}
 		if(pressed)
 		{
-			TweenScale tween = gameObject.AddComponent<TweenScale>();
+			TweenScale tween = lastTween = gameObject.AddComponent<TweenScale>();
 			// The curve overshoots to 1.2 and dips to 0.8 before settling, giving a bounce.
 			tween.animationCurve.AddKey(new Keyframe(0f, 0f));
 			tween.animationCurve.AddKey(new Keyframe(0.333f, 1.2f));
@@ -21,7 +27,7 @@ public class ButtonAnimation : MonoBehaviour
 		}
 		else
 		{
-			TweenScale tween = gameObject.AddComponent<TweenScale>();
+			TweenScale tween = lastTween = gameObject.AddComponent<TweenScale>();
 			tween.animationCurve.AddKey(new Keyframe(0f, 0f));
 			tween.animationCurve.AddKey(new Keyframe(0.333f, 1.2f));
 			tween.animationCurve.AddKey(new Keyframe(0.666f, 0.8f));

@@ -25,8 +25,8 @@ public class ButtonScaleAnimation : MonoBehaviour
         tween.animationCurve.AddKey(new Keyframe(0.666f, 0.8f));
         tween.animationCurve.AddKey(new Keyframe(1f, 1f));
         
-        // From is this object's scale, while the tween drives the child.
-        tween.from = gameObject.transform.localScale;
+        // From is the child's own scale, which the tween drives.
+        tween.from = tween.transform.localScale;
         tween.to = finalScale;
         
         tween.duration = 0.15f;
