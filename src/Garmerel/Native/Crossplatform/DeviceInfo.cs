@@ -72,7 +72,10 @@ public class DeviceInfo : MonoBehaviour
 
     public static bool IsAppInstalled(string bundleId)
     {
-        return javaClass.CallStatic<bool>("IsAppInstalled", Android.GetUnityActivity(), bundleId);
+        using (AndroidJavaObject activity = Android.GetUnityActivity())
+        {
+            return javaClass.CallStatic<bool>("IsAppInstalled", activity, bundleId);
+        }
     }
 
     public static string systemVersion
@@ -108,7 +111,10 @@ public class DeviceInfo : MonoBehaviour
     {
         get
         {
-            return javaClass.CallStatic<int>("NetworkType", Android.GetUnityActivity());
+            using (AndroidJavaObject activity = Android.GetUnityActivity())
+            {
+                return javaClass.CallStatic<int>("NetworkType", activity);
+            }
         }
     }
 
@@ -117,7 +123,10 @@ public class DeviceInfo : MonoBehaviour
     {
         get
         {
-            return javaClass.CallStatic<bool>("isWifiConnected", Android.GetUnityActivity());
+            using (AndroidJavaObject activity = Android.GetUnityActivity())
+            {
+                return javaClass.CallStatic<bool>("isWifiConnected", activity);
+            }
         }
     }
 
@@ -134,7 +143,10 @@ public class DeviceInfo : MonoBehaviour
 
         public static AndroidJavaObject GetUnityActivity()
         {	
-            return GetUnityPlayer().GetStatic<AndroidJavaObject>("currentActivity");
+            using (AndroidJavaClass unityPlayer = GetUnityPlayer())
+            {
+                return unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            }
         }
     }
     #endregion
