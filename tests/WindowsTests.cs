@@ -82,19 +82,23 @@ public class WindowsTests
     }
 
     [Fact]
-    public void AnIntegrationOfferClosedAnswersNoLaterEscape()
+    public void AWindowClosedByItsButtonAnswersNoLaterEscape()
     {
         BootTests.NewDevice(false);
         BootTests.Launch();
-        int closed = 0;
+        int answers = 0;
 
-        WindowsManager.instance.ShowIntegrationPopup(new IntegrationWindowData { reward = new List<BoostDropItem>(), closeButtonCallback = () => closed++ });
+        WindowsManager.instance.ShowRewardInformer(new List<BaseDropItem>(), () => answers++);
+        Frames(10);
+        Console("tap _continueBtn");
+        Frames(10);
+        WindowsManager.instance.ShowIntegrationPopup(new IntegrationWindowData { reward = new List<BoostDropItem>(), closeButtonCallback = () => answers++ });
         Frames(10);
         Console("tap _closeBtn");
         Frames(10);
         Console("key escape");
         Frames(10);
-        Assert.Equal(1, closed);
+        Assert.Equal(2, answers);
     }
 
     [Fact]
