@@ -87,7 +87,7 @@ public class PlatformFB : PlatformBase
             // OnLoginSuccess reads them back.
             if (FB.IsLoggedIn)
             {
-                Debug.LogWarning("ACCESS TOKEN: " + AccessToken.CurrentAccessToken);
+                Debug.LogWarning("LOGIN done: " + AccessToken.CurrentAccessToken.UserId);
                 ChangeProfile();
 
                 if (successCallback != null)

@@ -44,7 +44,7 @@ public class PlatformFacebook : PlatformBase
 
             if (FB.IsLoggedIn)
             {
-                Debug.Log("ACCESS TOKEN: " + FB.AccessToken);
+                Debug.Log("LOGIN done: " + FB.UserId);
                 ChangeProfile();
                 if (successCallback != null)
                 {
@@ -224,7 +224,7 @@ public class PlatformFacebook : PlatformBase
 
         Debug.Log("FacebookGetAppFriendsCallback:");
 
-        foreach (JToken id in token["data"])
+        foreach (JToken id in token["data"] ?? new JArray())
         {
             appFriendsIds.Add((string)id["id"]);
         }

@@ -111,9 +111,20 @@ public class BootTests
         using (StartServer(GameRun.FreePort()))
         {
             Launch();
-            GameConsole.Execute("tap UI Root/StartScene/ui/socialBtn", TextWriter.Null);
-            Assert.True(RunUntil(() => GlobalSceneManager.instance.IsMapScene()));
+            // A development build, whose log the game writes.
+            Settings.Set("debug_build", "true");
+            var log = new StringWriter();
+            TextWriter error = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                GameConsole.Execute("tap UI Root/StartScene/ui/socialBtn", TextWriter.Null);
+                Assert.True(RunUntil(() => GlobalSceneManager.instance.IsMapScene()));
+            }
+            finally { Console.SetError(error); }
             Assert.True(SettingsManager.IsSynchronized());
+            // The session's access token stays out of the log.
+            Assert.DoesNotContain(Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, log.ToString());
 
             Launch();
 
