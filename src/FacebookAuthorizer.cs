@@ -46,7 +46,9 @@ public class FacebookAuthorizer
         };
         Action onFailure = () =>
         {
-            _authorizeButton.GetComponent<Collider>().enabled = true;
+            WindowsManager.instance.HideLoading();
+            if (_authorizeButton)
+                _authorizeButton.GetComponent<Collider>().enabled = true;
             if (_failAction != null)
                 _failAction(false);
             Main.instance.saveBlock = false;

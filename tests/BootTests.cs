@@ -133,6 +133,19 @@ public class BootTests
     }
 
     [Fact]
+    public void ASignInThatTheViralitySwitchRefusesHidesTheLoadingAndFreesTheButton()
+    {
+        using var game = new GameRun();
+        Controls.instance.isOnVirality = false;
+
+        game.Run("tap UI Root/StartScene/ui/socialBtn", "wait 3");
+
+        Assert.Null(Engine.Find("UI Root/Panel/WindowLoading(Clone)"));
+        Assert.True(Engine.Find("UI Root/StartScene/ui/socialBtn").GetComponent<Collider>().enabled);
+        Assert.False(Main.instance.saveBlock);
+    }
+
+    [Fact]
     public void AServerAskingForANewerAppStopsTheLoadingAndEscapeQuits()
     {
         NewDevice(true);
