@@ -91,7 +91,7 @@ public class ReturnFriendWindowController : WindowController
         FB.API("/" + this.friendId + "?fields=id,name,picture", HttpMethod.GET, (IGraphResult result) => {
           JToken response = JToken.Parse(result.RawResult);
 
-          // With no name in the reply the window never opens and the loading indicator stays up.
+          // With no name in the reply (an error) the window closes as with an empty filter.
           if (response["name"] != null)
           {
             Debug.Log(response["name"]);
@@ -117,6 +117,12 @@ public class ReturnFriendWindowController : WindowController
             Open(true);
 
             WindowsManager.instance.HideLoading();
+          }
+          else
+          {
+            WindowsManager.instance.HideLoading();
+
+            Close(false, true);
           }
         });
       }
