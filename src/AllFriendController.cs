@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -52,7 +53,9 @@ public class AllFriendController : MonoBehaviour {
             }
             else
             {
+                inviteButton.SetActive(true);
                 NguiHelper.setButtonEnabled(inviteButton.GetComponent<UIButton>(), false);
+                sendButton.SetActive(false);
             }
         }
      
@@ -99,6 +102,7 @@ public class AllFriendController : MonoBehaviour {
 				if(isOk)
 				{
 					WindowsManager.instance.ShowLoading();
+					PlatformCurrent.Notification(vir.wallMessage, new[] { friendData.SocialId }, "give_life", OnSendNotificationDone);
 				}
 			};
       
@@ -107,7 +111,7 @@ public class AllFriendController : MonoBehaviour {
 		}
     }
 
-	private void OnSendNotificationDone(string response)
+	private void OnSendNotificationDone(List<SocialResponse> response)
     {  
         WindowsManager.instance.HideLoading();
     }
@@ -138,6 +142,7 @@ public class AllFriendController : MonoBehaviour {
 					// the row is reused.
 					UserData.instance.notAppInvites.Add(friendData.SocialId);
 					NguiHelper.setButtonEnabled(inviteButton.GetComponent<UIButton>(), false);
+					PlatformCurrent.Invite(ViralityLibrary.instance.GetByType(ViralityType.APP_REQUEST_MAIN).wallMessage, new[] { friendData.SocialId }, "invite", OnInviteNotificationDone);
 				}
 			};
     
@@ -146,7 +151,7 @@ public class AllFriendController : MonoBehaviour {
 		}
     }
 
-	private void OnInviteNotificationDone(string response)
+	private void OnInviteNotificationDone(List<SocialResponse> response)
     {
         WindowsManager.instance.HideLoading();
     }
