@@ -184,7 +184,7 @@ public class ChampionsPanelController : MonoBehaviour, IAnimatedSocialPanel
 			ViralityLibItem libItem = ViralityLibrary.instance.GetByType(constKeys.SHARE_CHAMPIONS_LIFE);
 			// Friends who already got a request are removed in place, and i-- keeps the next
 			// element from being skipped. After the loop, waitSendUserID holds only the friends
-			// who were sent a life.
+			// who were sent a life, each marked as requested with its grant.
 			for (int i = 0; i < waitSendUserID.Count; i++)
 			{				
 				BaseFriendData friendData = FriendsManager.GetBySocialId(waitSendUserID[i]);
@@ -193,6 +193,7 @@ public class ChampionsPanelController : MonoBehaviour, IAnimatedSocialPanel
 				{
 					LogTable.AddTransactionPlatformAction(libItem.id, true, UserData.instance.socialID, waitSendUserID[i], "give");
 					TALTETRA.RequestVirality.GiveLife(waitSendUserID[i]);
+					UserData.instance.AddFriendsRequestLife(key);
 				}
 				else
 				{
@@ -218,8 +219,8 @@ public class ChampionsPanelController : MonoBehaviour, IAnimatedSocialPanel
 
 	void OnLivesSent(IAppRequestResult result)
 	{
-		// A cancelled or empty dialog result is treated as not sent, so no friend is marked as
-		// requested and the button stays enabled.
+		// A cancelled or empty dialog result is treated as not sent, so the button stays enabled;
+		// the friends were marked as requested with their grants.
 		if(result == null || result.Error != null ||
 			result.RawResult == string.Empty ||
 			result.RawResult.Contains("\"cancelled\":true"))
