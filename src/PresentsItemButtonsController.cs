@@ -164,8 +164,8 @@ public class PresentsItemButtonsController : MonoBehaviour
 		
 		if(needDrop == true)
 		{
-			// The last life drop in the list wins; if none exists, index 0 is used.
-			int lifeDropIndex = 0;
+			// The last life drop in the list wins; if none exists, the index stays -1.
+			int lifeDropIndex = -1;
 			
 			for(int i = 0; i < viralityLibItem.drops.items.Count; i++) 
 			{
@@ -178,7 +178,8 @@ public class PresentsItemButtonsController : MonoBehaviour
 			
 			if(presentsUI.CurrentAction == 0)
 			{
-				if(needOnceToAll == true)
+				int lifeDropCount = lifeDropIndex < 0 ? 0 : viralityLibItem.drops.items[lifeDropIndex].count;
+				if(needOnceToAll == true && lifeDropIndex >= 0)
 				{
 					// For "get all", one informer shows the combined lives, capped at the free
 					// slots. For example, 5 gifts with 2 free slots shows 2.
@@ -193,11 +194,11 @@ public class PresentsItemButtonsController : MonoBehaviour
 					WindowsManager.instance.ShowRewardInformer(viralityLibItem.drops.items);
 				}
 				
-				if(needOnceToAll == true)
+				if(needOnceToAll == true && lifeDropIndex >= 0)
 				{
 					// Restores the shared library item's count, which was changed only for
 					// display.
-					viralityLibItem.drops.items[lifeDropIndex].count = 1;
+					viralityLibItem.drops.items[lifeDropIndex].count = lifeDropCount;
 				}
 			}
 			

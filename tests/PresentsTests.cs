@@ -63,4 +63,19 @@ public class PresentsTests
         Assert.All(game.Gifts, g => Assert.Equal((string)g["to"] == "100001" ? "accepted" : "new", (string)g["state"]));
         Assert.Equal(3, game.Gifts.Count);
     }
+
+    [Fact]
+    public void GetAllOfAGiftWithoutALifeGivesItsWholeDrop()
+    {
+        using var game = new GameRun(signIn: true);
+        game.Send("method=mobile_virality&action=give_life&virality_id=30&uid=100002&pids=100001");
+        game.Run("call GlobalSceneManager ShowPresents", "wait 5");
+        CurrencyLibItem bows = CurrencyLibrary.instance.GetItem(2);
+        int money = UserData.instance.money.GetCount(bows);
+
+        game.Run("tap UI Root/PresentsUI/getAllButton", "wait 2");
+
+        // The system gift's drop is three bows.
+        Assert.Equal(money + 3, UserData.instance.money.GetCount(bows));
+    }
 }
