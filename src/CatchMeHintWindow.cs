@@ -34,8 +34,7 @@ public class CatchMeHintWindow : MonoBehaviour
             UserData.instance.catchMe.ChaseEndTime = PFExtensions.PFExtension.GetTimestamp();
             UserData.instance.catchMe.IsCooldown = true;
             Destroy(gameObject);
-            // Destroys the KittenAnimator component only, not its GameObject.
-            Destroy(_kitten);
+            Destroy(_kitten.gameObject);
         }
     }
 }

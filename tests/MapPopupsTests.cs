@@ -141,6 +141,20 @@ public class MapPopupsTests
     }
 
     [Fact]
+    public void TheKittenLeavesTheMapWhenTheChaseTimeIsOut()
+    {
+        using GameRun game = ToMap(9, false, 1, 100500);
+        game.Run("tap UI Root/Panel/WindowDailyBonus(Clone)/continueBtn", "wait 3", "tap UI Root/Panel/WindowRewardInformer(Clone)/_continueBtn", "wait 10");
+        Assert.NotNull(Engine.Find("MapScene(Clone)/kitten(Clone)"));
+
+        UserData.instance.catchMe.ChaseStartTime -= CatchMeManager.Instance.GetSettings().chase_time;
+        game.Run("wait 2");
+
+        Assert.True(UserData.instance.catchMe.IsCooldown);
+        Assert.Null(Engine.Find("MapScene(Clone)/kitten(Clone)"));
+    }
+
+    [Fact]
     public void APayingPlayerIsAskedForFeedbackOnceARun()
     {
         using GameRun game = ToMap(5, false, 1, 100500);
