@@ -30,9 +30,8 @@ public class TabFriendsInfiniteListPopulator : InfiniteListPopulator
 
     private int CalculateColumnNumber(int itemPoolNumber)
     {
-        // Integer division runs before Ceil, so this equals the row index: index 5 with 2 columns
-        // gives 2.
-        return columnCount == 0 ? 0 : (int)Mathf.Ceil(itemPoolNumber / columnCount);
+        // The index modulo the column count: index 5 with 2 columns gives 1.
+        return columnCount == 0 ? 0 : itemPoolNumber % columnCount;
     }
 
     private int CalculateLineNumber(int itemPoolNumber)
