@@ -227,7 +227,7 @@ public class DailyBonusWindowController: PanelWindowController
 
 	private void OnRequest(IAppRequestResult result)
 	{	if (_friendForInvite != null)
-		{	if (result.Cancelled)
+		{	if (result.Cancelled || result.Error != null)
 			{	TurnOnContinueBtn();
 				if (Controls.instance.daily_bonus_invite_enabled)
 				{	UserData.IsOnVirality(InviteFriends);

@@ -191,7 +191,7 @@ public class TabFriendsItemInGameFriendsControllerCanvas : TabFriendsItemBaseCon
                 // On failure the row's own socialId is recorded, not item.friendId, and the button
                 // is disabled as if the ask had gone through.
                 string text = LocaleManager.instance.GetItem("friend-disabled-notifications-description")
-                    .Replace("{friend_name}", FriendsManager.GetBySocialId(socialId).FirstName);
+                    .Replace("{friend_name}", FriendsManager.GetBySocialId(socialId)?.FirstName);
                 WindowsManager.instance.ShowInfo(LocaleManager.instance.GetItem("error"), text, null);
                 UserData.instance.AddFriendsRequestLife(socialId);
                 SetButtonEnable(askLifeBtn, false);
@@ -295,10 +295,10 @@ public class BoostGridController : MonoBehaviour
             }
 
 
-            // Uses the final i: with 3 drops the extra money icon lands in grid 2 (3/2+1); with 5
-            // or more drops it goes to grid 3 or beyond, skipping the four-icon limit.
+            // Uses the final i, capped at the four shown drops: with 3 drops the extra money icon
+            // lands in grid 2 (3/2+1); with 4 or more it goes to grid 3.
             if (moneyCount != 0)
-                _icons.Add(CreateIconWithCount(_grid[i / 2 + 1].gameObject, _gridMoneyItemPrefab, moneyCount));
+                _icons.Add(CreateIconWithCount(_grid[Math.Min(i, 4) / 2 + 1].gameObject, _gridMoneyItemPrefab, moneyCount));
         }
 
         _grid[0].Reposition();

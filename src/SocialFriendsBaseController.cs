@@ -104,7 +104,7 @@ public abstract class SocialFriendsBaseController : MonoBehaviour
 				flag2 = true;
 				places = (SocialFriendsTopPlayerData.Places)(places + 1);
 			}
-			if (num >= result && flag && !flag2)
+			if (num >= result && flag && !flag2 && places <= SocialFriendsTopPlayerData.Places.Bronze)
 			{
 				dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, num, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
 				flag2 = true;

@@ -41,11 +41,14 @@ public class TabFriendsTabController : MonoBehaviour
 
     public void TurnOnTab(List<BaseFriendData> friendsList)
     {
-        // The empty message is only ever switched on here; TurnOffTab is the only place that hides
-        // it again.
+        // The empty message shows only over an empty list; TurnOffTab hides it too.
         if (friendsList.Count == 0)
         {
             noFriendsMessage.SetActive(true);
+        }
+        else
+        {
+            noFriendsMessage.SetActive(false);
         }
         WindowsManager.instance.ShowLoading();
         itemsGrid.gameObject.SetActive(true);                
