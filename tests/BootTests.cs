@@ -111,14 +111,38 @@ public class BootTests
         using (StartServer(GameRun.FreePort()))
         {
             Launch();
-            GameConsole.Execute("tap UI Root/StartScene/ui/socialBtn", TextWriter.Null);
-            Assert.True(RunUntil(() => GlobalSceneManager.instance.IsMapScene()));
+            // A development build, whose log the game writes.
+            Settings.Set("debug_build", "true");
+            var log = new StringWriter();
+            TextWriter error = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                GameConsole.Execute("tap UI Root/StartScene/ui/socialBtn", TextWriter.Null);
+                Assert.True(RunUntil(() => GlobalSceneManager.instance.IsMapScene()));
+            }
+            finally { Console.SetError(error); }
             Assert.True(SettingsManager.IsSynchronized());
+            // The session's access token stays out of the log.
+            Assert.DoesNotContain(Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, log.ToString());
 
             Launch();
 
             Assert.True(RunUntil(() => GlobalSceneManager.instance.IsMapScene(), 5f));
         }
+    }
+
+    [Fact]
+    public void ASignInThatTheViralitySwitchRefusesHidesTheLoadingAndFreesTheButton()
+    {
+        using var game = new GameRun();
+        Controls.instance.isOnVirality = false;
+
+        game.Run("tap UI Root/StartScene/ui/socialBtn", "wait 3");
+
+        Assert.Null(Engine.Find("UI Root/Panel/WindowLoading(Clone)"));
+        Assert.True(Engine.Find("UI Root/StartScene/ui/socialBtn").GetComponent<Collider>().enabled);
+        Assert.False(Main.instance.saveBlock);
     }
 
     [Fact]
