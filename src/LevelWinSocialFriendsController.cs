@@ -83,8 +83,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 			return;
 		}
 		// A non-null token means this run's score tops every friend in the list.
-		JToken val = FriendsManager.CheckIfBestOnLevel(levelData.score, jArray);
-		isFirstPlace = val != (JToken)null;
+		isFirstPlace = FriendsManager.CheckIfBestOnLevel(levelData.score, jArray) != null;
 		_fadingPartLevelId.LoadLevelId();
 		if (isFirstPlace)
 		{
@@ -100,7 +99,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				}
 				else
 				{
-					((Component)bestPanel.Find("Gold")).gameObject.SetActive(false);
+					bestPanel.Find("Gold").gameObject.SetActive(false);
 				}
 				if (places.ContainsKey(SocialFriendsTopPlayerData.Places.Silver))
 				{
@@ -108,7 +107,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				}
 				else
 				{
-					((Component)bestPanel.Find("Silver")).gameObject.SetActive(false);
+					bestPanel.Find("Silver").gameObject.SetActive(false);
 				}
 				if (places.ContainsKey(SocialFriendsTopPlayerData.Places.Bronze))
 				{
@@ -116,7 +115,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 				}
 				else
 				{
-					((Component)bestPanel.Find("Bronze")).gameObject.SetActive(false);
+					bestPanel.Find("Bronze").gameObject.SetActive(false);
 				}
 			}
 		}
@@ -158,25 +157,25 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	/// </summary>
 	private void LoadDataToFadingPart(Transform panelTransform, string place, SocialFriendsTopPlayerData playerData)
 	{
-		Transform val = panelTransform.Find(place);
-		Transform val2 = val.Find("Name");
+		Transform slot = panelTransform.Find(place);
+		Transform nameTransform = slot.Find("Name");
 		// Name is optional in a slot; Score and Avatar/Photo are required.
-		if (val2 != null)
+		if (nameTransform != null)
 		{
-			UILabel component = ((Component)val2).GetComponent<UILabel>();
-			component.text = playerData.name;
-			LabelTranslator component2 = ((Component)component).gameObject.GetComponent<LabelTranslator>();
-			if (component2 != null)
+			UILabel nameLabel = nameTransform.GetComponent<UILabel>();
+			nameLabel.text = playerData.name;
+			LabelTranslator translator = nameLabel.gameObject.GetComponent<LabelTranslator>();
+			if (translator != null)
 			{
-				component2.FontChange();
+				translator.FontChange();
 			}
-			component.CheckTextHasNotSupportedSymbols(playerData.youOrFriendText);
+			nameLabel.CheckTextHasNotSupportedSymbols(playerData.youOrFriendText);
 		}
-		UILabel component3 = ((Component)val.Find("Score")).GetComponent<UILabel>();
-		component3.text = playerData.score.ToString();
-		DownloadTexTop component4 = ((Component)val.Find("Avatar").Find("Photo")).GetComponent<DownloadTexTop>();
-		component4.url = playerData.avatarURL;
-		((Component)component4).gameObject.SetActive(true);
+		UILabel scoreLabel = slot.Find("Score").GetComponent<UILabel>();
+		scoreLabel.text = playerData.score.ToString();
+		DownloadTexTop photo = slot.Find("Avatar").Find("Photo").GetComponent<DownloadTexTop>();
+		photo.url = playerData.avatarURL;
+		photo.gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -188,23 +187,23 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 		isOutranFriendByScore = false;
 		if (status == ResponseStatus.SUCCESS)
 		{
-			JToken val = JToken.Parse(response)["response"];
-			if (val["error"] == null)
+			JToken responseToken = JToken.Parse(response)["response"];
+			if (responseToken["error"] == null)
 			{
 				isOutranFriendByScore = true;
-				JToken val2 = val["data"];
+				JToken data = responseToken["data"];
 				// An empty array means no friend was outrun by score, so the level check is tried
 				// instead.
-				if (((object)val2).ToString() == "[]")
+				if (data.ToString() == "[]")
 				{
 					isOutranFriendByScore = false;
 				}
 				if (isOutranFriendByScore)
 				{
 					fadingController.ShowFriendsScoreOutrun();
-					Debug.Log((object)("#@data: " + (object)val2));
+					Debug.Log("#@data: " + data);
 					LoadDataToFadingPart(scoreOutrunPanel, "Winner", GetDataForYourself());
-					LoadDataToFadingPart(scoreOutrunPanel, "Looser", GetDataForFriend(val2));
+					LoadDataToFadingPart(scoreOutrunPanel, "Looser", GetDataForFriend(data));
 				}
 				else
 				{
@@ -236,21 +235,21 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	/// </summary>
 	private void WallPost(string nameObj, string query, string data)
 	{
-		Debug.Log((object)("DATA: " + data));
+		Debug.Log("DATA: " + data);
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		string value = ((nameObj == "friend") ? "false" : "true");
 		dictionary["fb:explicitly_shared"] = value;
 		dictionary[nameObj] = data;
-		JObject val = new JObject(new object[1]
+		JObject privacy = new JObject(new object[1]
 		{
-			new JProperty("value", (object)"EVERYONE")
+			new JProperty("value", "EVERYONE")
 		});
-		dictionary["privacy"] = ((object)val).ToString();
-		Debug.Log((object)(nameObj + " " + query));
-		FB.API(query, HttpMethod.POST, (FacebookDelegate<IGraphResult>)delegate(IGraphResult result)
+		dictionary["privacy"] = privacy.ToString();
+		Debug.Log(nameObj + " " + query);
+		FB.API(query, HttpMethod.POST, delegate(IGraphResult result)
 		{
-			Debug.Log((object)("#@result: " + result.RawResult));
-		}, (IDictionary<string, string>)dictionary);
+			Debug.Log("#@result: " + result.RawResult);
+		}, dictionary);
 	}
 
 	/// <summary>
@@ -262,63 +261,63 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 		UserData.IsOnVirality(delegate
 		{
 			IntegrationLibItem integrationByLevel = IntegrationLibrary.instance.GetIntegrationByLevel(levelData.levelLib.id);
-			string text = LocaleManager.instance.GetItem("start-level-title");
+			string levelTitle = LocaleManager.instance.GetItem("start-level-title");
 			// The level title gets the level's dot id, plus the quoted integration title when the
 			// level has one.
-			text = text.Replace("{level}", levelData.levelLib.dotID.ToString());
+			levelTitle = levelTitle.Replace("{level}", levelData.levelLib.dotID.ToString());
 			if (integrationByLevel != null)
 			{
-				text += string.Format("{0}\"{1}\"", " ", LocaleManager.instance.GetItem(integrationByLevel.title));
+				levelTitle += string.Format("{0}\"{1}\"", " ", LocaleManager.instance.GetItem(integrationByLevel.title));
 			}
 			if (isFirstPlace)
 			{
-				Debug.Log((object)"TYPE_FIRST_PLACE_ON_POINTS");
-				ViralityLibItem byType = ViralityLibrary.instance.GetByType(5);
-				string item = LocaleManager.instance.GetItem(byType.WallTitleId);
-				string item2 = LocaleManager.instance.ReplaceMacrosItem(byType.wallMessage, new[] { "{level.title}", text, "{level.num}", levelData.levelLib.dotID.ToString() });
-				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item}; wallMessage: {item2}; isPicNull: {byType.wall_picture}");
-				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item, item2, new Uri(byType.wall_picture));
+				Debug.Log("TYPE_FIRST_PLACE_ON_POINTS");
+				ViralityLibItem virality = ViralityLibrary.instance.GetByType(5);
+				string wallTitle = LocaleManager.instance.GetItem(virality.WallTitleId);
+				string wallMessage = LocaleManager.instance.ReplaceMacrosItem(virality.wallMessage, new[] { "{level.title}", levelTitle, "{level.num}", levelData.levelLib.dotID.ToString() });
+				Debug.Log($"id: {outrunFriendId}; wallTitle: {wallTitle}; wallMessage: {wallMessage}; isPicNull: {virality.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), wallTitle, wallMessage, new Uri(virality.wall_picture));
 			}
 			else if (isOutranFriendByScore)
 			{
-				Debug.Log((object)"TYPE_RECORD_FRIEND_EXCEEDED");
-				ViralityLibItem byType2 = ViralityLibrary.instance.GetByType(2);
+				Debug.Log("TYPE_RECORD_FRIEND_EXCEEDED");
+				ViralityLibItem virality = ViralityLibrary.instance.GetByType(2);
 				// The friend is looked up again by outrunFriendId, so that id must be set by the
 				// outrun check.
-				string item3 = LocaleManager.instance.ReplaceMacrosItem(byType2.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
-				string item4 = LocaleManager.instance.GetItem(byType2.WallTitleId);
+				string wallMessage = LocaleManager.instance.ReplaceMacrosItem(virality.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
+				string wallTitle = LocaleManager.instance.GetItem(virality.WallTitleId);
 				// Stored so PostOvertake can reuse the picture after the feed dialog returns.
-				wallPicture = byType2.wall_picture;
-				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item4}; wallMessage: {item3}; isPicNull: {byType2.wall_picture}");
-				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, item4, item3, new Uri(byType2.wall_picture), string.Empty, OnScoreOvertake);
+				wallPicture = virality.wall_picture;
+				Debug.Log($"id: {outrunFriendId}; wallTitle: {wallTitle}; wallMessage: {wallMessage}; isPicNull: {virality.wall_picture}");
+				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, wallTitle, wallMessage, new Uri(virality.wall_picture), string.Empty, OnScoreOvertake);
 			}
 			else if (isOutranFriendByLevel)
 			{
-				Debug.Log((object)"TYPE_EXCESS_ON_MAP");
-				ViralityLibItem byType3 = ViralityLibrary.instance.GetByType(11);
-				string item5 = LocaleManager.instance.ReplaceMacrosItem(byType3.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
-				string item6 = LocaleManager.instance.GetItem(byType3.WallTitleId);
-				wallPicture = byType3.wall_picture;
-				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item6}; wallMessage: {item5}; isPicNull: {byType3.wall_picture}");
-				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, item6, item5, new Uri(byType3.wall_picture), string.Empty, OnLevelOvertake);
+				Debug.Log("TYPE_EXCESS_ON_MAP");
+				ViralityLibItem virality = ViralityLibrary.instance.GetByType(11);
+				string wallMessage = LocaleManager.instance.ReplaceMacrosItem(virality.wallMessage, new[] { "{level.title}", levelData.levelLib.dotID.ToString(), "{friend.name}", FriendsManager.GetBySocialId(outrunFriendId).FirstName, "{level.num}", levelData.levelLib.dotID.ToString() });
+				string wallTitle = LocaleManager.instance.GetItem(virality.WallTitleId);
+				wallPicture = virality.wall_picture;
+				Debug.Log($"id: {outrunFriendId}; wallTitle: {wallTitle}; wallMessage: {wallMessage}; isPicNull: {virality.wall_picture}");
+				FB.FeedShare(outrunFriendId, new Uri("https://apps.facebook.com/indycat"), string.Empty, wallTitle, wallMessage, new Uri(virality.wall_picture), string.Empty, OnLevelOvertake);
 			}
 			else if (levelData.levelLib.GetCompleteStarsCount(levelData.score) >= 3)
 			{
-				Debug.Log((object)"TYPE_FINISH_3_STARS_LEVEL");
-				ViralityLibItem byType4 = ViralityLibrary.instance.GetByType(29);
-				string item7 = LocaleManager.instance.GetItem(byType4.WallTitleId, new string[] { "{level.title}", text });
-				string item8 = LocaleManager.instance.ReplaceMacrosItem(byType4.wallMessage, new[] { "{level.title}", text, "{user.score}", levelData.score.ToString() });
-				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item7}; wallMessage: {item8}; isPicNull: {byType4.wall_picture}");
-				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item7, item8, new Uri(byType4.wall_picture));
+				Debug.Log("TYPE_FINISH_3_STARS_LEVEL");
+				ViralityLibItem virality = ViralityLibrary.instance.GetByType(29);
+				string wallTitle = LocaleManager.instance.GetItem(virality.WallTitleId, new string[] { "{level.title}", levelTitle });
+				string wallMessage = LocaleManager.instance.ReplaceMacrosItem(virality.wallMessage, new[] { "{level.title}", levelTitle, "{user.score}", levelData.score.ToString() });
+				Debug.Log($"id: {outrunFriendId}; wallTitle: {wallTitle}; wallMessage: {wallMessage}; isPicNull: {virality.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), wallTitle, wallMessage, new Uri(virality.wall_picture));
 			}
 			else
 			{
-				Debug.Log((object)"TYPE_LEVEL_COMPLETED");
-				ViralityLibItem byType5 = ViralityLibrary.instance.GetByType(13);
-				string item9 = LocaleManager.instance.GetItem(byType5.WallTitleId);
-				string item10 = LocaleManager.instance.ReplaceMacrosItem(byType5.wallMessage, new[] { "{level.title}", text, "{user.score}", levelData.score.ToString() });
-				Debug.Log((object)$"id: {outrunFriendId}; wallTitle: {item9}; wallMessage: {item10}; isPicNull: {byType5.wall_picture}");
-				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), item9, item10, new Uri(byType5.wall_picture));
+				Debug.Log("TYPE_LEVEL_COMPLETED");
+				ViralityLibItem virality = ViralityLibrary.instance.GetByType(13);
+				string wallTitle = LocaleManager.instance.GetItem(virality.WallTitleId);
+				string wallMessage = LocaleManager.instance.ReplaceMacrosItem(virality.wallMessage, new[] { "{level.title}", levelTitle, "{user.score}", levelData.score.ToString() });
+				Debug.Log($"id: {outrunFriendId}; wallTitle: {wallTitle}; wallMessage: {wallMessage}; isPicNull: {virality.wall_picture}");
+				FB.ShareLink(new Uri("https://apps.facebook.com/indycat/"), wallTitle, wallMessage, new Uri(virality.wall_picture));
 			}
 		}, null);
 	}
@@ -333,7 +332,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 		}
 		else
 		{
-			Debug.Log((object)fbRes.Error);
+			Debug.Log(fbRes.Error);
 		}
 	}
 
@@ -345,7 +344,7 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 		}
 		else
 		{
-			Debug.Log((object)fbRes.Error);
+			Debug.Log(fbRes.Error);
 		}
 	}
 
@@ -355,27 +354,25 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	/// </summary>
 	private void PostOvertake(string titleLocale)
 	{
-		Debug.Log((object)"Posting overtake!");
+		Debug.Log("Posting overtake!");
 		BaseFriendData bySocialId = FriendsManager.GetBySocialId(outrunFriendId);
 		// Example: first name "Ann" and last name "Lee" give "Ann Lee" for {name}.
-		string text = bySocialId.FirstName + " " + bySocialId.LastName;
-		string text2 = LocaleManager.instance.GetItem(titleLocale).Replace("{name}", text);
-		text2 = text2.Replace("{level}", levelData.levelLib.dotID.ToString());
-		JObject val = CreateJObject(text2, wallPicture, string.Empty, "https://apps.facebook.com/indycat");
-		WallPost("friend", "me/indycat:overtake", ((object)val).ToString());
+		string friendName = bySocialId.FirstName + " " + bySocialId.LastName;
+		string title = LocaleManager.instance.GetItem(titleLocale).Replace("{name}", friendName);
+		title = title.Replace("{level}", levelData.levelLib.dotID.ToString());
+		WallPost("friend", "me/indycat:overtake", CreateJObject(title, wallPicture, string.Empty, "https://apps.facebook.com/indycat").ToString());
 	}
 
 	private JObject CreateJObject(string title, string image, string desc, string url)
 	{
-		JObject val = new JObject(new object[5]
+		return new JObject(new object[5]
 		{
-			new JProperty("fb:app_id", (object)"YOUR_FACEBOOK_APP_ID"),
-			new JProperty("og:title", (object)title),
-			new JProperty("og:image", (object)image),
-			new JProperty("og:description", (object)desc),
-			new JProperty("og:url", (object)url)
+			new JProperty("fb:app_id", "YOUR_FACEBOOK_APP_ID"),
+			new JProperty("og:title", title),
+			new JProperty("og:image", image),
+			new JProperty("og:description", desc),
+			new JProperty("og:url", url)
 		});
-		return val;
 	}
 
 	/// <summary>
@@ -384,12 +381,12 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	public void OnNotificationDone(string response)
 	{
 		WindowsManager.instance.HideLoading();
-		((MonoBehaviour)this).Invoke("OnSharingDone", 2f);
+		Invoke("OnSharingDone", 2f);
 	}
 
 	public void OnWallPostDone(string response)
 	{
 		WindowsManager.instance.HideLoading();
-		((MonoBehaviour)this).Invoke("OnSharingDone", 2f);
+		Invoke("OnSharingDone", 2f);
 	}
 }
