@@ -81,51 +81,50 @@ public abstract class SocialFriendsBaseController : MonoBehaviour
 		{
 			return null;
 		}
-		// flag marks a full list; flag2 marks that the player was already placed.
-		bool flag = jArray.Count >= ChampionsPanelController.MAX_ITEMS_COUNT;
-		int num = 0;
+		bool isFullList = jArray.Count >= ChampionsPanelController.MAX_ITEMS_COUNT;
+		int bestScore = 0;
 		CompletedLevelStatisticsStruct statistics = UserData.instance.levelStatistics.GetStatistics(GetLevelNumber());
 		if (statistics != null)
 		{
-			num = statistics.bestScore;
+			bestScore = statistics.bestScore;
 		}
 		SocialFriendsTopPlayerData.Places places = SocialFriendsTopPlayerData.Places.Gold;
-		bool flag2 = false;
+		bool isPlayerPlaced = false;
 		Dictionary<SocialFriendsTopPlayerData.Places, SocialFriendsTopPlayerData> dictionary = new Dictionary<SocialFriendsTopPlayerData.Places, SocialFriendsTopPlayerData>();
 		foreach (JToken item in jArray)
 		{
-			JObject val = (JObject)item;
-			string text = (string)val.GetValue("pid");
-			int.TryParse((string)val.GetValue("point"), out var result);
+			JObject entry = (JObject)item;
+			string pid = (string)entry.GetValue("pid");
+			int.TryParse((string)entry.GetValue("point"), out var point);
 			// The player is placed before the first friend with an equal or lower score.
-			if (num >= result && !flag2 && !flag)
+			if (bestScore >= point && !isPlayerPlaced && !isFullList)
 			{
-				dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, num, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
-				flag2 = true;
-				places = (SocialFriendsTopPlayerData.Places)(places + 1);
+				dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, bestScore, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
+				isPlayerPlaced = true;
+				places = places + 1;
 			}
-			if (num >= result && flag && !flag2 && places <= SocialFriendsTopPlayerData.Places.Bronze)
+			if (bestScore >= point && isFullList && !isPlayerPlaced && places <= SocialFriendsTopPlayerData.Places.Bronze)
 			{
-				dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, num, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
-				flag2 = true;
-				places = (SocialFriendsTopPlayerData.Places)(places + 1);
+				dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, bestScore, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
+				isPlayerPlaced = true;
+				places = places + 1;
 			}
 			// Friends beyond Bronze, or unknown locally, are skipped.
 			if (places <= SocialFriendsTopPlayerData.Places.Bronze)
 			{
-				BaseFriendData bySocialId = FriendsManager.GetBySocialId(text);
+				BaseFriendData bySocialId = FriendsManager.GetBySocialId(pid);
 				if (bySocialId != null)
 				{
 					FriendData friendData = bySocialId as FriendData;
-					dictionary.Add(places, new SocialFriendsTopPlayerData(friendData.FirstName, result, LocaleManager.instance.GetItem("label-your-friend"), friendData.AvatarUrl, text, friendData.HasMobile));
-					places = (SocialFriendsTopPlayerData.Places)(places + 1);
+					dictionary.Add(places, new SocialFriendsTopPlayerData(friendData.FirstName, point, LocaleManager.instance.GetItem("label-your-friend"), friendData.AvatarUrl, pid, friendData.HasMobile));
+					places = places + 1;
 				}
 			}
 		}
 		// With a short list and a positive best score, the player goes after all friends.
-		if (!flag2 && !flag && num > 0)
+		if (!isPlayerPlaced && !isFullList && bestScore > 0)
 		{
-			dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, num, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
+			dictionary.Add(places, new SocialFriendsTopPlayerData(UserData.instance.firstName, bestScore, LocaleManager.instance.GetItem("label-you"), UserData.instance.avatar, "self", true));
 		}
 		// Still Gold means no friend was added, so the panel is not shown.
 		if (places == SocialFriendsTopPlayerData.Places.Gold)
