@@ -20,7 +20,7 @@ public class AuthPanelController : MonoBehaviour, IAnimatedSocialPanel
 
 	private void Start()
 	{
-		UIEventListener.Get(button).onClick += new UIEventListener.VoidDelegate(OnButtonClick);
+		UIEventListener.Get(button).onClick += OnButtonClick;
 	}
 
 	public void Animate()
@@ -30,12 +30,12 @@ public class AuthPanelController : MonoBehaviour, IAnimatedSocialPanel
 
 	public void TurnGameObjectOn()
 	{
-		((Component)this).gameObject.SetActive(true);
+		gameObject.SetActive(true);
 	}
 
 	public void TurnGameObjectOff()
 	{
-		((Component)this).gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	private void OnButtonClick(GameObject btn)
@@ -54,7 +54,7 @@ public class AuthPanelController : MonoBehaviour, IAnimatedSocialPanel
 		// place.
 		if (synchronizedAccount == oldSynchronizedAccountValue && GlobalSceneManager.instance.IsLevelScene())
 		{
-			((MonoBehaviour)this).StartCoroutine(AfterAnimationCoututine());
+			StartCoroutine(AfterAnimationCoututine());
 			animator.PlayReverse();
 			windowController.Animator.PlayReverse();
 		}
@@ -76,12 +76,12 @@ public class AuthPanelController : MonoBehaviour, IAnimatedSocialPanel
 	private IEnumerator AfterAnimationCoututine()
 	{
 		// Waits for both reverse animations before sliding back and reloading tops.
-		yield return (object)new WaitForSeconds(GlobalSceneManager.maxTimeForAnimation);
+		yield return new WaitForSeconds(GlobalSceneManager.maxTimeForAnimation);
 		windowController.Animator.PlayForward();
-		((Behaviour)windowController.Animator).enabled = false;
-		((Behaviour)windowController.SocialController).enabled = true;
+		windowController.Animator.enabled = false;
+		windowController.SocialController.enabled = true;
 		windowController.SocialController.Start();
 		windowController.MainPartButtonsController.SetButtonsCollidersEnabled(true);
-		yield return (object)new WaitForSeconds(GlobalSceneManager.maxTimeForAnimation);
+		yield return new WaitForSeconds(GlobalSceneManager.maxTimeForAnimation);
 	}
 }

@@ -36,7 +36,7 @@ public abstract class SocialFriendsWindowController : OrientableWindowController
 
 	private void Awake()
 	{
-		((Behaviour)socialController).enabled = false;
+		socialController.enabled = false;
 	}
 
 	protected override void Start()
@@ -48,7 +48,7 @@ public abstract class SocialFriendsWindowController : OrientableWindowController
 	protected override void OnOpened()
 	{
 		base.OnOpened();
-		((Behaviour)socialController).enabled = true;
+		socialController.enabled = true;
 	}
 
 	protected override void OnOrientationChanged()
@@ -57,23 +57,23 @@ public abstract class SocialFriendsWindowController : OrientableWindowController
 		// Re-slide only when a panel was already shown.
 		if (hasPanel)
 		{
-			((MonoBehaviour)this).StartCoroutine(AnimateForChangeOrientationCoroutine());
+			StartCoroutine(AnimateForChangeOrientationCoroutine());
 		}
 	}
 
 	protected override IEnumerator HideForOneSecondCoroutine()
 	{
 		Hide();
-		yield return (object)new WaitForSeconds(1f);
-		yield return (object)new WaitForEndOfFrame();
-		yield return (object)new WaitForEndOfFrame();
-		yield return (object)new WaitForEndOfFrame();
+		yield return new WaitForSeconds(1f);
+		yield return new WaitForEndOfFrame();
+		yield return new WaitForEndOfFrame();
+		yield return new WaitForEndOfFrame();
 		Show();
 	}
 
 	protected IEnumerator AnimateForChangeOrientationCoroutine()
 	{
-		yield return (object)new WaitForSeconds(GlobalSceneManager.splashDuration);
+		yield return new WaitForSeconds(GlobalSceneManager.splashDuration);
 		StartAnimations();
 	}
 

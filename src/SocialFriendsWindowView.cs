@@ -18,19 +18,19 @@ public class SocialFriendsWindowView : MonoBehaviour
 
 	private void Start()
 	{
-		((Component)topPanel).gameObject.SetActive(false);
-		((Component)authPanel).gameObject.SetActive(false);
+		topPanel.gameObject.SetActive(false);
+		authPanel.gameObject.SetActive(false);
 	}
 
 	public void SetTopPanel()
 	{
-		((Component)topPanel).gameObject.SetActive(true);
+		topPanel.gameObject.SetActive(true);
 		currentPanel = topPanel;
 	}
 
 	public void SetAuthPanel()
 	{
-		((Component)authPanel).gameObject.SetActive(true);
+		authPanel.gameObject.SetActive(true);
 		currentPanel = authPanel;
 	}
 
