@@ -35,24 +35,24 @@ public class PresentsItemController : MonoBehaviour
         this.viewLandscape = this.uiLandscape.GetComponent<PresentsItemView>();
         this.viewPortrait = this.uiPortrait.GetComponent<PresentsItemView>();
         this.FirstCheckOrientation();
-        OrientationController orientationController = base.gameObject.GetComponentInParent<OrientationController>();
-        orientationController.ToLandscapeEvent += new OrientationController.Orientation(this.OnChangeOrientationToLandscape);
-        orientationController.ToPortraitEvent += new OrientationController.Orientation(this.OnChangeOrientationToPortrait);
+        OrientationController orientationController = gameObject.GetComponentInParent<OrientationController>();
+        orientationController.ToLandscapeEvent += this.OnChangeOrientationToLandscape;
+        orientationController.ToPortraitEvent += this.OnChangeOrientationToPortrait;
     }
 
     private void Update()
     {
         // Seconds left until expiry.
-        int num = this.expireTime - PFExtension.GetTimestamp();
+        int secondsLeft = this.expireTime - PFExtension.GetTimestamp();
         // The frame where time first runs out only sets the flag; later frames keep setting the
         // labels.
-        if (num < 0 && !this.timeExpired)
+        if (secondsLeft < 0 && !this.timeExpired)
         {
             this.timeExpired = true;
             return;
         }
-        this.viewLandscape.SetLeftedGiftTime(PFExtension.SecondsToTime(num, true, true, true));
-        this.viewPortrait.SetLeftedGiftTime(PFExtension.SecondsToTime(num, true, true, true));
+        this.viewLandscape.SetLeftedGiftTime(PFExtension.SecondsToTime(secondsLeft, true, true, true));
+        this.viewPortrait.SetLeftedGiftTime(PFExtension.SecondsToTime(secondsLeft, true, true, true));
     }
 
     /// <summary>
@@ -61,8 +61,7 @@ public class PresentsItemController : MonoBehaviour
     /// </summary>
     public void SetTimeToExpire(int creationTime, int serverTime, int viralityPeriod)
     {
-        int seconds = creationTime + Controls.instance.viralityLifetime;
-        this.expireTime = seconds;
+        this.expireTime = creationTime + Controls.instance.viralityLifetime;
     }
 
     public void SetAvatar(string avatarUrl)
@@ -94,7 +93,7 @@ public class PresentsItemController : MonoBehaviour
     /// </summary>
     public void SetupButtonForSystem(string iconName, string giftType)
     {
-        if (giftType == "0")
+        if (giftType == BOOST_TYPE_GIFT)
         {
             this.viewLandscape.SetIconForBoost(iconName);
             this.viewPortrait.SetIconForBoost(iconName);
@@ -110,19 +109,19 @@ public class PresentsItemController : MonoBehaviour
     /// </summary>
     public void SetDescription(string actionType, string giftType)
     {
-        if (actionType != "give" || !(giftType == "0"))
+        if (actionType != ACTION_GIVE || giftType != BOOST_TYPE_GIFT)
         {
-            if (actionType == "give" && giftType != "0")
+            if (actionType == ACTION_GIVE && giftType != BOOST_TYPE_GIFT)
             {
                 this.viewLandscape.SetLabelForGiveLife();
                 this.viewPortrait.SetLabelForGiveLife();
             }
-            else if (actionType == "ask" && giftType == "0")
+            else if (actionType == ACTION_ASK && giftType == BOOST_TYPE_GIFT)
             {
                 this.viewLandscape.SetLabelForAskGift();
                 this.viewPortrait.SetLabelForAskGift();
             }
-            else if (actionType == "ask" && giftType != "0")
+            else if (actionType == ACTION_ASK && giftType != BOOST_TYPE_GIFT)
             {
                 this.viewLandscape.SetLabelForAskLife();
                 this.viewPortrait.SetLabelForAskLife();
@@ -177,12 +176,12 @@ public class PresentsItemController : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        OrientationController component = base.gameObject.GetComponentInParent<OrientationController>();
-        if (component == null)
+        OrientationController orientationController = gameObject.GetComponentInParent<OrientationController>();
+        if (orientationController == null)
         {
             return;
         }
-        component.ToLandscapeEvent -= new OrientationController.Orientation(this.OnChangeOrientationToLandscape);
-        component.ToPortraitEvent -= new OrientationController.Orientation(this.OnChangeOrientationToPortrait);
+        orientationController.ToLandscapeEvent -= this.OnChangeOrientationToLandscape;
+        orientationController.ToPortraitEvent -= this.OnChangeOrientationToPortrait;
     }
 }
