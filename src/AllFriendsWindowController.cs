@@ -44,12 +44,12 @@ public class AllFriendsWindowController : WindowController
 		WindowsManager.instance.ShowLoading();
 		// The copies keep the manager's lists from being changed by the list view; app friends
 		// stay ahead of non-app friends.
-		List<BaseFriendData> list = new List<BaseFriendData>(FriendsManager.appFriendsList);
-		List<BaseFriendData> list2 = new List<BaseFriendData>(FriendsManager.nonAppFriendsList);
-		List<BaseFriendData> list3 = new List<BaseFriendData>();
-		list3.AddRange(list);
-		list3.AddRange(list2);
-		infiniteList.Load(new ArrayList(list3));
+		List<BaseFriendData> appFriendsList = new List<BaseFriendData>(FriendsManager.appFriendsList);
+		List<BaseFriendData> nonAppFriendsList = new List<BaseFriendData>(FriendsManager.nonAppFriendsList);
+		List<BaseFriendData> list = new List<BaseFriendData>();
+		list.AddRange(appFriendsList);
+		list.AddRange(nonAppFriendsList);
+		infiniteList.Load(new ArrayList(list));
 		WindowsManager.instance.HideLoading();
 	}
 

@@ -8,9 +8,9 @@ public class TabFriendsItemAllFriendsController : TabFriendsItemBaseController
         SetAllData(data);
         // A recycled cell shows its tick from the shared dictionary, not from whatever the
         // previous friend left behind.
-        bool val = windowController.AllFriendsIDs.ContainsKey(fbID) ? true : false;
-        tickSprite.enabled = val;
-        IsCheck = val;
+        bool isChecked = windowController.AllFriendsIDs.ContainsKey(fbID);
+        tickSprite.enabled = isChecked;
+        IsCheck = isChecked;
     }
 
     private void SetAllData(object data)

@@ -24,9 +24,9 @@ public class TabFriendsItemInGameFriendsController : TabFriendsItemBaseControlle
     {
         SetAllData(data);
         // InGameFriendsIDs is a list, so Contains is a linear scan done for every cell that loads.
-        bool val = windowController.InGameFriendsIDs.Contains(fbID) ? true : false;
-        tickSprite.enabled = val;
-        IsCheck = val;
+        bool isChecked = windowController.InGameFriendsIDs.Contains(fbID);
+        tickSprite.enabled = isChecked;
+        IsCheck = isChecked;
     }
 
     private void SetAllData(object data)
