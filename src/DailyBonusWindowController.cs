@@ -70,7 +70,7 @@ public class DailyBonusWindowController: PanelWindowController
 		{	return;
 		}
 
-		if (!SettingsManager.IsPlatform("fb"))
+		if (!SettingsManager.IsPlatform(PlatformFB.name))
 		{	return;
 		}
 

@@ -489,8 +489,7 @@ public class PlatformFB : PlatformBase
 
     public override FriendData GetFriendData(JToken data)
     {
-        FriendData fd = new FriendData(data);
-        return fd;
+        return new FriendData(data);
     }
 
     /// <summary>
@@ -506,14 +505,13 @@ public class PlatformFB : PlatformBase
 
     private JObject CreateFBJObject(string title, string image, string desc, string url)
     {
-        JObject jObj = new JObject
+        return new JObject
         {
             {"og:title", title},
             {"og:image", image},
             {"og:description", desc},
             {"og:url", url}
         };
-        return jObj;
     }
 
     private void WallPost(string nameObj, string query, string data, Action callback)

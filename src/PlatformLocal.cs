@@ -32,7 +32,7 @@ public class PlatformLocal : PlatformBase
 
     public override string GetName ()
     {
-        return "local";
+        return name;
     }
 
     public override string GetUserId ()

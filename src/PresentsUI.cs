@@ -164,7 +164,7 @@ public class PresentsUI: ScrollableUI
 			yield break;
 		}
 
-		if(SettingsManager.GetPlatform() != "fb" && !testMail)
+		if(SettingsManager.GetPlatform() != PlatformFB.name && !testMail)
 		{
 			exceptionLabel.text = LocaleManager.instance.GetItem("authorization-required");
 			exceptionLabel.enabled = true;

@@ -97,8 +97,7 @@ namespace Assets.Game.Scripts.SocialNetworking.OK
 
         public override FriendData GetFriendData(Newtonsoft.Json.Linq.JToken data)
         {
-            FriendData f = new FriendData(data);
-            return f;
+            return new FriendData(data);
         }
 
         public override void Notification(string message, string[] friendsId, string notificationLabel, Action<List<SocialResponse>> callBack)

@@ -124,8 +124,7 @@ namespace Assets.Game.Scripts.SocialNetworking.VK
 
         public override FriendData GetFriendData(Newtonsoft.Json.Linq.JToken data)
         {
-            FriendData f = new FriendData(data);
-            return f;
+            return new FriendData(data);
         }
 
         #region NOTIFACATION
