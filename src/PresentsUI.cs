@@ -349,8 +349,7 @@ public class PresentsUI: ScrollableUI
 
 				if(!string.IsNullOrEmpty(_friend.AvatarUrl))
 				{
-					string url = _friend.AvatarUrl;
-					goItem.SetAvatar(url);
+					goItem.SetAvatar(_friend.AvatarUrl);
 				}
 			}
 

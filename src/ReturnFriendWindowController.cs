@@ -59,7 +59,7 @@ public class ReturnFriendWindowController : WindowController
           // reward and leaves the window open.
           if (response["request"] != null) {
             // Give turn
-            UserData.instance.money.AddCount(CurrencyLibrary.instance.GetItem(2).name, Controls.instance.window_return_friend_reward_count);
+            UserData.instance.money.AddCount(CurrencyLibrary.instance.GetItem(Currency.Money).name, Controls.instance.window_return_friend_reward_count);
 
             // Clear filter
             UserData.instance.secondaryPanel_lastRequest = PFExtensions.PFExtension.TimestampToDateTime(ServerTimestampHandler.Timestamp);
@@ -78,10 +78,10 @@ public class ReturnFriendWindowController : WindowController
 
   private void LoadFriend()
   {
-    TALTETRA.RequestVirality.GetFilter(TALTETRA.FilterType.RETANTION, 1, (status, friendsId) => { 
+    TALTETRA.RequestVirality.GetFilter(TALTETRA.FilterType.RETANTION, 1, (status, responseText) => { 
       // Parsed before status is checked, so the body must hold response.data even on a failed
       // call.
-      JArray friendsArray = (JArray)JToken.Parse(friendsId)["response"]["data"];
+      JArray friendsArray = (JArray)JToken.Parse(responseText)["response"]["data"];
 
       if (status == TALTETRA.Request.ResponseStatus.SUCCESS && friendsArray.Count > 0)
       {
