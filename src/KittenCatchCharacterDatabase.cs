@@ -45,9 +45,9 @@ public abstract class TabFriendsItemBaseControllerCanvas : MonoBehaviour
         // Toggling the object off and on again makes the downloader pick up the new url through
         // its enable path.
         avatarIcon.gameObject.SetActive(false);
-        DownLoadTextureTopImage hm = avatarIcon.GetComponent<DownLoadTextureTopImage>();
-        if (hm != null)
-            hm.url = avatarUrl;
+        DownLoadTextureTopImage downloader = avatarIcon.GetComponent<DownLoadTextureTopImage>();
+        if (downloader != null)
+            downloader.url = avatarUrl;
         avatarIcon.gameObject.SetActive(true);
     }
 
@@ -104,12 +104,11 @@ public class TabFriendsItemInGameFriendsControllerCanvas : TabFriendsItemBaseCon
 
     protected override void Load(object data)
     {
-        string str = String.Empty;
-        str = LocaleManager.instance.GetItem("friends_tab_ask_btn");
+        string askText = LocaleManager.instance.GetItem("friends_tab_ask_btn");
         // Keeps the prefab's label text when the locale key is missing ("Undefined") or empty.
-        if (str != "Undefined" && str.Length > 0)
+        if (askText != "Undefined" && askText.Length > 0)
         {
-            btnLabel.text = str;
+            btnLabel.text = askText;
         }
 
         SetAllData(data);
