@@ -131,7 +131,7 @@ public class DailyBonusWindowController: PanelWindowController
 		{	base.OnOrientationChanged();
 		}
 		else
-		{	Array.ForEach(animatorsList, (TweenPosition f) => TweenPositionExtentions.Restart(f));
+		{	Array.ForEach(animatorsList, f => f.Restart());
 			changebaleObjectsPanel.alpha = 1;
 			isOpened = true;
 		}

@@ -416,13 +416,11 @@ public class PlatformFB : PlatformBase
                     // cancel.
                     if (!resultToken.ToString().Contains("cancel"))
                     {
-                        string[] arrStr = null;
-
                         // The "to" field is split on commas into recipient ids, which are then
                         // resolved one by one.
-                        arrStr = resultToken["to"].ToString().Split(',');
+                        string[] recipientIds = resultToken["to"].ToString().Split(',');
 
-                        GetInfo(arrStr, delegate 
+                        GetInfo(recipientIds, delegate 
                         {
                             callBack.Invoke(_socialResponse);
                         });

@@ -432,8 +432,8 @@ public class PresentsUI: ScrollableUI
 			int creation = (int) jObject.GetValue("creation") - 5;
 			int time = creation + Controls.instance.viralityLifetime;
 
-			int lift = time - PFExtension.GetTimestamp();
-			if(lift > 0)
+			int timeLeft = time - PFExtension.GetTimestamp();
+			if(timeLeft > 0)
 			{
 				currentCount++;
 			}
