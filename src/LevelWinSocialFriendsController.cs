@@ -135,11 +135,11 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	private SocialFriendsTopPlayerData GetDataForFriend(JToken data)
 	{
 		// A missing or non-numeric point leaves the score at 0.
-		int.TryParse((string)data["point"], out var result);
+		int.TryParse((string)data["point"], out var point);
 		// Kept so ShareWithFriends and PostOvertake can address the beaten friend later.
 		outrunFriendId = (string)data["pid"];
-		BaseFriendData bySocialId = FriendsManager.GetBySocialId(outrunFriendId);
-		return new SocialFriendsTopPlayerData(bySocialId.FirstName, result, LocaleManager.instance.GetItem("label-your-friend"), bySocialId.AvatarUrl, string.Empty, false);
+		BaseFriendData friend = FriendsManager.GetBySocialId(outrunFriendId);
+		return new SocialFriendsTopPlayerData(friend.FirstName, point, LocaleManager.instance.GetItem("label-your-friend"), friend.AvatarUrl, string.Empty, false);
 	}
 
 	/// <summary>
@@ -237,8 +237,8 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	{
 		Debug.Log("DATA: " + data);
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		string value = ((nameObj == "friend") ? "false" : "true");
-		dictionary["fb:explicitly_shared"] = value;
+		string explicitlyShared = nameObj == "friend" ? "false" : "true";
+		dictionary["fb:explicitly_shared"] = explicitlyShared;
 		dictionary[nameObj] = data;
 		JObject privacy = new JObject(new object[1]
 		{
@@ -355,9 +355,9 @@ public class LevelWinSocialFriendsController : SocialFriendsBaseController
 	private void PostOvertake(string titleLocale)
 	{
 		Debug.Log("Posting overtake!");
-		BaseFriendData bySocialId = FriendsManager.GetBySocialId(outrunFriendId);
+		BaseFriendData friend = FriendsManager.GetBySocialId(outrunFriendId);
 		// Example: first name "Ann" and last name "Lee" give "Ann Lee" for {name}.
-		string friendName = bySocialId.FirstName + " " + bySocialId.LastName;
+		string friendName = friend.FirstName + " " + friend.LastName;
 		string title = LocaleManager.instance.GetItem(titleLocale).Replace("{name}", friendName);
 		title = title.Replace("{level}", levelData.levelLib.dotID.ToString());
 		WallPost("friend", "me/indycat:overtake", CreateJObject(title, wallPicture, string.Empty, "https://apps.facebook.com/indycat").ToString());

@@ -150,8 +150,8 @@ public class PresentsItemButtonsController : MonoBehaviour
 		{
 			if (FriendsManager.CheckRequestLimitExceeded())
 			{
-				var iButAcc = GameObject.FindGameObjectsWithTag("AcceptButtonsPR");
-				foreach (var button in iButAcc)
+				var acceptButtons = GameObject.FindGameObjectsWithTag("AcceptButtonsPR");
+				foreach (var button in acceptButtons)
 				{
 					NguiHelper.setButtonEnabled(button.GetComponent<UIButton>(), false);
 				}

@@ -112,10 +112,10 @@ public abstract class SocialFriendsBaseController : MonoBehaviour
 			// Friends beyond Bronze, or unknown locally, are skipped.
 			if (places <= SocialFriendsTopPlayerData.Places.Bronze)
 			{
-				BaseFriendData bySocialId = FriendsManager.GetBySocialId(pid);
-				if (bySocialId != null)
+				BaseFriendData friend = FriendsManager.GetBySocialId(pid);
+				if (friend != null)
 				{
-					FriendData friendData = bySocialId as FriendData;
+					FriendData friendData = friend as FriendData;
 					dictionary.Add(places, new SocialFriendsTopPlayerData(friendData.FirstName, point, LocaleManager.instance.GetItem("label-your-friend"), friendData.AvatarUrl, pid, friendData.HasMobile));
 					places = places + 1;
 				}
