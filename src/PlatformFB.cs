@@ -416,13 +416,11 @@ public class PlatformFB : PlatformBase
                     // cancel.
                     if (!resultToken.ToString().Contains("cancel"))
                     {
-                        string[] arrStr = null;
-
                         // The "to" field is split on commas into recipient ids, which are then
                         // resolved one by one.
-                        arrStr = resultToken["to"].ToString().Split(',');
+                        string[] recipientIds = resultToken["to"].ToString().Split(',');
 
-                        GetInfo(arrStr, delegate 
+                        GetInfo(recipientIds, delegate 
                         {
                             callBack.Invoke(_socialResponse);
                         });
@@ -489,8 +487,7 @@ public class PlatformFB : PlatformBase
 
     public override FriendData GetFriendData(JToken data)
     {
-        FriendData fd = new FriendData(data);
-        return fd;
+        return new FriendData(data);
     }
 
     /// <summary>
@@ -506,14 +503,13 @@ public class PlatformFB : PlatformBase
 
     private JObject CreateFBJObject(string title, string image, string desc, string url)
     {
-        JObject jObj = new JObject
+        return new JObject
         {
             {"og:title", title},
             {"og:image", image},
             {"og:description", desc},
             {"og:url", url}
         };
-        return jObj;
     }
 
     private void WallPost(string nameObj, string query, string data, Action callback)

@@ -164,7 +164,7 @@ public class PresentsUI: ScrollableUI
 			yield break;
 		}
 
-		if(SettingsManager.GetPlatform() != "fb" && !testMail)
+		if(SettingsManager.GetPlatform() != PlatformFB.name && !testMail)
 		{
 			exceptionLabel.text = LocaleManager.instance.GetItem("authorization-required");
 			exceptionLabel.enabled = true;
@@ -349,8 +349,7 @@ public class PresentsUI: ScrollableUI
 
 				if(!string.IsNullOrEmpty(_friend.AvatarUrl))
 				{
-					string url = _friend.AvatarUrl;
-					goItem.SetAvatar(url);
+					goItem.SetAvatar(_friend.AvatarUrl);
 				}
 			}
 
@@ -433,8 +432,8 @@ public class PresentsUI: ScrollableUI
 			int creation = (int) jObject.GetValue("creation") - 5;
 			int time = creation + Controls.instance.viralityLifetime;
 
-			int lift = time - PFExtension.GetTimestamp();
-			if(lift > 0)
+			int timeLeft = time - PFExtension.GetTimestamp();
+			if(timeLeft > 0)
 			{
 				currentCount++;
 			}
