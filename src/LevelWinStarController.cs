@@ -31,16 +31,16 @@ public class LevelWinStarController : MonoBehaviour
 
 	private void Awake()
 	{
-		mainStarSprite = ((Component)this).gameObject.GetComponent<UISprite>();
+		mainStarSprite = gameObject.GetComponent<UISprite>();
 		// The ghost is the child that the ghost animators move; a lookup in children would find
 		// this object's own sprite first.
-		ghostStarSprite = ((Component)ghostStarPositionAnimator).gameObject.GetComponent<UISprite>();
+		ghostStarSprite = ghostStarPositionAnimator.gameObject.GetComponent<UISprite>();
 	}
 
 	public void SetToGold()
 	{
-		mainStarSprite.spriteName = "ico_star_full_182x182-04";
-		((Behaviour)ghostStarSprite).enabled = false;
+		mainStarSprite.spriteName = goldBigStarSpriteName;
+		ghostStarSprite.enabled = false;
 	}
 
 	/// <summary>
@@ -48,26 +48,26 @@ public class LevelWinStarController : MonoBehaviour
 	/// </summary>
 	public void SetToSmall()
 	{
-		if (mainStarSprite.spriteName == "ico_star_full_182x182-04")
+		if (mainStarSprite.spriteName == goldBigStarSpriteName)
 		{
-			mainStarSprite.spriteName = "ico_star_full_70x70";
+			mainStarSprite.spriteName = goldSmallStarSpriteName;
 		}
-		if (mainStarSprite.spriteName == "star_210x210")
+		if (mainStarSprite.spriteName == silverBigStarSpriteName)
 		{
-			mainStarSprite.spriteName = "ico_star_70x70";
+			mainStarSprite.spriteName = silverSmallStarSpriteName;
 		}
 	}
 
 	public void AnimateStarForMainPart()
 	{
-		((Component)ghostStarPositionAnimator).gameObject.SetActive(true);
-		((Behaviour)ghostStarPositionAnimator).enabled = true;
-		((Behaviour)ghostStarScalingAnimator).enabled = true;
+		ghostStarPositionAnimator.gameObject.SetActive(true);
+		ghostStarPositionAnimator.enabled = true;
+		ghostStarScalingAnimator.enabled = true;
 	}
 
 	public void AnimateStarForFadingPart()
 	{
-		((Behaviour)mainStarPositionAnimator).enabled = true;
-		((Behaviour)mainStarScalingAnimator).enabled = true;
+		mainStarPositionAnimator.enabled = true;
+		mainStarScalingAnimator.enabled = true;
 	}
 }
