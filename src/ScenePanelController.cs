@@ -30,14 +30,14 @@ public class ScenePanelController : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        UIEventListener.Get(this.backButton).onClick += new UIEventListener.VoidDelegate(this.OnBackClick);
-        UIEventListener.Get(this.bankButton).onClick += new UIEventListener.VoidDelegate(this.OnBankClick);
-        UIEventListener.Get(this.livesButton).onClick += new UIEventListener.VoidDelegate(this.OnLivesClick);
-        UIEventListener.Get(this.settingsButton).onClick += new UIEventListener.VoidDelegate(this.OnSettingsClick);
-        UserData.instance.money.onMoneyChange += new PlayerMoneyData.MoneyChangeDelegate(this.OnMoneyChange);
-        this.OnMoneyChange();
-        UserData.instance.life.onLifesChange += new PlayerLifeData.LifesChangeDelegate(this.OnLifesChange);
-        this.OnLifesChange();
+        UIEventListener.Get(backButton).onClick += OnBackClick;
+        UIEventListener.Get(bankButton).onClick += OnBankClick;
+        UIEventListener.Get(livesButton).onClick += OnLivesClick;
+        UIEventListener.Get(settingsButton).onClick += OnSettingsClick;
+        UserData.instance.money.onMoneyChange += OnMoneyChange;
+        OnMoneyChange();
+        UserData.instance.life.onLifesChange += OnLifesChange;
+        OnLifesChange();
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ public class ScenePanelController : MonoBehaviour
     {
         if (!UserData.instance.life.isFull)
         {
-            this.Invoke(1f, new System.Action(this.UpdateLifeTime));
+            this.Invoke(1f, UpdateLifeTime);
             this.livesButton.SetActive(true);
             this.lifesCountLabel.width = 70;
             this.lifesCountLabel.transform.localPosition = new Vector3(100f, 33f, 0f);
@@ -74,7 +74,7 @@ public class ScenePanelController : MonoBehaviour
 
     private void OnBackClick(GameObject btn)
     {
-        base.gameObject.GetComponent<ScrollableUI>().AnimateForExit();
+        gameObject.GetComponent<ScrollableUI>().AnimateForExit();
     }
 
     private void OnBankClick(GameObject btn)
@@ -85,7 +85,7 @@ public class ScenePanelController : MonoBehaviour
             WindowsManager.instance.ShowBank();
             return;
         }
-        WindowsManager.instance.ShowInfo(LocaleManager.instance.GetItem("window-error-title", null), LocaleManager.instance.GetItem("internet-alert", null), null);
+        WindowsManager.instance.ShowInfo(LocaleManager.instance.GetItem("window-error-title"), LocaleManager.instance.GetItem("internet-alert"));
     }
 
     private void OnLivesClick(GameObject btn)
@@ -104,11 +104,11 @@ public class ScenePanelController : MonoBehaviour
     /// </summary>
     private void OnDestroy()
     {
-        UIEventListener.Get(this.backButton).onClick -= new UIEventListener.VoidDelegate(this.OnBackClick);
-        UIEventListener.Get(this.bankButton).onClick -= new UIEventListener.VoidDelegate(this.OnBankClick);
-        UIEventListener.Get(this.livesButton).onClick -= new UIEventListener.VoidDelegate(this.OnLivesClick);
-        UIEventListener.Get(this.settingsButton).onClick -= new UIEventListener.VoidDelegate(this.OnSettingsClick);
-        UserData.instance.money.onMoneyChange -= new PlayerMoneyData.MoneyChangeDelegate(this.OnMoneyChange);
-        UserData.instance.life.onLifesChange -= new PlayerLifeData.LifesChangeDelegate(this.OnLifesChange);
+        UIEventListener.Get(backButton).onClick -= OnBackClick;
+        UIEventListener.Get(bankButton).onClick -= OnBankClick;
+        UIEventListener.Get(livesButton).onClick -= OnLivesClick;
+        UIEventListener.Get(settingsButton).onClick -= OnSettingsClick;
+        UserData.instance.money.onMoneyChange -= OnMoneyChange;
+        UserData.instance.life.onLifesChange -= OnLifesChange;
     }
 }
