@@ -48,7 +48,7 @@ public class BuyBoostWindowView : MonoBehaviour
 		boostPrice.text = itemByBoost.price.count.ToString();
 		boostIcon.spriteName = boost.GetSpriteName();
 		List<MarketLibItem> forMarket = MarketLibrary.instance.GetForMarket();
-		int num = 0;
+		int boostCount = 0;
 		List<BoostDropItem> boostItems;
 		if (forMarket != null)
 		{
@@ -59,19 +59,19 @@ public class BuyBoostWindowView : MonoBehaviour
 				boostItems = forMarket[i].drops.GetBoostItems();
 				if (boostItems != null && boostItems.Count == 1 && boostItems[0].libItem == boost.id)
 				{
-					num = boostItems[0].count;
+					boostCount = boostItems[0].count;
 					break;
 				}
 			}
 		}
-		if (num > 1)
+		if (boostCount > 1)
 		{
-			boostCountLabel.text = num.ToString();
-			boostCountLabel.gameObject.SetActive(value: true);
+			boostCountLabel.text = boostCount.ToString();
+			boostCountLabel.gameObject.SetActive(true);
 		}
 		else
 		{
-			boostCountLabel.gameObject.SetActive(value: false);
+			boostCountLabel.gameObject.SetActive(false);
 		}
 		SetBuyButtonActivity(itemByBoost);
 	}
@@ -82,8 +82,8 @@ public class BuyBoostWindowView : MonoBehaviour
 		boostPrice.text = marketItem.price.count.ToString();
 		boostIcon.spriteName = marketItem.GetSpriteName();
 		// Bundles replace the description with a grid of their boosts.
-		boostDescription.gameObject.SetActive(value: false);
-		boostsGrid.transform.parent.gameObject.SetActive(value: true);
+		boostDescription.gameObject.SetActive(false);
+		boostsGrid.transform.parent.gameObject.SetActive(true);
 		LoadBoosts(marketItem.drops.GetBoostItems());
 		SetBuyButtonActivity(marketItem);
 	}
@@ -111,14 +111,14 @@ public class BuyBoostWindowView : MonoBehaviour
 	{
 		if (marketItem == null)
 		{
-			buyBtn.SetActive(value: false);
+			buyBtn.SetActive(false);
 			return;
 		}
 		foreach (BuffDropItem buffItem in marketItem.drops.GetBuffItems())
 		{
 			if (UserData.instance.buffs.ContainsKey(buffItem.id))
 			{
-				buyBtn.SetActive(value: false);
+				buyBtn.SetActive(false);
 			}
 		}
 	}
@@ -151,9 +151,8 @@ public class BuyBoostWindowView : MonoBehaviour
 	{
 		// Each boost gets its own item under the grid, and the item shows that boost's icon and
 		// count.
-		GameObject gameObject = PrefabHelper.InstantiatePrefab(itemPrototype, boostsGrid.gameObject, true);
-		gameObject.transform.localPosition = Vector3.zero;
-		WindowBoostBuyItem component = gameObject.GetComponent<WindowBoostBuyItem>();
-		component.Load(boost);
+		GameObject item = PrefabHelper.InstantiatePrefab(itemPrototype, boostsGrid.gameObject, true);
+		item.transform.localPosition = Vector3.zero;
+		item.GetComponent<WindowBoostBuyItem>().Load(boost);
 	}
 }
