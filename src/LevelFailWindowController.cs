@@ -42,7 +42,7 @@ public class LevelFailWindowController : WindowController
 	protected override void Start()
 	{
 		AudioManager.instance.RemoveMusic("level");
-		AudioManager.instance.PlayLooped("lose_theme_1_1", everLooping: true, base.gameObject);
+		AudioManager.instance.PlayLooped("lose_theme_1_1", true, gameObject);
 		base.Start();
 		UIEventListener.Get(closeBtn).onPress += OnCloseClick;
 		UIEventListener.Get(replayBtn).onClick += OnReplayClick;
@@ -60,7 +60,7 @@ public class LevelFailWindowController : WindowController
 		LevelScene.instance.onFailConfirm();
 		LoadConditions();
 		LoadRecord();
-		LoadLivelIdTitle();
+		LoadLevelIdTitle();
 		Open(true);
 	}
 
@@ -68,9 +68,9 @@ public class LevelFailWindowController : WindowController
 	{
 		// Seconds since the last interstitial. An ad needs the remote flag, the cooldown passed, a
 		// network, video allowed, a ready ad, progress past level 50 and adsStatus 0.
-		int num = PFExtension.GetTimestamp() - UserData.instance.lastHyperAdXShow;
-		bool flag = AdvertisementManager.Instance.CheckReadyFlag();
-		if (Controls.instance.hyperadxLose && num > Controls.instance.hyperadxCooldown && DeviceInfo.IsNetworkAvailable() && !Controls.instance.doNotShowVideo && flag && UserData.instance.CurrentUnlockedLevel.dotID > 50 && AdvertisementManager.Instance.adsStatus == 0)
+		int secondsSinceLastAd = PFExtension.GetTimestamp() - UserData.instance.lastHyperAdXShow;
+		bool isAdReady = AdvertisementManager.Instance.CheckReadyFlag();
+		if (Controls.instance.hyperadxLose && secondsSinceLastAd > Controls.instance.hyperadxCooldown && DeviceInfo.IsNetworkAvailable() && !Controls.instance.doNotShowVideo && isAdReady && UserData.instance.CurrentUnlockedLevel.dotID > 50 && AdvertisementManager.Instance.adsStatus == 0)
 		{
 			Debug.Log("appodeal: show advertisement on level fail");
 			AdvertisementManager.Instance.ShowInterstitial();
@@ -83,7 +83,7 @@ public class LevelFailWindowController : WindowController
 		isClose = true;
 	}
 
-	private void LoadLivelIdTitle()
+	private void LoadLevelIdTitle()
 	{
 		levelIdTitle.value = levelData.levelLib.dotID;
 		levelIdTitle.spacing = -10;
@@ -93,16 +93,16 @@ public class LevelFailWindowController : WindowController
 	private void LoadConditions()
 	{
 		List<LevelFailConditionItemController> list = CreateItems();
-		float num = 0f;
+		float widthAccumulator = 0f;
 		foreach (LevelFailConditionItemController item in list)
 		{
 			// The items are laid left to right and overlap by 5 units. For example, three 100-wide
-			// items sit at 0, 95 and 190, and num ends at 285.
-			item.transform.localPosition = new Vector3(num, 0f, 0f);
-			num += item.GetWidth() - 5f;
+			// items sit at 0, 95 and 190, and widthAccumulator ends at 285.
+			item.transform.localPosition = new Vector3(widthAccumulator, 0f, 0f);
+			widthAccumulator += item.GetWidth() - 5f;
 		}
 		// The row is shifted left by half its total width, plus a fixed 20, so it sits centred.
-		goalsContent.transform.localPosition += new Vector3((0f - num) * 0.5f + 20f, 0f, 0f);
+		goalsContent.transform.localPosition += new Vector3(-widthAccumulator * 0.5f + 20f, 0f, 0f);
 	}
 
 	private List<LevelFailConditionItemController> CreateItems()
@@ -111,20 +111,20 @@ public class LevelFailWindowController : WindowController
 		// The first item is always created with a null condition; it comes before the level's own
 		// goals.
 		list.Add(CreateCondition());
-		foreach (BaseLevelCondition allCondition in levelData.levelLib.conditions.allConditions)
+		foreach (BaseLevelCondition condition in levelData.levelLib.conditions.allConditions)
 		{
-			if (allCondition is ColorComboLevelCondition)
+			if (condition is ColorComboLevelCondition)
 			{
 				// Each colour combo gets its own item, so one combo condition can add several
 				// items.
-				foreach (ColorComboStruct key in (allCondition as ColorComboLevelCondition).comboCount.Keys)
+				foreach (ColorComboStruct key in (condition as ColorComboLevelCondition).comboCount.Keys)
 				{
-					list.Add(CreateColorComboCondition(key, (allCondition as ColorComboLevelCondition).comboCount[key]));
+					list.Add(CreateColorComboCondition(key, (condition as ColorComboLevelCondition).comboCount[key]));
 				}
 			}
 			else
 			{
-				list.Add(CreateCondition(allCondition));
+				list.Add(CreateCondition(condition));
 			}
 		}
 		return list;
@@ -132,16 +132,16 @@ public class LevelFailWindowController : WindowController
 
 	private LevelFailConditionItemController CreateColorComboCondition(ColorComboStruct str, int value)
 	{
-		LevelFailConditionItemController levelFailConditionItemController = NGUITools.AddChild(goalsContent, conditionItemPrefab).GetComponent<LevelFailConditionItemController>();
-		levelFailConditionItemController.LoadColorCombo(str, value, levelData);
-		return levelFailConditionItemController;
+		LevelFailConditionItemController item = NGUITools.AddChild(goalsContent, conditionItemPrefab).GetComponent<LevelFailConditionItemController>();
+		item.LoadColorCombo(str, value, levelData);
+		return item;
 	}
 
 	private LevelFailConditionItemController CreateCondition(BaseLevelCondition condition = null)
 	{
-		LevelFailConditionItemController levelFailConditionItemController = NGUITools.AddChild(goalsContent, conditionItemPrefab).GetComponent<LevelFailConditionItemController>();
-		levelFailConditionItemController.Load(condition, levelData);
-		return levelFailConditionItemController;
+		LevelFailConditionItemController item = NGUITools.AddChild(goalsContent, conditionItemPrefab).GetComponent<LevelFailConditionItemController>();
+		item.Load(condition, levelData);
+		return item;
 	}
 
 	private void LoadRecord()
