@@ -68,52 +68,52 @@ public class LevelConditions
                 // parsing of the whole level.
                 switch((int)item["type"])
                 {
-                    case 1:
+                    case ConditionType.GUIDE:
                         guide.Add(new GuideLevelCondition(item));
                         break;
-                    case 2:
+                    case ConditionType.DISSOLVE:
                         shell.Add(new ShellLevelCondition(item));
                         break;
-                    case 17:
+                    case ConditionType.SWITCHER:
                         destroyAllShell.Add(new DestroyAllShellLevelCondition(item));
                         break;
-                    case 3:
+                    case ConditionType.COLOR:
                         color.Add(new ColorLevelCondition(item));
                         break;
-                    case 4:
+                    case ConditionType.COLOR_BIRD:
                         colorBird.Add(new ColorBirdLevelCondition(item));
                         break;
-                    case 5:
+                    case ConditionType.BIRD:
                         bird.Add(new BirdLevelCondition(item));
                         break;
-                    case 7:
+                    case ConditionType.TIMER_BOMB:
                         timerBomb.Add(new TimerBombLevelCondition(item));
                         break;
                     // One type 8 entry expands into one ComboLevelCondition per element of its
                     // "combo" array, each also given the parent entry; a missing "combo" array
                     // throws here.
-                    case 8:
+                    case ConditionType.COMBO:
                         foreach(JToken combo_item in item["combo"])
                         {
                             combo.Add(new ComboLevelCondition(combo_item, item));
                         }
                         break;
-                    case 12:
+                    case ConditionType.CHEST_TREASURE:
                         chest.Add(new ChestLevelCondition(item));
                         break;
-                    case 10:
+                    case ConditionType.BURST_BUBBLES:
                         bubble.Add(new BubbleLevelCondition(item));
                         break;
-                    case 14:
+                    case ConditionType.HONEY:
                         ivies.Add(new IvyMechanicsLevelCondition(item));
                         break;
-                    case 16:
+                    case ConditionType.SNITCH:
                         snitches.Add(new SnitchesLevelCondition(item));
                         break;
-                    case 11:
+                    case ConditionType.CAT:
                         feedCats.Add(new FeedCatLevelCondition(item));
                         break;
-                    case 13:
+                    case ConditionType.MOUSE:
                         mouses.Add(new MouseMechanicsLevelCondition(item));
                         break;
                     case 9:

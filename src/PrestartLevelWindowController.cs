@@ -83,9 +83,9 @@ public class PrestartLevelWindowController : WindowController
 
       // Type 8 shows its combo count and type 14 shows the level's IvyGoalCount; other types show
       // their total count.
-      if (condition.type == 8)
+      if (condition.type == ConditionType.COMBO)
         labelText = (condition as ComboLevelCondition).comboCount.ToString();
-      else if (condition.type == 14)
+      else if (condition.type == ConditionType.HONEY)
         labelText = level.IvyGoalCount.ToString();
       else
         labelText = condition.GetTotalCount().ToString();
