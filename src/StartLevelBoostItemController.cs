@@ -33,14 +33,14 @@ public class StartLevelBoostItemController : MonoBehaviour
 		addBtn.gameObject.SetActive(true);
 		toggle.gameObject.SetActive(false);
 
-		// Despite its name, this flag is true when the player fails the boost's needs, and then
-		// both controls are hidden.
-		bool isPlayerMeetInGameNeeds = !boostLibItem.needs.TestIsPlayerMeets( UserData.instance );
+		// This flag is true when the player fails the boost's needs, and then both controls are
+		// hidden.
+		bool isLocked = !boostLibItem.needs.TestIsPlayerMeets( UserData.instance );
 		bool isInGame = UserData.instance.boosts.ContainsKey( boostLibItem.id ) && UserData.instance.boosts[boostLibItem.id] > 0;
 
 		// When the boost is unlocked but has no stock, the add button stays as set in Load.
 		// UpdateBoost never turns it back on.
-		if(isPlayerMeetInGameNeeds)
+		if(isLocked)
 		{			
 			addBtn.gameObject.SetActive(false);
 			toggle.gameObject.SetActive(false);
@@ -56,10 +56,10 @@ public class StartLevelBoostItemController : MonoBehaviour
 
 	public void UpdateBoost()
 	{
-		bool isPlayerMeetInGameNeeds = !boostLibItem.needs.TestIsPlayerMeets( UserData.instance );
+		bool isLocked = !boostLibItem.needs.TestIsPlayerMeets( UserData.instance );
 		bool isInGame = UserData.instance.boosts.ContainsKey( boostLibItem.id ) && UserData.instance.boosts[boostLibItem.id] > 0;
 
-		if(isPlayerMeetInGameNeeds)
+		if(isLocked)
 		{			
 			addBtn.gameObject.SetActive(false);
 			toggle.gameObject.SetActive(false);
