@@ -90,7 +90,7 @@ public class GemListData
     /// Shift patterns that GetMoveCount tries for every cell, in list order. The first pattern that
     /// matches decides which turn is recorded for that cell.
     /// </summary>
-    private List<TurnCombinationShiftStruct> TURN_COMBINTION_SHIFTS;
+    private List<TurnCombinationShiftStruct> TURN_COMBINATION_SHIFTS;
 
     private LevelData level;
 
@@ -139,7 +139,7 @@ public class GemListData
     {
         list = new List<GemData>();
         availableTurns = new List<List<GemData>>();
-        TURN_COMBINTION_SHIFTS = new List<TurnCombinationShiftStruct>()
+        TURN_COMBINATION_SHIFTS = new List<TurnCombinationShiftStruct>()
         {
             SHIFT_1,
             SHIFT_2,
@@ -446,9 +446,7 @@ public class GemListData
             return null;
         };
 
-        GemData gemNextResult = FindHorizontal() ?? FindVertical();
-
-        return gemNextResult;
+        return FindHorizontal() ?? FindVertical();
     }
 
     //check if 3 gems of the same color stand in one row or column.
@@ -564,9 +562,7 @@ public class GemListData
             return null;
         };
 
-        GemData gemNextResult = FindHorizontal() ?? FindVertical();
-
-        return gemNextResult;
+        return FindHorizontal() ?? FindVertical();
     }
 
     /// <summary>
@@ -761,7 +757,7 @@ public class GemListData
         {
             Vector2 coord = new Vector2(row, col);
 
-            foreach (var shift in TURN_COMBINTION_SHIFTS)
+            foreach (var shift in TURN_COMBINATION_SHIFTS)
             {
                 if (CheckMatchPatterns(coord, shift.mustHave, shift.swappingCell, shift.needOne))
                 {
@@ -1003,16 +999,16 @@ public class GemListData
     {
         var gemList = new List<GemData>();
 
-        foreach (var view in GemsLayer.gemViews.Keys)
+        foreach (var gemData in GemsLayer.gemViews.Keys)
         {
-            if (view.cell == null)
+            if (gemData.cell == null)
                 Debug.LogWarning("Trying to ask for null cell");
 
             // Fettered, rune, mechanics-body and whirl cells keep their gems in place.
-            if (view.cell == null || view.cell.hasFetter || view.libItem.isGuidable || view.cell.isMechanicsBody || view.cell.hasWhirl)
+            if (gemData.cell == null || gemData.cell.hasFetter || gemData.libItem.isGuidable || gemData.cell.isMechanicsBody || gemData.cell.hasWhirl)
                 continue;
 
-            gemList.Add(view);
+            gemList.Add(gemData);
         }
 
         ArrayHelper.Shuffle(gemList);

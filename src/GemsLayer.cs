@@ -246,23 +246,22 @@ public class GemsLayer : MonoBehaviour
 
     public void TransferGemsToLayer(int layer)
     {
-        // Keys are GemData despite the loop variable's name. Gems in fettered or whirl cells and
-        // guidable gems keep their sorting order.
-        foreach (var gemView in gemViews.Keys)
+        // Gems in fettered or whirl cells and guidable gems keep their sorting order.
+        foreach (var gemData in gemViews.Keys)
         {
-            if (gemView.cell == null)
+            if (gemData.cell == null)
             {
                 Debug.LogWarning("Trying to ask for null cell");
             }
             
-            if (gemView.cell == null || gemView.cell.hasFetter || gemView.cell.hasWhirl || gemView.libItem.isGuidable)
+            if (gemData.cell == null || gemData.cell.hasFetter || gemData.cell.hasWhirl || gemData.libItem.isGuidable)
             {
                 continue;
             }
 
-            if (gemView.sprite != null)
+            if (gemData.sprite != null)
             {
-                gemView.sprite.SortingOrder = layer;
+                gemData.sprite.SortingOrder = layer;
             }
         }
     }
@@ -702,7 +701,7 @@ public class GemsLayer : MonoBehaviour
         blast.Play();
         
         Vector3 finalScale = Vector3.one;
-        Vector3 targeLocaltPosition = new Vector3(xDest - PlayPanel.CELL_WIDTH * 0.5f,
+        Vector3 targetLocalPosition = new Vector3(xDest - PlayPanel.CELL_WIDTH * 0.5f,
             -yDest + PlayPanel.CELL_HEIGHT * 0.5f,
             -5);
 
@@ -720,7 +719,7 @@ public class GemsLayer : MonoBehaviour
         tPosition.from = new Vector3(xPos - PlayPanel.CELL_WIDTH * 0.5f,
             -yPos + PlayPanel.CELL_HEIGHT * 0.5f,
             -5);
-        tPosition.to = targeLocaltPosition;
+        tPosition.to = targetLocalPosition;
         tPosition.duration = movementTime;
         tPosition.PlayForward();
 
