@@ -107,10 +107,10 @@ public class LevelLibItem : BaseLibItem
     /// int.MaxValue serves as the default limit when the data gives none.
     /// </summary>
     [SerializeField]
-    public int whirlMaxCount = 2147483647;
+    public int whirlMaxCount = int.MaxValue;
 
     [SerializeField]
-    public int whirlOnFieldCount = 2147483647;
+    public int whirlOnFieldCount = int.MaxValue;
 
     [SerializeField]
     public LevelConditions conditions;
