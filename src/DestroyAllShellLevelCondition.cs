@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 [Serializable]
@@ -13,7 +12,6 @@ public class DestroyAllShellLevelCondition : ShellLevelCondition
     public int ShellsInLevelCount(LevelLibItem level)
     {
         int count = 0;
-        List<CellElementLibItem> elementsCell = new List<CellElementLibItem>();
         foreach (FieldCellStruct cell in level.cells)
         {
 			foreach (int e in cell.elements) { 
