@@ -91,7 +91,7 @@ public class CompletedLevelStatisticsStruct
 
     public JObject ToJson()
     {
-        JObject json = new JObject()
+        return new JObject()
         {
             { "level", level },
             { "bestScore", bestScore },
@@ -99,13 +99,11 @@ public class CompletedLevelStatisticsStruct
             { "count", count },
             { "lastTimestamp", lastTimestamp }
         };
-        return json;
     }
 
     public override string ToString()
     {
-        string str = string.Format("level: {0}\nbestScore: {1}\nbestStarCount: {2}\ncount: {3}\nlastTimestamp: {4}", level, bestScore, bestStarCount, count, lastTimestamp);
-        return str;
+        return string.Format("level: {0}\nbestScore: {1}\nbestStarCount: {2}\ncount: {3}\nlastTimestamp: {4}", level, bestScore, bestStarCount, count, lastTimestamp);
     }
 
     /// <summary>
