@@ -293,9 +293,9 @@ public class GemListDataGenerationInfo
         ArrayHelper.Shuffle<CellData>(genericCells);
 
         List<int> colors = level.levelLib.colors;
-        int cc = colors.Count;
+        int colorCount = colors.Count;
         // This throws or divides by zero if the level has no colors.
-        int ci = UnityEngine.Random.Range(0, cc);
+        int colorIndex = UnityEngine.Random.Range(0, colorCount);
 
         foreach(CellData c in genericCells)
         {
@@ -304,13 +304,13 @@ public class GemListDataGenerationInfo
 			{
 				continue;
 			}
-            int t = colors[ci];
-            ci = (ci + 1) % cc;
+            int colorId = colors[colorIndex];
+            colorIndex = (colorIndex + 1) % colorCount;
 
             GemData gem = new GemData();
-            if(ColorLibrary.instance.GetItem(t) == null)
-                Debug.Log(t);
-            gem.LoadSimple(ColorLibrary.instance.GetItem(t));
+            if(ColorLibrary.instance.GetItem(colorId) == null)
+                Debug.Log(colorId);
+            gem.LoadSimple(ColorLibrary.instance.GetItem(colorId));
             SetGemToCell(gem, c);
             generatedGemInfos.Add(new GemListDataGenerationGemInfo(gem, PushSimpleGem));
         }
