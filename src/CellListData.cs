@@ -196,13 +196,13 @@ public class CellListData {
         // Runs after every cell is loaded so the neighbours it disables are not turned back on by
         // a later cell load.
         if (hungryCatCell != null) {
-            this.ChechHungryCatCells();
+            this.CheckHungryCatCells();
         }
         // Taken after the loop so it equals the number of shelled cells in the level.
         this.totalShell = this.shellCount;
     }
 
-    private void ChechHungryCatCells() {
+    private void CheckHungryCatCells() {
         // Every neighbour of the cat cell is disabled; the true argument is passed as it stands.
         var cells = hungryCatCell.GetNeighborsList(true);
         foreach (var c in cells) {
