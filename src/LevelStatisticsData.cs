@@ -64,8 +64,7 @@ public class LevelStatisticsData
         int current = Convert.ToInt32(source["currentLevel"]);
         Debug.LogWarning("CURRENT LEVEL FROM LoadFromSave =" + current);
         currentLevel = current;
-        int last = Convert.ToInt32(source["lastPassedLevel"]);
-        lastPassedLevel = last;
+        lastPassedLevel = Convert.ToInt32(source["lastPassedLevel"]);
         JToken lastData = source["lastData"];        
         // The stats object is parsed again from its text, so the entries are not tied to the
         // source token.
