@@ -37,8 +37,7 @@ public class ClewContent {
 /// </summary>
 public class ColorContent {
 	public ColorContent(ColorLibItem color) {
-        GameObject prefab;
-		prefab = Resources.Load<GameObject>("Gems/gems");
+		GameObject prefab = Resources.Load<GameObject>("Gems/gems");
 		this.gem = new GemContent(prefab, color.id);
 		this.clew = new ClewContent(prefab, color.id);
 		this.bird = new BirdContent(prefab, color.id);
