@@ -46,7 +46,7 @@ public class SelectLevelController : WindowController
     stars_full.transform.localPosition = new Vector3(stars_enm.transform.localPosition.x + stars_enm.width, -108);
 
     pillowsList = new List<CompletedLevelStatisticsStruct>();
-    List<CompletedLevelStatisticsStruct> pillowsListUnFlitered = new List<CompletedLevelStatisticsStruct>();
+    List<CompletedLevelStatisticsStruct> pillowsListUnfiltered = new List<CompletedLevelStatisticsStruct>();
 
     int n = 1;
 
@@ -56,13 +56,13 @@ public class SelectLevelController : WindowController
 
       // Zero stars and three stars are left out, as are bonus levels.
       if (clss.bestStarCount != 0 && clss.bestStarCount != 3 && !lli.isBonusType)
-        pillowsListUnFlitered.Add(clss);
+        pillowsListUnfiltered.Add(clss);
     }
 
     // Two passes, n = 1 then n = 2, so one-star levels come before two-star levels.
     while (n != 3)
     {
-      foreach (CompletedLevelStatisticsStruct clss in pillowsListUnFlitered)
+      foreach (CompletedLevelStatisticsStruct clss in pillowsListUnfiltered)
       {
         if (clss.bestStarCount == n) 
           pillowsList.Add(clss);

@@ -8,9 +8,9 @@ public class TurnCombinationShiftStruct
 	public Cell swappingCell;
 	public int[][] needOne;
 
-	public TurnCombinationShiftStruct(int mustHaveRow, int musthaveCol, int swappingCellRow, int swappingCellCol, int[][] targetNeedOne)
+	public TurnCombinationShiftStruct(int mustHaveRow, int mustHaveCol, int swappingCellRow, int swappingCellCol, int[][] targetNeedOne)
 	{
-		mustHave = new Cell (mustHaveRow, musthaveCol);
+		mustHave = new Cell (mustHaveRow, mustHaveCol);
 		swappingCell = new Cell (swappingCellRow, swappingCellCol);
         needOne = targetNeedOne;
     }
