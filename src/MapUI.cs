@@ -377,7 +377,7 @@ public class MapUI : BaseUI
         Debug.Log("unityVer " + Application.unityVersion);
         Debug.Log("ver " + Application.version);
 
-        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(2);
+        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(Currency.Money);
         var money = UserData.instance.money.GetCount(currency);
         Debug.Log("soft: " + money);
 
@@ -818,7 +818,7 @@ public class MapUI : BaseUI
     
     private void OnMoneyChange()
     {
-        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(2);
+        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(Currency.Money);
         moneyCountLabel.text = UserData.instance.money.GetCount(currency).ToString();
     }
 

@@ -290,7 +290,7 @@ public class WindowBankController : OrientableWindowController
                 canWatchVideo = false;
                 UserData.instance.lastTimeBank = serverTime + (DorbeVan.GetTimestamp() - startWatch);
                 _time = UserData.instance.lastTimeBank;
-                UserData.instance.money.AddCount(CurrencyLibrary.instance.GetItem(2).name, Controls.instance.freeBows);
+                UserData.instance.money.AddCount(CurrencyLibrary.instance.GetItem(Currency.Money).name, Controls.instance.freeBows);
                 SetEnableFreeBtn(canWatchVideo);
                 viewLandscape.label.fontSize = 80;
                 viewPortrait.label.fontSize = 80;
