@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class MarketScene : BaseScene
 {
-	public MarketScene()
-	{
-	}
-
 	/// <summary>
 	/// Escape on the market saves and returns to the map; the handler is removed in OnDestroy
 	/// because Main outlives this scene.
@@ -13,7 +9,7 @@ public class MarketScene : BaseScene
 	protected override void Awake()
 	{
 		base.Awake();
-		Main.instance.onEscapeClick += new Main.EscapeHandler(this.GoToMap);
+		Main.instance.onEscapeClick += GoToMap;
 	}
 
 	protected override void Start()
@@ -24,7 +20,7 @@ public class MarketScene : BaseScene
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		Main.instance.onEscapeClick -= new Main.EscapeHandler(this.GoToMap);
+		Main.instance.onEscapeClick -= GoToMap;
 	}
 
 	private void GoToMap()

@@ -7,9 +7,6 @@ public class MarketUI : ScrollableUI
 {
 	private const string MARKET_ITEM_PREFAB_NAME = "Windows/WindowMarket/WindowMarketItem";
     private MarketWindowItemController[] marketItemControllerList;
-    public MarketUI()
-    {
-    }
 
     public static MarketUI Instance
     {
@@ -20,7 +17,7 @@ public class MarketUI : ScrollableUI
     protected override void Awake()
     {
         base.Awake();
-        MarketUI.Instance = this;
+        Instance = this;
     }
 
     protected override void Start()
@@ -58,9 +55,8 @@ public class MarketUI : ScrollableUI
         });
         // Slides the scroll view in from one screen height below, converted to NGUI units by
         // Ratio, over 0.25 s.
-        this.scrollViewAnimator.AnimateToCurrentPosition(new Vector2(0f, (float)Screen.height * -this.Ratio), 0f, 0.25f);
+        this.scrollViewAnimator.AnimateToCurrentPosition(new Vector2(0f, Screen.height * -this.Ratio), 0f, 0.25f);
 		this.ShowAnimatedElements();
-        yield break;
     }
 
     /// <summary>
@@ -69,18 +65,13 @@ public class MarketUI : ScrollableUI
     /// </summary>
     private void LoadItems()
     {
-        List<MarketLibItem> forMarket = MarketLibrary.instance.GetForMarket();
-        using (List<MarketLibItem>.Enumerator enumerator = forMarket.GetEnumerator())
+        foreach (MarketLibItem marketLibItem in MarketLibrary.instance.GetForMarket())
         {
-            while (enumerator.MoveNext())
-            {
-                MarketLibItem marketLibItem = enumerator.Current;
-                GameObject gameObject = this.itemsGrid.gameObject;
-                GameObject prefab = PrefabHelper.GetPrefab("Windows/WindowMarket/WindowMarketItem");
-                MarketWindowItemController component = prefab.GetComponent<MarketWindowItemController>();
-                component.Initialize(marketLibItem, this.scrollView);
-                NGUITools.AddChild(gameObject, prefab);
-            }
+            GameObject grid = this.itemsGrid.gameObject;
+            GameObject prefab = PrefabHelper.GetPrefab(MARKET_ITEM_PREFAB_NAME);
+            MarketWindowItemController controller = prefab.GetComponent<MarketWindowItemController>();
+            controller.Initialize(marketLibItem, this.scrollView);
+            NGUITools.AddChild(grid, prefab);
         }
         // The controller list is collected from the whole scene after all items are added.
         this.marketItemControllerList = UnityEngine.Object.FindObjectsOfType<MarketWindowItemController>();
