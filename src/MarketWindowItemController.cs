@@ -38,10 +38,6 @@ public class MarketWindowItemController : MonoBehaviour
     
 	private static Color greyColor = new Vector4(0.5f, 0.5f, 0.5f, 1f);
 
-	public MarketWindowItemController()
-	{
-	}
-
     private void Awake()
     {
         UIEventListener.Get(this.buyBtn).onClick += this.OnBuyClick;
@@ -52,7 +48,7 @@ public class MarketWindowItemController : MonoBehaviour
     {
         this.marketData = marketData;
         this.dragScrollView.scrollView = scrollView;
-        this.titleLabel.text = LocaleManager.instance.GetItem(marketData.title, null);
+        this.titleLabel.text = LocaleManager.instance.GetItem(marketData.title);
         this.priceLabel.text = marketData.price.count.ToString();
         this.sprite.spriteName = marketData.GetSpriteName();
         List<BoostDropItem> boostItems = marketData.drops.GetBoostItems();
@@ -74,7 +70,7 @@ public class MarketWindowItemController : MonoBehaviour
     {
         if (this.IsBoost())
         {
-            this.boostsCountLabel.text = LocaleManager.instance.GetItem("market-window-boosts-count", null) + this.GetBoostsCount().ToString();
+            this.boostsCountLabel.text = LocaleManager.instance.GetItem("market-window-boosts-count") + this.GetBoostsCount().ToString();
             this.ChangeColorByCount(this.GetBoostsCount());
             return;
         }
@@ -102,7 +98,7 @@ public class MarketWindowItemController : MonoBehaviour
     
 	private void ChangeColorByCount(int count)
     {
-        this.boostsCountLabel.color = ((count <= 0) ? MarketWindowItemController.greyColor : MarketWindowItemController.darkColor);
+        this.boostsCountLabel.color = ((count <= 0) ? greyColor : darkColor);
     }
 
     /// <summary>
@@ -137,14 +133,11 @@ public class MarketWindowItemController : MonoBehaviour
 
     private bool IfBuffAlreadyExist()
     {
-        using (List<BuffDropItem>.Enumerator enumerator = this.marketData.drops.GetBuffItems().GetEnumerator())
+        foreach (BuffDropItem buff in this.marketData.drops.GetBuffItems())
         {
-            while (enumerator.MoveNext())
+            if (UserData.instance.buffs.ContainsKey(buff.id))
             {
-                if (UserData.instance.buffs.ContainsKey(enumerator.Current.id))
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;
