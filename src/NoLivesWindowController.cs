@@ -62,8 +62,8 @@ public class NoLivesWindowController : OrientableWindowController
 		{
 			askLifeGroup = GameObject.Find("LivesAsk");
 			askLifeGroup.SetActive(false);
-			GameObject gameObject = GameObject.FindGameObjectWithTag("WindowNoLivesBg");
-			gameObject.GetComponent<UIWidget>().SetDimensions(440, 400);
+			GameObject background = GameObject.FindGameObjectWithTag("WindowNoLivesBg");
+			background.GetComponent<UIWidget>().SetDimensions(440, 400);
 		}
 		// Keeps the buy offer in step with the life count while the window stays open; OnDestroy
 		// removes this handler.
@@ -103,16 +103,16 @@ public class NoLivesWindowController : OrientableWindowController
 			// localPosition, so the slide-in animation does not snap the view back.
 			view.watchBtn.SetActive(false);
 			view.gameObject.transform.GetComponent<UISprite>().height = 390;
-			TweenPosition component = infiniteLivesLandscapeView.gameObject.transform.GetComponent<TweenPosition>();
-			Transform transform = infiniteLivesLandscapeView.gameObject.transform;
-			transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + 55f, transform.localPosition.z);
-			component.from = new Vector3(component.from.x, component.from.y + 55f, component.from.z);
-			component.to = new Vector3(component.to.x, component.to.y + 55f, component.to.z);
-			TweenPosition component2 = infiniteLivesPortraitView.gameObject.transform.GetComponent<TweenPosition>();
-			Transform transform2 = infiniteLivesPortraitView.gameObject.transform;
-			transform2.localPosition = new Vector3(transform2.localPosition.x, transform2.localPosition.y + 110f, transform2.localPosition.z);
-			component2.from = new Vector3(component2.from.x, component2.from.y + 110f, component2.from.z);
-			component2.to = new Vector3(component2.to.x, component2.to.y + 110f, component2.to.z);
+			TweenPosition landscapeTween = infiniteLivesLandscapeView.gameObject.transform.GetComponent<TweenPosition>();
+			Transform landscapeTransform = infiniteLivesLandscapeView.gameObject.transform;
+			landscapeTransform.localPosition = new Vector3(landscapeTransform.localPosition.x, landscapeTransform.localPosition.y + 55f, landscapeTransform.localPosition.z);
+			landscapeTween.from = new Vector3(landscapeTween.from.x, landscapeTween.from.y + 55f, landscapeTween.from.z);
+			landscapeTween.to = new Vector3(landscapeTween.to.x, landscapeTween.to.y + 55f, landscapeTween.to.z);
+			TweenPosition portraitTween = infiniteLivesPortraitView.gameObject.transform.GetComponent<TweenPosition>();
+			Transform portraitTransform = infiniteLivesPortraitView.gameObject.transform;
+			portraitTransform.localPosition = new Vector3(portraitTransform.localPosition.x, portraitTransform.localPosition.y + 110f, portraitTransform.localPosition.z);
+			portraitTween.from = new Vector3(portraitTween.from.x, portraitTween.from.y + 110f, portraitTween.from.z);
+			portraitTween.to = new Vector3(portraitTween.to.x, portraitTween.to.y + 110f, portraitTween.to.z);
 		}
 	}
 
@@ -145,18 +145,17 @@ public class NoLivesWindowController : OrientableWindowController
 	{
 		// Missing lives = maxCount - count. Example: max 5, count 2 buys 3. The cap guards against
 		// a negative count.
-		int num = UserData.instance.life.maxCount - UserData.instance.life.count;
-		if (num > UserData.instance.life.maxCount)
+		int missingLives = UserData.instance.life.maxCount - UserData.instance.life.count;
+		if (missingLives > UserData.instance.life.maxCount)
 		{
-			num = UserData.instance.life.maxCount;
+			missingLives = UserData.instance.life.maxCount;
 		}
-		if (num > 0)
+		if (missingLives > 0)
 		{
-			marketItem = MarketLibrary.instance.GetLivePurchase(num);
+			marketItem = MarketLibrary.instance.GetLivePurchase(missingLives);
 			if (marketItem != null)
 			{
-				string text = marketItem.price.count.ToString();
-				view.SetBuyCountLabelText(text);
+				view.SetBuyCountLabelText(marketItem.price.count.ToString());
 				view.SetBuyLabelText(marketItem.drops.GetLivesItem().count.ToString());
 			}
 		}
@@ -252,7 +251,7 @@ public class NoLivesWindowController : OrientableWindowController
 
 	private void SetAdvButtonState()
 	{
-		if (!(_advButton == null))
+		if (_advButton != null)
 		{
 			_advButton.isEnabled = CanShowAdv();
 		}
@@ -260,11 +259,10 @@ public class NoLivesWindowController : OrientableWindowController
 
 	private void SetAdvTimeLeft(int time)
 	{
-		if (!(_advButtonText == null))
+		if (_advButtonText != null)
 		{
 			// Hours are shown only when more than 3600 seconds are left.
-			string text = DorbeVan.SecondsToTime(time, time > 3600, true);
-			_advButtonText.text = text;
+			_advButtonText.text = DorbeVan.SecondsToTime(time, time > 3600, true);
 		}
 	}
 

@@ -55,9 +55,9 @@ public class NoLivesWindowView : MonoBehaviour
 
 	public void SetTimeLeft()
 	{
-		string item = LocaleManager.instance.GetItem("nolives-time-left-timer");
+		string timerText = LocaleManager.instance.GetItem("nolives-time-left-timer");
 		int timeToNextAutoIncrement = UserData.instance.life.GetTimeToNextAutoIncrement();
-		timeLeftTimer.text = item.Replace("{time_left}", DorbeVan.SecondsToTime(timeToNextAutoIncrement));
+		timeLeftTimer.text = timerText.Replace("{time_left}", DorbeVan.SecondsToTime(timeToNextAutoIncrement));
 		// When the timer reaches zero, the label changes to "full" and the buttons are checked
 		// again; otherwise it refreshes every second.
 		if (timeToNextAutoIncrement == 0)
@@ -74,8 +74,8 @@ public class NoLivesWindowView : MonoBehaviour
 	public void SetButtonActivity()
 	{
 		// An active one-hour infinite-lives buff makes buying pointless, just as full lives do.
-		bool flag = UserData.instance.buffs.ContainsKey(BuffLibrary.ID_INFINITY_LIFE_ONE_HOUR) && UserData.instance.IsInfinityLifeBuffActive(BuffLibrary.ID_INFINITY_LIFE_ONE_HOUR);
-		if (UserData.instance.life.isFull || flag)
+		bool hasInfiniteLives = UserData.instance.buffs.ContainsKey(BuffLibrary.ID_INFINITY_LIFE_ONE_HOUR) && UserData.instance.IsInfinityLifeBuffActive(BuffLibrary.ID_INFINITY_LIFE_ONE_HOUR);
+		if (UserData.instance.life.isFull || hasInfiniteLives)
 		{
 			buyBtn.GetComponent<UIButton>().isEnabled = false;
 			socialBtn.GetComponent<UIButton>().isEnabled = false;
@@ -96,8 +96,8 @@ public class NoLivesWindowView : MonoBehaviour
 
 	private bool CanShowAdv()
 	{
-		bool flag = AdvertisementManager.Instance.CheckReadyFlag();
+		bool isAdReady = AdvertisementManager.Instance.CheckReadyFlag();
 		// Unlike the controller, this check also needs the ad mediator to be ready.
-		return UserData.instance.lastTimeLife + Controls.instance.advShowDeltaTimeForLifes <= DorbeVan.GetTimestamp() && flag;
+		return UserData.instance.lastTimeLife + Controls.instance.advShowDeltaTimeForLifes <= DorbeVan.GetTimestamp() && isAdReady;
 	}
 }
