@@ -19,9 +19,9 @@ public class AppUpdateRewardWindowController : InfoWindowController
 
 	public void Load(Action callback)
 	{
-		string item = LocaleManager.instance.GetItem("update_app_reward_window_title");
-		string item2 = LocaleManager.instance.GetItem("update_app_reward_window_description");
-		Load(item, item2, callback);
+		string title = LocaleManager.instance.GetItem("update_app_reward_window_title");
+		string description = LocaleManager.instance.GetItem("update_app_reward_window_description");
+		Load(title, description, callback);
 		ActivateIcons();
 	}
 
@@ -36,7 +36,7 @@ public class AppUpdateRewardWindowController : InfoWindowController
 		{
 			if (rewardDrops.items[i] is MoneyDropItem)
 			{
-				moneyIcon.SetActive(value: true);
+				moneyIcon.SetActive(true);
 			}
 			else if (rewardDrops.items[i] is BoostDropItem)
 			{
@@ -66,6 +66,6 @@ public class AppUpdateRewardWindowController : InfoWindowController
 	private void ActivateBoostIcon(UISprite icon, BoostDropItem dropItem)
 	{
 		icon.spriteName = BoostLibrary.instance.GetItem(dropItem.libItem).GetSpriteName();
-		icon.gameObject.SetActive(value: true);
+		icon.gameObject.SetActive(true);
 	}
 }

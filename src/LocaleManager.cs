@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 public class LocaleManager
 {
     private static LocaleManager _instance;
-    private static Dictionary<string, int> acx;
 
     /// <summary>
     /// Returned when the localization library or its dictionary is absent, or when the lookup
@@ -50,10 +49,10 @@ public class LocaleManager
         string itemToSearch = input;
         if (itemToSearch.Contains("sex}"))
         {
-            int tmp = itemToSearch.IndexOf("sex}", StringComparison.Ordinal);
-            tmp += 5;
+            int start = itemToSearch.IndexOf("sex}", StringComparison.Ordinal);
+            start += 5;
             int end = itemToSearch.IndexOf("]", StringComparison.Ordinal);
-            string nouns = itemToSearch.Substring(tmp, end - tmp);
+            string nouns = itemToSearch.Substring(start, end - start);
             string[] result = nouns.Split('|');
             itemToSearch = Regex.Replace(itemToSearch, @"\[([^]]*)\]", GetSuffixByGender(gender, result));
         }
