@@ -418,15 +418,15 @@ public class MapScene : BaseScene {
 		
 		string url = swfName + ":" + linkageName;
 		
-		GameObject _pu = Instantiate(_mcbObjectPrefab) as GameObject;
+		GameObject clipObject = Instantiate(_mcbObjectPrefab);
 		
-		MovieClipBehaviour mcb = _pu.GetComponent<MovieClipBehaviour>();
+		MovieClipBehaviour mcb = clipObject.GetComponent<MovieClipBehaviour>();
 		
 		mcb.GetComponent<Renderer>().sortingLayerName = renderLayer;
 		mcb.loadMovieClip(url);
 		
-		_pu.name = goName;
-		return _pu;
+		clipObject.name = goName;
+		return clipObject;
 	}
 
 	private IEnumerator InitPillowsAndDots(pumpkin.display.MovieClip mc, int order) {
@@ -805,9 +805,7 @@ public class MapScene : BaseScene {
         // one.
         if (lastCamY > (camY - 5) && lastCamY < (camY + 5)) return;
         lastCamY = camY;
-        RaycastHit[] hits;
-
-        hits = Physics.RaycastAll(mainCamera.transform.localPosition, new Vector3(0, 0, 1), 100.0f);
+        RaycastHit[] hits = Physics.RaycastAll(mainCamera.transform.localPosition, new Vector3(0, 0, 1), 100.0f);
 
         for(int i = 0; i < hits.Length; i++) {
             RaycastHit hit = hits[i];
@@ -881,7 +879,7 @@ public class MapScene : BaseScene {
 		}
 
 		// show next day notification
-        if (UserData.instance.showNotificationWindow && UserData.instance.lastShowNotification != 0 && ((PFExtension.GetTimestamp() - UserData.instance.lastShowNotification) > 86400)) {
+        if (UserData.instance.showNotificationWindow && UserData.instance.lastShowNotification != 0 && ((PFExtension.GetTimestamp() - UserData.instance.lastShowNotification) > PFExtension.secondsInDay)) {
             UserData.instance.lastShowNotification = PFExtension.GetTimestamp();
             this.Invoke(1.0f, WindowsManager.instance.ShowGameNotification);
         }
@@ -923,8 +921,7 @@ public class MapScene : BaseScene {
 	}
 
     private void UpdateVisibleMaps() {
-        RaycastHit[] hits;
-        hits = Physics.RaycastAll(mainCamera.transform.localPosition, new Vector3(0, 0, 1), 100.0f);
+        RaycastHit[] hits = Physics.RaycastAll(mainCamera.transform.localPosition, new Vector3(0, 0, 1), 100.0f);
 
         for (int i = 0; i < hits.Length; i++) {
             RaycastHit hit = hits[i];
@@ -1295,7 +1292,7 @@ public class MapScene : BaseScene {
                 // An empty path means there is nothing to start, so the kitten is not created.
                 if (UserData.instance.catchMe.KittenPath.Count == 0) { }
                 else {
-                    CreateKittenAndPath(UserData.instance.catchMe.KittenPath.OrderBy<KeyValuePair<int, Vector3>, int>(x => x.Key).First().Value);
+                    CreateKittenAndPath(UserData.instance.catchMe.KittenPath.OrderBy(x => x.Key).First().Value);
                     UserData.instance.catchMe.ChaseStartTime = PFExtension.GetTimestamp();
 
                     CatchMeManager.Instance.NeedToRun = true;
@@ -1341,7 +1338,5 @@ public class MapScene : BaseScene {
                 isRunStarted = true;
             }
         }
-
-        yield break;
     }
 }
