@@ -161,7 +161,7 @@ namespace TALTETRA
 			
 			q.Add("app_version", DeviceInfo.BundleVersion);
 			
-			q.Add("device_name", SystemInfo.deviceModel.ToString());
+			q.Add("device_name", SystemInfo.deviceModel);
 			
 			q.Add("device_id", SharedPrefs.UniqueId);
 			
@@ -236,11 +236,11 @@ namespace TALTETRA
 			if (UserData.instance.avatar != null)
 			{
 				JArray photoArray = new JArray ();
-				JObject photo1 = new JObject();
-				photo1.Add("link", UserData.instance.avatar);
-				photo1.Add("size", "50");
-				photo1.Add("square", "1");
-				photoArray.Add(photo1);
+				JObject photo = new JObject();
+				photo.Add("link", UserData.instance.avatar);
+				photo.Add("size", "50");
+				photo.Add("square", "1");
+				photoArray.Add(photo);
 				q.Add("avatar_info", photoArray.ToString());
 			}
 			
@@ -285,12 +285,10 @@ namespace TALTETRA
 				SettingsManager.SetSynchronizedAccount(platformId + "_" + socialId);
 			}
 			
-			Query q = new Query();
-			
 			// The base query is built from SettingsManager's stored platform and id, not from the
 			// arguments, and this runs after the account may have been stored above. Because it is
 			// a full default query, it may also write the synchronized account again.
-			q = GetDefaultQuery(SettingsManager.GetPlatform(), SettingsManager.GetId(), noResponse, false);
+			Query q = GetDefaultQuery(SettingsManager.GetPlatform(), SettingsManager.GetId(), noResponse, false);
 			
 			// Statistics use the account resolved from the arguments, which can differ from the
 			// pid in the base query.

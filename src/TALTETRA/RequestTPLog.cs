@@ -15,8 +15,7 @@ namespace TALTETRA
             form.AddField("transaction_id", TrialpayManager.instance.TPtransactionID);
             form.AddField("platform", "and");
 
-            string url = string.Empty;
-            url = PFEvents.MakeTryRequests ? "http://try-api.gamehost.example" : "http://api.gamehost.example";
+            string url = PFEvents.MakeTryRequests ? "http://try-api.gamehost.example" : "http://api.gamehost.example";
 
             // call
             new WWW(url + "/mobile_billing_offer.php", form);
