@@ -253,9 +253,7 @@ public class MapUI : BaseUI
 
     private bool HasMediator()
     {
-        var isVideoReady = true;
-        isVideoReady = AdvertisementManager.Instance.CheckReady();
-        return isVideoReady;
+        return AdvertisementManager.Instance.CheckReady();
     }
 
     private void OnVideoAdvClick(GameObject go)

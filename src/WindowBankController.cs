@@ -89,8 +89,7 @@ public class WindowBankController : OrientableWindowController
         IAPManager.Instance.OnPurchaseProcessed += OnProductPurchaseRequestDone;
 
 
-        List<WindowBankItem> windowItems = null;
-        windowItems = CreateWindowItems(GetSortedStoreSpecificIdsList());
+        List<WindowBankItem> windowItems = CreateWindowItems(GetSortedStoreSpecificIdsList());
         VisualizeWindowItems(windowItems);
     }
 
@@ -100,15 +99,15 @@ public class WindowBankController : OrientableWindowController
         {
             foreach (WindowBankItem item in windowItems)
             {
-                WindowBankItemStruct button = viewLandscape.AddItem(item);
+                WindowBankItemStruct landscapeItem = viewLandscape.AddItem(item);
 
-                UIEventListener.Get(button.button).onClick += OnBankItemClick;
-                UIEventListener.Get(button.icon).onClick += OnBankItemClick;
+                UIEventListener.Get(landscapeItem.button).onClick += OnBankItemClick;
+                UIEventListener.Get(landscapeItem.icon).onClick += OnBankItemClick;
 
-                WindowBankItemStruct button2 = viewPortrait.AddItem(item);
+                WindowBankItemStruct portraitItem = viewPortrait.AddItem(item);
 
-                UIEventListener.Get(button2.button).onClick += OnBankItemClick;
-                UIEventListener.Get(button2.icon).onClick += OnBankItemClick;
+                UIEventListener.Get(portraitItem.button).onClick += OnBankItemClick;
+                UIEventListener.Get(portraitItem.icon).onClick += OnBankItemClick;
             }
         }
         StartCoroutine(LoadCoroutine());

@@ -26,9 +26,7 @@ public class WindowBankView : MonoBehaviour
         GameObject windowBankItem = NGUITools.AddChild(contentPanel, buttonPrefab);
 		WindowBankItemController controller = windowBankItem.GetComponent<WindowBankItemController>();
 		controller.Initialize(item);
-		WindowBankItemStruct itemStruct = WindowBankItemStruct.CreateNew(windowBankItem.transform.GetChild(3).gameObject, windowBankItem.transform.GetChild(2).gameObject);
-
-        return itemStruct;
+		return WindowBankItemStruct.CreateNew(windowBankItem.transform.GetChild(3).gameObject, windowBankItem.transform.GetChild(2).gameObject);
 	}
 }
 
@@ -39,7 +37,6 @@ public class WindowBankItemStruct
 
 	public static WindowBankItemStruct CreateNew(GameObject button, GameObject icon)
 	{
-		WindowBankItemStruct itemStruct = new WindowBankItemStruct { button = button, icon = icon };
-		return itemStruct;
+		return new WindowBankItemStruct { button = button, icon = icon };
 	}
 }
