@@ -8,10 +8,6 @@ public class MarketItemController : MonoBehaviour
 		private set;
 	}
 
-	public MarketItemController()
-	{
-	}
-
 	public void Load(MarketLibItem data)
 	{
 	}

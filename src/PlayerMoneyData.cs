@@ -114,7 +114,7 @@ public class PlayerMoneyData
         JObject json = new JObject();
         foreach (KeyValuePair<string, int> obj in counts)
         {
-            string key = obj.Key.ToString();
+            string key = obj.Key;
             string value = obj.Value.ToString();
             // Values are written as strings. LoadFromSave's Convert.ToInt32 reads them back.
             json.Add(key, value);

@@ -53,7 +53,7 @@ public class RequestSyncParser
 		string pattern = @"(?<=zone_)[0-9]+(?=_[0-9]+)";
 		Regex reg = new Regex(pattern);
 		Match mat = reg.Match(zoneUrl);
-		string zone = mat.ToString();
-		return zone;
+		string timestamp = mat.ToString();
+		return timestamp;
 	}
 }

@@ -11,8 +11,6 @@ public class SpriteLibrary
 
 	private static List<string> _addedAtlases = new List<string>();
 
-	public SpriteLibrary() { }
-
 	public static void AddAtlas(string atlasPath)
 	{
 		if (_addedAtlases.Contains(atlasPath))
@@ -22,12 +20,12 @@ public class SpriteLibrary
 		// The path is recorded before loading, so a failed or empty atlas is never retried until
 		// ClearAll.
 		_addedAtlases.Add(atlasPath);
-		Sprite[] array = Resources.LoadAll<Sprite>(atlasPath);
-		if (array == null)
+		Sprite[] atlasSprites = Resources.LoadAll<Sprite>(atlasPath);
+		if (atlasSprites == null)
 		{
 			return;
 		}
-		foreach (Sprite sprite in array)
+		foreach (Sprite sprite in atlasSprites)
 		{
 			AddSprite(sprite);
 		}
