@@ -253,9 +253,7 @@ public class MapUI : BaseUI
 
     private bool HasMediator()
     {
-        var isVideoReady = true;
-        isVideoReady = AdvertisementManager.Instance.CheckReady();
-        return isVideoReady;
+        return AdvertisementManager.Instance.CheckReady();
     }
 
     private void OnVideoAdvClick(GameObject go)
@@ -377,7 +375,7 @@ public class MapUI : BaseUI
         Debug.Log("unityVer " + Application.unityVersion);
         Debug.Log("ver " + Application.version);
 
-        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(2);
+        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(Currency.Money);
         var money = UserData.instance.money.GetCount(currency);
         Debug.Log("soft: " + money);
 
@@ -818,7 +816,7 @@ public class MapUI : BaseUI
     
     private void OnMoneyChange()
     {
-        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(2);
+        CurrencyLibItem currency = CurrencyLibrary.instance.GetItem(Currency.Money);
         moneyCountLabel.text = UserData.instance.money.GetCount(currency).ToString();
     }
 
