@@ -351,7 +351,7 @@ public class InfiniteListPopulatorPF : MonoBehaviour
             var item = Instantiate(itemPrefab);
             item.gameObject.SetActive(false);
             item.GetComponent<InfiniteItemBehaviorPF>().itemNumber = i;
-            item.localPosition = new Vector3((float)(cellWidth/2) + i * cellWidth, item.localPosition.y, item.localPosition.z);
+            item.localPosition = new Vector3((cellWidth/2) + i * cellWidth, item.localPosition.y, item.localPosition.z);
             item.parent = grid.transform;
             item.localScale = Vector3.one;
 

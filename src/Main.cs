@@ -326,7 +326,7 @@ public class Main : MonoBehaviour
         {
             applicationSystemLanguage = "en";
         }
-        Omnidesk omnidesk = (Omnidesk)((omnideskBuilder.SetLocale(applicationSystemLanguage).SetPlatform(text).SetPlatformID(SharedPrefs.UniqueId).SetProjectName("indikot")).SetDevice(SystemInfo.deviceModel)).SetBuild(DeviceInfo.BundleVersion);
+        Omnidesk omnidesk = omnideskBuilder.SetLocale(applicationSystemLanguage).SetPlatform(text).SetPlatformID(SharedPrefs.UniqueId).SetProjectName("indikot").SetDevice(SystemInfo.deviceModel).SetBuild(DeviceInfo.BundleVersion);
         Debug.Log("Omni desk url : " + omnidesk.GetRequestURL());
         WebView.Instance.OpenUrl(omnidesk.GetRequestURL());
     }

@@ -12,7 +12,7 @@ public class ScrollByClick : MonoBehaviour
 
     void Start()
     {
-        scrollView = gameObject.GetComponent<UIScrollView>() as UIScrollView;
+        scrollView = gameObject.GetComponent<UIScrollView>();
         UIEventListener.Get(leftArrow).onPress += OnLeftArrowClick;
         UIEventListener.Get(rightArrow).onPress += OnRightArrowClick;
     }
