@@ -33,8 +33,8 @@ public class BaseUI : MonoBehaviour
 	/// </summary>
 	protected virtual void Awake()
 	{
-		this.orientationController.ToLandscapeEvent += new OrientationController.Orientation(this.OnChangeOrientationToLandscape);
-		this.orientationController.ToPortraitEvent += new OrientationController.Orientation(this.OnChangeOrientationToPortrait);
+		this.orientationController.ToLandscapeEvent += this.OnChangeOrientationToLandscape;
+		this.orientationController.ToPortraitEvent += this.OnChangeOrientationToPortrait;
 	}
 
 	protected virtual void Start()
@@ -50,8 +50,8 @@ public class BaseUI : MonoBehaviour
 		base.StopAllCoroutines();
 		// Removing a newly built delegate works because delegate equality compares target and
 		// method, not the instance.
-		this.orientationController.ToLandscapeEvent -= new OrientationController.Orientation(this.OnChangeOrientationToLandscape);
-		this.orientationController.ToPortraitEvent -= new OrientationController.Orientation(this.OnChangeOrientationToPortrait);
+		this.orientationController.ToLandscapeEvent -= this.OnChangeOrientationToLandscape;
+		this.orientationController.ToPortraitEvent -= this.OnChangeOrientationToPortrait;
 	}
 
 	protected virtual void OnChangeOrientationToLandscape(object sender, EventArgs e)

@@ -58,7 +58,7 @@ public class InternetHelper : MonoBehaviour
 
     private static void SetPingFunction()
     {
-            _pingFunc = new Func<string, bool>(Ping);
+            _pingFunc = Ping;
     }
 
 

@@ -36,7 +36,7 @@ public class ThanksForAdWatchingWindowController : MonoBehaviour
 		Open();
 		
 		// The window closes on its own after 3 seconds, unless the button closes it first.
-		this.Invoke(3f, new System.Action(this.Close));
+		this.Invoke(3f, this.Close);
 	}
 		
 	private void Open()

@@ -25,7 +25,7 @@ public class tk2dTweenAlpha : UITweener
     {
         get
         {
-            return (!(this.Sprite != null)) ? 1f : this.Sprite.color.a;
+            return (this.Sprite == null) ? 1f : this.Sprite.color.a;
         }
         set
         {
