@@ -44,8 +44,6 @@ public class GoogleAnalyticsHelper
 
     public static bool IsLoggingGranted()
     {
-        var isGranted = false;
-
-        return isGranted;
+        return false;
     }
 }

@@ -33,7 +33,7 @@ public class Omnidesk
 	/// </summary>
 	public string GetRequestURL()
 	{
-		string URL = "http://support.example/site/support.index/?"
+		return "http://support.example/site/support.index/?"
 							+ "locale="             + Locale
 							+ "&platformId="        + PlatformID
 							+ "&platform="          + Platform
@@ -41,6 +41,5 @@ public class Omnidesk
 							+ "&device="            + Device
 							+ "&build="             + Build
 							+ "&mobile=1";
-		return URL;
 	}
 }

@@ -82,11 +82,7 @@ public class SupersaleManager
     {
         get
         {
-            string url = string.Empty;
-            
-            url = "market://details?id=" + _appParameter;
-
-            return url;
+            return "market://details?id=" + _appParameter;
         }
     }
 

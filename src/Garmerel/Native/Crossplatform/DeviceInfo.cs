@@ -82,8 +82,7 @@ public class DeviceInfo : MonoBehaviour
     {
         get
         {
-            string systemVersion = string.Empty;
-            return systemVersion;
+            return string.Empty;
         }
     }
 
@@ -91,9 +90,7 @@ public class DeviceInfo : MonoBehaviour
     {
         get
         {
-            string platform = string.Empty;
-            platform = "and";
-            return platform;
+            return "and";
         }
     }
 
@@ -101,9 +98,7 @@ public class DeviceInfo : MonoBehaviour
     {
         get
         {
-            string systemLanguage = string.Empty;
-            systemLanguage = javaClass.CallStatic<string>("GetSystemLanguage");
-            return systemLanguage;
+            return javaClass.CallStatic<string>("GetSystemLanguage");
         }
     }
 

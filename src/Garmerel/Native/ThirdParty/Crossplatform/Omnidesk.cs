@@ -35,7 +35,7 @@ namespace Garmerel.Native.ThirdParty.Crossplatform
 		/// </summary>
 		public string GetRequestURL()
 		{
-			string URL = "http://support.example/site/support.index/?"
+			return "http://support.example/site/support.index/?"
 								+ "locale="             + Locale
 								+ "&platformId="        + PlatformID
 								+ "&platform="          + Platform
@@ -43,7 +43,6 @@ namespace Garmerel.Native.ThirdParty.Crossplatform
 								+ "&device="            + Device
 								+ "&build="             + Build
 								+ "&mobile=1";
-			return URL;
 		}
 	}
 }
