@@ -9,8 +9,7 @@ public class LoadingWindowController : MonoBehaviour
 	private void Start()
 	{
 		GameObject prefab = PrefabHelper.GetPrefab("Loading/loading");
-		MovieClipController component = prefab.GetComponent<MovieClipController>();
-		MovieClip movieClip = component.GetMovieClip("loader", 1, "Windows");
+		MovieClip movieClip = prefab.GetComponent<MovieClipController>().GetMovieClip("loader", 1, "Windows");
 		movieClip.transform.parent = base.transform;
 		movieClip.transform.localPosition = Vector3.zero;
 		movieClip.transform.localScale = Vector3.one;

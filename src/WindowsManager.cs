@@ -779,7 +779,7 @@ public class WindowsManager : MonoBehaviour
 
 	public void ShowReturnFriend()
 	{
-	    GameObject windowObj = ShowWindow("Windows/WindowReturnFriend");
+	    ShowWindow("Windows/WindowReturnFriend");
     }
 
 	public void ShowNews(NewsData data, Action callback = null)
