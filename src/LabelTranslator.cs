@@ -48,10 +48,10 @@ public class LabelTranslator : MonoBehaviour
 
     public void FontChange()
     {
-        string str = Main.GetApplicationSystemLanguage();
+        string language = Main.GetApplicationSystemLanguage();
         UILabel label = this.gameObject.GetComponent<UILabel>();
 
-        switch (str)
+        switch (language)
         {
             case "jp":
             case "zh_s":

@@ -314,10 +314,10 @@ public class Main : MonoBehaviour
     private static void InitOmnidesk()
     {
         // The social id is appended only when settings are synchronized.
-        string text = "andFB";
+        string platform = "andFB";
         if (SettingsManager.IsSynchronized())
         {
-            text += UserData.instance.socialID;
+            platform += UserData.instance.socialID;
         }
         OmnideskBuilder omnideskBuilder = new OmnideskBuilder();
         string applicationSystemLanguage = Main.GetApplicationSystemLanguage();
@@ -326,7 +326,7 @@ public class Main : MonoBehaviour
         {
             applicationSystemLanguage = "en";
         }
-        Omnidesk omnidesk = omnideskBuilder.SetLocale(applicationSystemLanguage).SetPlatform(text).SetPlatformID(SharedPrefs.UniqueId).SetProjectName("indikot").SetDevice(SystemInfo.deviceModel).SetBuild(DeviceInfo.BundleVersion);
+        Omnidesk omnidesk = omnideskBuilder.SetLocale(applicationSystemLanguage).SetPlatform(platform).SetPlatformID(SharedPrefs.UniqueId).SetProjectName("indikot").SetDevice(SystemInfo.deviceModel).SetBuild(DeviceInfo.BundleVersion);
         Debug.Log("Omni desk url : " + omnidesk.GetRequestURL());
         WebView.Instance.OpenUrl(omnidesk.GetRequestURL());
     }

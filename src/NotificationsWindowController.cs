@@ -74,9 +74,9 @@ public class NotificationsWindowController : OrientableWindowController
 	{
 		if (isPressed)
 		{
-			bool flag = !UserData.instance.liveNotification;
-			SetNoLifesState(flag);
-			SwitchGameNotificationsOn(flag);
+			bool isOn = !UserData.instance.liveNotification;
+			SetNoLifesState(isOn);
+			SwitchGameNotificationsOn(isOn);
 		}
 	}
 
@@ -91,9 +91,9 @@ public class NotificationsWindowController : OrientableWindowController
 	{
 		if (isPressed)
 		{
-			bool flag = !UserData.instance.newsNotification;
-			SetNewsState(flag);
-			SwitchGameNotificationsOn(flag);
+			bool isOn = !UserData.instance.newsNotification;
+			SetNewsState(isOn);
+			SwitchGameNotificationsOn(isOn);
 		}
 	}
 
@@ -108,9 +108,9 @@ public class NotificationsWindowController : OrientableWindowController
 	{
 		if (isPressed)
 		{
-			bool flag = !UserData.instance.specialNotification;
-			SetSpecialOffersState(flag);
-			SwitchGameNotificationsOn(flag);
+			bool isOn = !UserData.instance.specialNotification;
+			SetSpecialOffersState(isOn);
+			SwitchGameNotificationsOn(isOn);
 		}
 	}
 
@@ -125,9 +125,9 @@ public class NotificationsWindowController : OrientableWindowController
 	{
 		if (isPressed)
 		{
-			bool flag = !UserData.instance.postsNotification;
-			SetWallPostsState(flag);
-			SwitchGameNotificationsOn(flag);
+			bool isOn = !UserData.instance.postsNotification;
+			SetWallPostsState(isOn);
+			SwitchGameNotificationsOn(isOn);
 		}
 	}
 

@@ -35,9 +35,9 @@ public class ScrollByClick : MonoBehaviour
         if (isPressed)
         {
             Vector3 pos = scrollView.transform.localPosition;
-            float val = (scrollView.bounds.extents.x * 2) - (deltaOffset / 4);
+            float rightBound = (scrollView.bounds.extents.x * 2) - (deltaOffset / 4);
 
-            if (Mathf.Abs(pos.x) <= val)
+            if (Mathf.Abs(pos.x) <= rightBound)
             {
                 if (scrollView.bounds.extents.x != 0)
                 {
