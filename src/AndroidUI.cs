@@ -34,13 +34,13 @@ public class AndroidUI : MonoBehaviour {
 		{
 			using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 			{
-				AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-				AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getWindow", new object[0]);
-				AndroidUI.viewInstance = androidJavaObject2.Call<AndroidJavaObject>("getDecorView", new object[0]);
+				AndroidJavaObject activity = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+				AndroidJavaObject window = activity.Call<AndroidJavaObject>("getWindow", new object[0]);
+				AndroidUI.viewInstance = window.Call<AndroidJavaObject>("getDecorView", new object[0]);
 				// setSystemUiVisibility has to run on the Android UI thread, so Process is posted
 				// there instead of being called directly.
 				AndroidJavaRunnable androidJavaRunnable = new AndroidJavaRunnable(new AndroidUI.ProcessPtr(AndroidUI.Process).Invoke);
-				androidJavaObject.Call("runOnUiThread", new object[]
+				activity.Call("runOnUiThread", new object[]
 				{
 					androidJavaRunnable
 				});

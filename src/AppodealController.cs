@@ -105,10 +105,10 @@ public class AppodealController : MonoBehaviour, IAdv
         }
         _created = true;
 
-        GameObject mosGo = new GameObject("AppodealController");
-        mosGo.AddComponent<AppodealController>();
+        GameObject controllerObject = new GameObject("AppodealController");
+        controllerObject.AddComponent<AppodealController>();
         // Keeps the controller, and with it the Update callback pump, alive across scene loads.
-        DontDestroyOnLoad(mosGo);
+        DontDestroyOnLoad(controllerObject);
     }
 
     private void Awake()

@@ -337,13 +337,13 @@ public class WindowsManager : MonoBehaviour
 		TouchZoom.touchAvailable = false;
 		TouchMove.touchAvailable = false;
 
-		GameObject UIPanel = GameObject.FindGameObjectWithTag("MainUI");
+		GameObject mainUI = GameObject.FindGameObjectWithTag("MainUI");
 
-		if(UIPanel.transform.Find("Panel"))
+		if(mainUI.transform.Find("Panel"))
 		{
-			GameObject Panel = UIPanel.transform.Find("Panel").gameObject;
+			GameObject panel = mainUI.transform.Find("Panel").gameObject;
 
-			GameObject windowObject = PrefabHelper.InstantiatePrefab(windowPrefabPath, Panel);
+			GameObject windowObject = PrefabHelper.InstantiatePrefab(windowPrefabPath, panel);
 
 			return windowObject;
 		}

@@ -43,9 +43,9 @@ public class tk2dTweenAlpha : UITweener
 
     public static tk2dTweenAlpha Begin(UnityEngine.GameObject go, float duration, float alpha)
     {
-        tk2dTweenAlpha tk2dTweenAlpha = UITweener.Begin<tk2dTweenAlpha>(go, duration);
-        tk2dTweenAlpha.from = tk2dTweenAlpha.alpha;
-        tk2dTweenAlpha.to = alpha;
-        return tk2dTweenAlpha;
+        tk2dTweenAlpha tween = UITweener.Begin<tk2dTweenAlpha>(go, duration);
+        tween.from = tween.alpha;
+        tween.to = alpha;
+        return tween;
     }
 }
