@@ -23,7 +23,7 @@ public class BaseUI : MonoBehaviour
 	{
 		get
 		{
-			return (float)this.uiRoot.activeHeight / (float)Screen.height;
+			return (float)this.uiRoot.activeHeight / Screen.height;
 		}
 	}
 

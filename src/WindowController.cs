@@ -76,7 +76,7 @@ public class WindowController : MonoBehaviour
 
         // Map touch input is turned back on only when at most one hider remains, that is the one
         // this window is about to remove.
-        if (!!GameObject.Find("MapScene(Clone)") && WindowsManager.instance.hiderCounter <= 1)
+        if (GameObject.Find("MapScene(Clone)") && WindowsManager.instance.hiderCounter <= 1)
         {
             TouchMove.touchAvailable = true;
             TouchZoom.touchAvailable = true;
