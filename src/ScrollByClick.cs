@@ -12,7 +12,7 @@ public class ScrollByClick : MonoBehaviour
 
     void Start()
     {
-        scrollView = gameObject.GetComponent<UIScrollView>() as UIScrollView;
+        scrollView = gameObject.GetComponent<UIScrollView>();
         UIEventListener.Get(leftArrow).onPress += OnLeftArrowClick;
         UIEventListener.Get(rightArrow).onPress += OnRightArrowClick;
     }
@@ -35,9 +35,9 @@ public class ScrollByClick : MonoBehaviour
         if (isPressed)
         {
             Vector3 pos = scrollView.transform.localPosition;
-            float val = (scrollView.bounds.extents.x * 2) - (deltaOffset / 4);
+            float rightBound = (scrollView.bounds.extents.x * 2) - (deltaOffset / 4);
 
-            if (Mathf.Abs(pos.x) <= val)
+            if (Mathf.Abs(pos.x) <= rightBound)
             {
                 if (scrollView.bounds.extents.x != 0)
                 {
